@@ -1,5 +1,5 @@
 using System;
-using BaseData;
+using static MELNERIO.BaseData;
 using UnityEngine;
 
 namespace MELNERIO

@@ -3,7 +3,7 @@
  * 파일명은 EnemyList이나, 아군 캐릭터를 6개 가지고 있는 패널의 첫 요소임. (아군 캐릭터 = 파티원)
  */
 using UnityEngine;
-using BaseData;
+using static MELNERIO.BaseData;
 
 namespace MELNERIO
 {

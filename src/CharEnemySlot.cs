@@ -3,7 +3,7 @@
  * 파일명은 EnemySlot이나, 적이 아니라 캐릭터(Character, 줄여서 Char) 정보를 가지고 있다.(아군은 사용 X)
  */
 using UnityEngine;
-using BaseData;
+using static MELNERIO.BaseData;
 
 namespace MELNERIO
 {

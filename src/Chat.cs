@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using BaseData;
+using static MELNERIO.BaseData;
 
 namespace MELNERIO
 {

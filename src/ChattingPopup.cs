@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BaseData;
+using static MELNERIO.BaseData;
 
 namespace MELNERIO
 {				

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using BaseData;
+using static MELNERIO.BaseData;
 using System.Collections.Generic;
 
 namespace MELNERIO

@@ -163,7 +163,7 @@ namespace MELNERIO
 			{
 			case Type.Damaging:
 				// Any side other than Enemy is labelled Ally.
-				if(Shooter.Side == DGWCharacter.CurrentSide.Enemy)
+				if(Shooter.Side == MELNERIOTeamBase.ENEMY_SIDE)
 				{
 					strPrint += "Enemy";
 				}
@@ -173,7 +173,7 @@ namespace MELNERIO
 				}
 				strPrint += " attacks ";
 
-				if(Victim.Side == DGWCharacter.CurrentSide.Enemy)
+				if(Victim.Side == MELNERIOTeamBase.ENEMY_SIDE)
 				{
 					strPrint += "Enemy";
 				}
@@ -195,7 +195,7 @@ namespace MELNERIO
 				}
 				break;
 			case Type.Healing:
-				if(Shooter.Side == DGWCharacter.CurrentSide.Enemy)
+				if(Shooter.Side == MELNERIOTeamBase.ENEMY_SIDE)
 				{
 					strPrint += "Enemy";
 				}
@@ -205,7 +205,7 @@ namespace MELNERIO
 				}
 				strPrint += " heals ";
 				
-				if(Victim.Side == DGWCharacter.CurrentSide.Enemy)
+				if(Victim.Side == MELNERIOTeamBase.ENEMY_SIDE)
 				{
 					strPrint += "Enemy";
 				}
@@ -218,7 +218,7 @@ namespace MELNERIO
 				strPrint += HealValue.ToString();
 				break;
 			case Type.PositionChange:
-				if(Shooter.Side == DGWCharacter.CurrentSide.Enemy)
+				if(Shooter.Side == MELNERIOTeamBase.ENEMY_SIDE)
 				{
 					strPrint += "Enemy";
 				}

@@ -827,8 +827,8 @@ namespace MELNERIO
 			_baseDataCharacter = Singleton<BaseData>.Instance.GetCharacter(SelfInfoCharacter.ID);
 			
 			// This array has the same length as the base skill list. Non-active IDs leave null
-			// slots, which is why every loop over it skips nulls. ActiveCounter counts only active
-			// skills, so it can differ from the slot index.
+			// slots, which is why every loop over it skips nulls. Each skill's Idx is its slot here,
+			// as the skill selection reads ActiveSkill[Idx].
 			_activeSkill = new DGWNewSkill[_baseDataCharacter.Skill.Length];
 			// baseDataCharacter에 기술 정보를 넣어주는 역할
 			int ActiveCounter = 0;
@@ -838,7 +838,7 @@ namespace MELNERIO
 				if(DGWNewSkillFactory.IsActiveSkill(skillID))
 				{
                     // 엑티브 스킬(일반 공격 제외) 만들기
-                    _activeSkill[i] = DGWNewSkillFactory.CreateSkill(skillID, this, ActiveCounter++);
+                    _activeSkill[i] = DGWNewSkillFactory.CreateSkill(skillID, this, i);
 				}
 			}
 			

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SelfInfo;
+using static MELNERIO.SelfInfo;
 
 namespace MELNERIO
 {
@@ -121,14 +121,14 @@ namespace MELNERIO
             bool isShooter = false;
 
             // Only enemy-side deaths count, and resurrection characters never pay out.
-            if (affectData.Shooter.Side == MELNERIOTeam.ENEMY_SIDE && affectData.ShooterDeath != DGWSetAction.DeathType.NONE && !affectData.Shooter.IsResurrectionCharacter) {
+            if (affectData.Shooter.Side == MELNERIOTeam.ENEMY_SIDE && affectData.ShooterDeath != DGWAffectData.DeathMethod.NotDead && !affectData.Shooter.IsResurrectionCharacter) {
                 deadCharacter = affectData.Shooter;
                 isShooter = true;
             }
 
             // This check comes second, so when both shooter and victim qualify, the victim is the
             // one rewarded.
-            if (affectData.Victim.Side == MELNERIOTeam.ENEMY_SIDE && affectData.VictimDeath != DGWSetAction.DeathType.NONE && !affectData.Victim.IsResurrectionCharacter) {
+            if (affectData.Victim.Side == MELNERIOTeam.ENEMY_SIDE && affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead && !affectData.Victim.IsResurrectionCharacter) {
                 deadCharacter = affectData.Victim;
                 isShooter = true;
             }
@@ -144,7 +144,7 @@ namespace MELNERIO
                     // An empty table slot still reaches the drop lookup below; only the gold is
                     // skipped.
                     if (characterBase.ID != -1) {
-                        int goldPerOppDead = MELNERIO.Singleton<MELNERIO.BaseData>.Instance.GetRewardGoldPerOppChar(characterBase.ID, characterBase.Lv, round.GoldRewardMultiplier);
+                        int goldPerOppDead = global::Singleton<MELNERIO.BaseData>.Instance.GetRewardGoldPerOppChar(characterBase.ID, characterBase.Lv, round.GoldRewardMultiplier);
                         GoldCount += goldPerOppDead;
                         // GoldAmount and ItemAmount carry the running battle totals, not this
                         // kill's share.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SelfInfo;
+using static MELNERIO.SelfInfo;
 
 namespace MELNERIO
 {

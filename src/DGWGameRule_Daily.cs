@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SelfInfo;
+using static MELNERIO.SelfInfo;
 
 namespace MELNERIO
 {
@@ -74,12 +74,12 @@ namespace MELNERIO
 
             // Only enemy deaths that are not resurrection characters pay out. When both shooter
             // and victim qualify, the victim is used.
-            if (affectData.Shooter.Side == MELNERIOTeam.ENEMY_SIDE && affectData.ShooterDeath != DGWSetAction.DeathType.NONE && !affectData.Shooter.IsResurrectionCharacter) {
+            if (affectData.Shooter.Side == MELNERIOTeam.ENEMY_SIDE && affectData.ShooterDeath != DGWAffectData.DeathMethod.NotDead && !affectData.Shooter.IsResurrectionCharacter) {
                 deadCharacter = affectData.Shooter;
                 isShooter = true;
             }
 
-            if (affectData.Victim.Side == MELNERIOTeam.ENEMY_SIDE && affectData.VictimDeath != DGWSetAction.DeathType.NONE && !affectData.Victim.IsResurrectionCharacter) {
+            if (affectData.Victim.Side == MELNERIOTeam.ENEMY_SIDE && affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead && !affectData.Victim.IsResurrectionCharacter) {
                 deadCharacter = affectData.Victim;
                 isShooter = true;
             }
@@ -93,7 +93,7 @@ namespace MELNERIO
                 if (deadCharacter.OrigIdx != -1) {
                     SelfInfo.Character characterBase = round.Character[deadCharacter.OrigIdx];
                     if (characterBase.ID != -1) {
-                        int goldPerOppDead = MELNERIO.Singleton<MELNERIO.BaseData>.Instance.GetRewardGoldPerOppChar(characterBase.ID, characterBase.Lv, round.GoldRewardMultiplier);
+                        int goldPerOppDead = global::Singleton<MELNERIO.BaseData>.Instance.GetRewardGoldPerOppChar(characterBase.ID, characterBase.Lv, round.GoldRewardMultiplier);
                         GoldCount += goldPerOppDead;
                         // Holds the running totals, not this kill's amount.
                         affectData.GoldAmount = GoldCount;

@@ -101,7 +101,7 @@ namespace MELNERIO
         {
             DGWCharacter deathPlayersChar = null;
             bool isShooter = false;
-            if (affectData.Shooter.Side == 1 && affectData.ShooterDeath != DGWTeam.DeathStatus.Alive)
+            if (affectData.Shooter.Side == 1 && affectData.ShooterDeath != DGWAffectData.DeathMethod.NotDead)
             {
                 // Resurrected characters yield no drop.
                 if (affectData.Shooter.IsResurrectionCharacter == false)
@@ -113,7 +113,7 @@ namespace MELNERIO
 
             // Checked after the shooter, so when both player units died this call handles the
             // victim.
-            if (affectData.Victim.Side == 1 && affectData.VictimDeath != DGWTeam.DeathStatus.Alive)
+            if (affectData.Victim.Side == 1 && affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead)
             {
                 if (affectData.Victim.IsResurrectionCharacter == false)
                 {

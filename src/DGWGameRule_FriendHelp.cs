@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace MELNERIO
 {
 	/// <summary>
-	/// Friend-helper fight: the player deck opens on the left against a guard-deck monster team on
-	/// the right. A friend team is built up front and is swapped in later by ChangeToFriendDeck.
+	/// Friend-helper fight: the player deck opens on the right against a guard-deck monster team on
+	/// the left. A friend team is built up front and is swapped in later by ChangeToFriendDeck.
 	/// </summary>
 	public class DGWGameRule_FriendHelp : DGWGameRule
 	{
@@ -50,22 +50,22 @@ namespace MELNERIO
 
 			// Only the player and monster teams start out active; the friend team waits until
 			// ChangeToFriendDeck.
-			Simulator.ActiveTeam[(int)Side.SIDE.RIGHT] = monsterDeckTeam;
-			Simulator.ActiveTeam[(int)Side.SIDE.LEFT] = playerDeckTeam;
+			Simulator.ActiveTeam[MELNERIOTeamBase.ENEMY_SIDE] = monsterDeckTeam;
+			Simulator.ActiveTeam[MELNERIOTeamBase.ALLY_SIDE] = playerDeckTeam;
 			PauseTime();
 		}
 
 		public void ChangeToFriendDeck()
 		{
-			// Only the left side is replaced; the monster team on the right keeps its current
+			// Only the right side is replaced; the monster team on the left keeps its current
 			// state.
-			Simulator.ActiveTeam[(int)Side.SIDE.LEFT] = friendDeckTeam;
+			Simulator.ActiveTeam[MELNERIOTeamBase.ALLY_SIDE] = friendDeckTeam;
 		}
 
 		private void CreateMonsterTeam()
 		{
 			MELNERIOTeam monsterTeam = new MELNERIOTeam();  
-			monsterTeam.Side = (int)(Side.SIDE.RIGHT);
+			monsterTeam.Side = MELNERIOTeamBase.ENEMY_SIDE;
 
 			Dictionary<int, SelfInfo.Character> charDeclrDic = new Dictionary<int, SelfInfo.Character>();
 			Dictionary<int, float> charSizeDic = new Dictionary<int, float>();
@@ -122,7 +122,7 @@ namespace MELNERIO
 		protected void CreatePlayer()
 		{
 			MELNERIOTeam playerTeam = new MELNERIOTeam();  
-			playerTeam.Side = (int)(Side.SIDE.LEFT);
+			playerTeam.Side = MELNERIOTeamBase.ALLY_SIDE;
 			playerTeam.TeamEffectID = playerTeamEffectID;
 			
 			Dictionary<int, SelfInfo.Character> charDeclrDic = new Dictionary<int, SelfInfo.Character>();
@@ -157,8 +157,8 @@ namespace MELNERIO
 			MELNERIOTeam monsterTeam = null;
 			monsterTeam = new MELNERIOTeam();
 			
-			// The friend team sits on the left because it takes the player deck's place there.
-			monsterTeam.Side = (int)Side.SIDE.LEFT;
+			// The friend team sits on the right because it takes the player deck's place there.
+			monsterTeam.Side = MELNERIOTeamBase.ALLY_SIDE;
 
 			Dictionary<int, SelfInfo.Character> charDeclrDic = new Dictionary<int, SelfInfo.Character>();
 			Dictionary<int, float> charSizeDic = new Dictionary<int, float>();

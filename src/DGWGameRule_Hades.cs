@@ -81,13 +81,13 @@ namespace MELNERIO
 			DGWCharacter deathUnit = null;
 			bool isShooter = false;
 			// 적군이 죽을때만 드랍처리 한다.
-			if(affectData.Shooter.Side == (int)Side.SIDE.RIGHT && affectData.ShooterDeath != DGWAffectData.DeathState.NOT_DIE && affectData.Shooter.IsResurrectionCharacter == false)
+			if(affectData.Shooter.Side == MELNERIOTeamBase.ENEMY_SIDE && affectData.ShooterDeath != DGWAffectData.DeathMethod.NotDead && affectData.Shooter.IsResurrectionCharacter == false)
 			{
 				deathUnit = affectData.Shooter;
 				isShooter = true;
 			}
 			// When both units die, the victim takes precedence as deathUnit.
-			if(affectData.Victim.Side == (int)Side.SIDE.RIGHT && affectData.VictimDeath != DGWAffectData.DeathState.NOT_DIE && affectData.Victim.IsResurrectionCharacter == false)
+			if(affectData.Victim.Side == MELNERIOTeamBase.ENEMY_SIDE && affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead && affectData.Victim.IsResurrectionCharacter == false)
 			{
 				deathUnit = affectData.Victim;
 				isShooter = true;

@@ -95,16 +95,16 @@ namespace MELNERIO
 			DGWCharacter deathUnit = null;
 			bool isShooter = false;
 			// 적군이 죽을때만 드랍처리 한다.
-			if(affectData.Shooter.Side == (int)Side.SIDE.RIGHT
-			   && affectData.ShooterDeath != DGWAffectData.DeathState.NOT_DIE 
+			if(affectData.Shooter.Side == MELNERIOTeamBase.ENEMY_SIDE
+			   && affectData.ShooterDeath != DGWAffectData.DeathMethod.NotDead 
 			   && affectData.Shooter.BaseDataCharacter.Region != BaseData.Character.EREGION.INVALID
 			   && affectData.Shooter.IsResurrectionCharacter == false)
 			{
 				deathUnit = affectData.Shooter;
 				isShooter = true;
 			}
-			if(affectData.Victim.Side == (int)Side.SIDE.RIGHT
-			   && affectData.VictimDeath != DGWAffectData.DeathState.NOT_DIE 
+			if(affectData.Victim.Side == MELNERIOTeamBase.ENEMY_SIDE
+			   && affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead 
 			   && affectData.Victim.BaseDataCharacter.Region != BaseData.Character.EREGION.INVALID
 			   && affectData.Victim.IsResurrectionCharacter == false)
 			{

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using BaseData;
+using static MELNERIO.BaseData;
 
 namespace MELNERIO
 {

@@ -667,7 +667,7 @@ namespace MELNERIO
             // Death handling runs only on the last hit of a multi-hit attack, since damageIndex is
             // zero-based. With 3 hits, index 2 triggers DeathAction and indexes 0 and 1 only play
             // the hit sound, even when the attack is lethal.
-            if (affectData.VictimDeath != DGWAffectData.DeathType.Survived && damageTotalCount == damageIndex + 1)
+            if (affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead && damageTotalCount == damageIndex + 1)
             {
                 DGWAffectVisualizer.DeathAction(affectData, false);
             }

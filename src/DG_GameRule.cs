@@ -701,7 +701,7 @@ namespace MELNERIO
             int afterCasterHP = casterHP;
 
             // Skipped when reflection has already killed the caster.
-            if (affectData.ShooterDeath == DGWAffectData.DeathMethod.WithAlive)
+            if (affectData.ShooterDeath == DGWAffectData.DeathMethod.NotDead)
             {
                 float absorbRatio = caster.GetFactor(BuffData.Factor.Type.RecoverHPByAttack, etcInfo);
 
@@ -725,7 +725,7 @@ namespace MELNERIO
         {
             int afterCasterHP = casterHP;
 
-            if (affectData.ShooterDeath == DGWAffectData.DeathMethod.WithAlive)
+            if (affectData.ShooterDeath == DGWAffectData.DeathMethod.NotDead)
             {
                 int dotDamageValue = 0;
 
@@ -762,7 +762,7 @@ namespace MELNERIO
         {
             int afterCasterHP = casterHP;
 
-            if (affectData.ShooterDeath == DGWAffectData.DeathMethod.WithAlive)
+            if (affectData.ShooterDeath == DGWAffectData.DeathMethod.NotDead)
             {
                 float autoHealValue = caster.GetFactor(BuffData.Factor.Type.AH, etcInfo);
                 if (autoHealValue > 0f)
@@ -927,7 +927,7 @@ namespace MELNERIO
 
         protected void SendBattleStart()
         {
-            DGWMessage msg = DGWMsgSender.SendBattleStart();
+            DGWMsgSender.SendBattleStart();
         }
 
         protected int _currentActionCount;

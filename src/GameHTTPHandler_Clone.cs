@@ -13,6 +13,7 @@ namespace MELNERIO
 		const float MAX_WAIT_TIME = 20f;
 		const float MAX_WAIT_TIME_RETRY = 5f;
 		const float MAX_WAITING_TEXT_APPEAR_TIME = 3f;
+		public static GameHTTPHandler_Clone instance { get { return NetSingleton<GameHTTPHandler_Clone>.instance; } } // the short form 20 callers use
 
 		/// <summary>
 		/// Counts requests since the last login-type request. Each sent request takes the current
@@ -206,7 +207,7 @@ namespace MELNERIO
 
 						if (_resendTime < MAX_WAIT_TIME)
 						{
-							OnResendRequest();
+							OnRetrySendRequest();
 						}
 						else
 						{

@@ -121,7 +121,7 @@ namespace MELNERIO
 			}
 			else
 			{
-				sender = new WWW(serverDomain + req.Type, new UTF8Encoding().GetBytes(JsonWriter.Serialize(req.Params)), headers);
+				sender = new WWW(serverDomain + req.Type, new UTF8Encoding().GetBytes(JsonFx.Json.JsonWriter.Serialize(req.Params)), headers);
 			}
 			
 			// The coroutine gets the callback and params directly, so it does not depend on currCB

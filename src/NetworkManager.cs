@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ServiceCommon;
-using ShopData;
+using static MELNERIO.ShopData;
 
 namespace MELNERIO
 {

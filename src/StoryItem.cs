@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using BaseData;
+using static MELNERIO.BaseData;
 using System.Collections.Generic;
 using System.Collections;
 using System.Text;

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-using BaseData;
+using static MELNERIO.BaseData;
 
 /// <summary>
 /// Team effect UI item.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using BaseData;
+using static MELNERIO.BaseData;
 
 namespace MELNERIO
 {

@@ -1,0 +1,60 @@
+using System;
+using UnityEngine;
+
+namespace MELNERIO
+{
+	/// <summary>
+	/// The lobby's main screen (ViewNo.kContentsMainView): the player's name, level and goods from
+	/// SelfInfo, and a button for each screen, named after the screen's ViewNo without the leading
+	/// k (as its prefab is), that opens it.
+	/// </summary>
+	public class ContentsMainView : ContentsViewBase
+	{
+		private enum PART
+		{
+			NICK = 1,
+			LEVEL = 2,
+			GOLD = 3,
+			DIAMOND = 4,
+			HONOR_POINT = 5,
+			SCREENS = 6,
+		}
+
+		protected override void OnInitialize()
+		{
+			foreach (Transform button in GetPart<Transform>(PART.SCREENS))
+			{
+				ViewNo viewNo = (ViewNo)Enum.Parse(typeof(ViewNo), "k" + button.name);
+				EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => OpenScreen(viewNo));
+			}
+		}
+
+		public override void OpenView()
+		{
+			base.OpenView();
+			ShowUserInfo();
+		}
+
+		public void ShowUserInfo()
+		{
+			SelfInfo.User user = SelfInfo.Instance.UserInfo;
+			GetPart<UILabel>(PART.NICK).text = user.Nick;
+			GetPart<UILabel>(PART.LEVEL).text = "Lv." + user.Lv;
+			GetPart<UILabel>(PART.GOLD).text = Util.GetNumberStr(user.Gold);
+			GetPart<UILabel>(PART.DIAMOND).text = Util.GetNumberStr(user.Diamond);
+			GetPart<UILabel>(PART.HONOR_POINT).text = Util.GetNumberStr(user.HNP);
+		}
+
+		private void OpenScreen(ViewNo viewNo)
+		{
+			// A screen whose prefab layout (with its view class) is not in the build yet stays closed.
+			GameObject prefab = Resources.Load<GameObject>("View/" + viewNo.ToString().Substring(1));
+			if (prefab == null || prefab.GetComponent<ContentsViewBase>() == null)
+			{
+				Debug.Log("ContentsMainView: the screen " + viewNo + " is not in this build yet");
+				return;
+			}
+			ContentsViewBase.GetView(viewNo).OpenView();
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using MELNERIO;
+
+namespace OtherUserInfo
+{
+	/// <summary>
+	/// What is known of a friend in detail: their deck, heroes (by CSN) and items.
+	/// </summary>
+	public class DetailInfo
+	{
+		public SelfInfo.CharDeck CharDeck;
+		public Dictionary<ulong, SelfInfo.Character> CharInven = new Dictionary<ulong, SelfInfo.Character>();
+		public ItemInventory ItemInven;
+	}
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace MELNERIO
+{
+	/// <summary>
+	/// Scene changes and the game's start. Scenes hold nothing of their own: when one has loaded,
+	/// OnSceneLoaded builds what it holds, the UI root "UI Root (2D)" with "UIParentTrans" and
+	/// the scene's first scripts, then opens the view that ChangeScene asked for.
+	/// </summary>
+	public static class SceneChanger
+	{
+		private const float LOGO_TIME = 1f;
+
+		private static ViewNo _nextView = ViewNo.kNone;
+
+		public static SceneList curScene { get; private set; } = SceneList.None;
+
+		/// <summary>
+		/// Loads scene; view (unless kNone) opens once it has loaded.
+		/// </summary>
+		public static void ChangeScene(SceneList scene, ViewNo view)
+		{
+			_nextView = view;
+			SceneManager.LoadScene(scene.ToString());
+		}
+
+		[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+		private static void StartGame()
+		{
+			SceneManager.sceneLoaded -= OnSceneLoaded;
+			SceneManager.sceneLoaded += OnSceneLoaded;
+		}
+
+		private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+		{
+			curScene = (SceneList)Enum.Parse(typeof(SceneList), scene.name);
+			GameObject uiRoot = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UIPrefab/UIRoot"));
+			uiRoot.name = "UI Root (2D)";
+
+			switch (curScene)
+			{
+			case SceneList.Logo:
+				Util.RunCoroutine(ChangeSceneAfter(LOGO_TIME, SceneList.Login));
+				break;
+			case SceneList.Login:
+				// The bridge outlives the scene: a relogin from the lobby sends its ticket again.
+				LoginHTTPBridge bridge = MonoSingleton<LoginHTTPBridge>.Instance;
+				UnityEngine.Object.DontDestroyOnLoad(bridge.gameObject);
+				GameObject loginMenu = Util.CreatePrefabOnUI("UIPrefab/LoginMenu", true);
+				EventDelegate.Add(loginMenu.transform.Find("GuestLogin").GetComponent<UIButton>().onClick,
+					() => bridge.SendOAuthRequest(LoginHTTPBridge.OAUTH_TYPE.GUEST));
+				break;
+			case SceneList.StartUp:
+				// The lobby's data comes with its scene switch, then the lobby opens. NetHandler keeps
+				// what it was sent for the switches after.
+				UnityEngine.Object.DontDestroyOnLoad(MonoSingleton<NetHandler>.Instance.gameObject);
+				MonoSingleton<NetHandler>.Instance.SendViewChangeMessage(res => ChangeScene(SceneList.Lobby, ViewNo.kNone), REQUEST_KEY.LOBBY);
+				break;
+			case SceneList.Lobby:
+				Util.CreatePrefabOnUI("UIPrefab/BackButton", true);
+				// The main screen opens when no view is asked for.
+				if (_nextView == ViewNo.kNone)
+				{
+					_nextView = ViewNo.kContentsMainView;
+				}
+				break;
+			}
+
+			if (_nextView != ViewNo.kNone)
+			{
+				ViewNo view = _nextView;
+				_nextView = ViewNo.kNone;
+				ContentsViewBase.GetView(view).OpenView();
+			}
+		}
+
+		private static IEnumerator ChangeSceneAfter(float seconds, SceneList scene)
+		{
+			yield return new WaitForSeconds(seconds);
+			ChangeScene(scene, ViewNo.kNone);
+		}
+	}
+}

@@ -1,0 +1,91 @@
+// Stand-in for the game's servers: the game server's answers, one handler a request name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MELNERIO;
+using Newtonsoft.Json.Linq;
+
+namespace ServerStandIn
+{
+	/// <summary>
+	/// Each handler computes the "Res" of its request from the request and the server's state, or
+	/// throws GameError. To serve another request, add its name and handler to All.
+	/// </summary>
+	public static class GameHandlers
+	{
+		public static readonly Dictionary<string, Func<GameRequest, JToken>> All = new Dictionary<string, Func<GameRequest, JToken>>
+		{
+			{ "pjcharget", PjCharGet },
+			{ "sceneswitch", SceneSwitch },
+		};
+
+		/// <summary>
+		/// Requests answered without a session (they start one).
+		/// </summary>
+		public static readonly HashSet<string> SignIn = new HashSet<string> { "pjcharget" };
+
+		/// <summary>
+		/// The client's REQUEST_KEY.NEWS, the mailbox's scene switch.
+		/// </summary>
+		private const int NewsSceneID = 1026;
+
+		/// <summary>
+		/// Trades a login ticket for the player: [User, Login sections] for the seeded player's
+		/// owner, {BlockInfo} when the seed blocks it, [{MemberNo: -1}] for a device with no player.
+		/// </summary>
+		private static JToken PjCharGet(GameRequest req)
+		{
+			string udid;
+			if (!req.State.Tickets.TryGetValue((string)req.Params["LoginTicket"] ?? string.Empty, out udid))
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+
+			req.StartSession(udid);
+			if (!req.State.OwnsPlayer(req.Session))
+				return new JArray(new JObject { { "MemberNo", -1 } });
+			if (req.State.Player["BlockInfo"] != null)
+				return new JObject { { "BlockInfo", req.State.Player["BlockInfo"] } };
+			return new JArray(req.State.User, req.State.Player["Login"] ?? new JObject());
+		}
+
+		/// <summary>
+		/// [the asked-for data sections by name (and Gifts for the mailbox), {Cnt: friend requests}, {HasNewSimpleGift,
+		/// HasNewSpecialGift} when GSN is sent, the operators' popups].
+		/// </summary>
+		private static JToken SceneSwitch(GameRequest req)
+		{
+			JObject player = Owned(req);
+			JObject data = new JObject();
+			foreach (JToken name in (JArray)req.Params["GetDataList"] ?? new JArray())
+			{
+				JToken section = player["Data"]?[(string)name];
+				if (section != null)
+					data[(string)name] = section;
+			}
+			// The mailbox (SceneID NEWS) gets the gifts themselves.
+			if ((int?)req.Params["SceneID"] == NewsSceneID)
+				data["Gifts"] = player["Gifts"] ?? new JArray();
+
+			JObject gifts = new JObject();
+			if (req.Params["GSN"] != null)
+			{
+				ulong seen = (ulong)req.Params["GSN"];
+				IEnumerable<JToken> newGifts = (player["Gifts"] ?? new JArray()).Where(g => (ulong)g["GSN"] > seen);
+				gifts["HasNewSimpleGift"] = newGifts.Any(g => !(bool)(g["Special"] ?? false));
+				gifts["HasNewSpecialGift"] = newGifts.Any(g => (bool)(g["Special"] ?? false));
+			}
+
+			JObject friends = new JObject { { "Cnt", (player["FriendRequests"] ?? new JArray()).Count() } };
+			return new JArray(data, friends, gifts, player["AdminPopups"] ?? new JArray());
+		}
+
+		/// <summary>
+		/// The seeded player, for a session of the device that owns it.
+		/// </summary>
+		private static JObject Owned(GameRequest req)
+		{
+			if (!req.State.OwnsPlayer(req.Session))
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+			return req.State.Player;
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using MELNERIO;
+using Player;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The guest sign-in from the program's start to the lobby's main screen, driven with the
+	/// player's commands against the server stand-in.
+	/// </summary>
+	public class SignInTests
+	{
+		/// <summary>
+		/// The game started as the player starts it and, on its Login scene, the guest button
+		/// clicked; playerUdid: the device that owns the seeded player (null: the first to sign in).
+		/// </summary>
+		public static void SignInAsGuest(string playerUdid = null)
+		{
+			TestServer.BootClient();
+			TestServer.Server.State.PlayerUdid = playerUdid;
+			Commands.Run("wait 1");
+			Commands.Run("click UIParentTrans/LoginMenu/GuestLogin");
+			Commands.Run("wait 1");
+		}
+
+		[Fact]
+		public void TheGuestButtonSignsInAndReachesTheLobbysMainScreen()
+		{
+			SignInAsGuest();
+
+			string tree = Commands.Run("tree");
+			Assert.Equal(SceneList.Lobby, SceneChanger.curScene);
+			Assert.Contains("01_Nick \"Aria\"", tree);
+			Assert.Contains("02_Level \"Lv.12\"", tree);
+			Assert.Contains("03_Gold \"15,000\"", tree);
+			Assert.Contains("MyHomeView [UIButton]", tree);
+			Assert.Contains("GarrisonView [UIButton]", tree);
+			// The login server saw this device first, so its udid owns the seeded player.
+			Assert.Equal(TestServer.Server.State.PlayerUdid, Assert.Single(TestServer.Server.State.SeenUdids));
+			Assert.Equal(new[] { "pjcharget", "sceneswitch" }, TestServer.Server.State.Requests.Select(r => r.Type));
+			Assert.True(TestServer.Server.State.Requests[0].Gzip);
+		}
+
+		[Fact]
+		public void ADeviceWithNoPlayerIsAskedForAName()
+		{
+			SignInAsGuest("another-device");
+
+			Assert.Equal(SceneList.Login, SceneChanger.curScene);
+			Assert.Contains("PopupGetUserName", Commands.Run("tree"));
+		}
+	}
+}

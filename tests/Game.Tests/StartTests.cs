@@ -1,0 +1,28 @@
+using MELNERIO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public class StartTests
+	{
+		[Fact]
+		public void PlayerStartBuildsTheUIRootAndLogoGoesOnToLogin()
+		{
+			EngineHost.Reset();
+			Commands.Boot();
+
+			Assert.Equal(SceneList.Logo, SceneChanger.curScene);
+			Assert.StartsWith("UI Root (2D)\n  Camera\n  UIParentTrans\n", Commands.Run("tree"));
+			Assert.NotNull(Camera.main.GetComponent<UICamera>());
+
+			Commands.Run("wait 1");
+			Assert.Equal(SceneList.Login, SceneChanger.curScene);
+			Assert.NotNull(GameObject.Find("UI Root (2D)/UIParentTrans"));
+		}
+	}
+}
