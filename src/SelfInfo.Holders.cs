@@ -253,25 +253,26 @@ namespace MELNERIO
 			}
 
 			/// <summary>
-			/// Takes the action points a friend sent ({AddedAP}), then calls method on receiver to
-			/// show the friend's points again.
+			/// Takes the action points a friend sent ({AddedAP}): the friend has none left to give,
+			/// then method on receiver is called to show the friend's points again.
 			/// </summary>
 			public void ReceiveAP(ulong usn, GameObject receiver, string method)
 			{
-				ReceiveFromFriend("friendapreceive", usn, receiver, method);
+				ReceiveFromFriend("friendapreceive", usn, receiver, method, () => GetFriend(usn).AP = 0);
 			}
 
 			/// <summary>Takes the honor points a friend sent ({DeltaHNP}), as ReceiveAP.</summary>
 			public void ReceiveHNP(ulong usn, GameObject receiver, string method)
 			{
-				ReceiveFromFriend("friendhnpreceive", usn, receiver, method);
+				ReceiveFromFriend("friendhnpreceive", usn, receiver, method, () => GetFriend(usn).HonorPoint = 0);
 			}
 
-			private static void ReceiveFromFriend(string type, ulong usn, GameObject receiver, string method)
+			private static void ReceiveFromFriend(string type, ulong usn, GameObject receiver, string method, Action taken)
 			{
 				SendFriendRequest(type, usn, (res, param) =>
 				{
 					SelfInfo.Instance.ApplyGoodsDelta(res);
+					taken();
 					if (receiver != null)
 						receiver.SendMessage(method, SendMessageOptions.DontRequireReceiver);
 				});

@@ -10,18 +10,68 @@ namespace MELNERIO
 		public enum TutorialFlag
 		{
 			kSoulBeadComplete,
+			kDungeonClear,
+			kEquipDungeonComplete,
+			kGarrisonBuildingWorkStartComplete,
+			kGarrisonCreateComplete,
+			kGarrisonLocationBuildComplete,
+			kGarrisonLocationUnlockComplete,
+			kGuideBookComplete,
+			kGuideBookTutorialComplete,
+			kHeroReinforceComplete,
+			kMasterTutorialComplete,
 		}
 
 		public enum SpeechFlag
 		{
 			kSummonResult,
+			kBattleReady,
+			kEquipDungeonArmor,
+			kEquipDungeonComplete,
+			kEquipDungeonHelmet,
+			kEquipDungeonTicket,
+			kEquipDungeonWepone,
+			kFirstBattle,
+			kGarrisonBuildingWorkEndExplain,
+			kGarrisonBuildingWorkStart,
+			kGarrisonBuildingWorkStartExplain,
+			kGarrisonCreateExplain,
+			kGarrisonLocationBuild,
+			kGarrisonLocationBuildExplain,
+			kGarrisonLocationBuildStart,
+			kGarrisonLocationUnlock,
+			kGarrisonLocationUnlockExplain,
+			kGarrisonLocationUnlockStart,
+			kGuideBookComplete,
+			kHeroReinforceClick,
+			kHeroReinforceComplete,
+			kMasterChangeMasterDeck_01,
+			kMasterChangeMasterDeck_02,
+			kMasterChangeMasterDeck_03,
+			kMasterCloseDescription,
+			kMasterContractComplete,
+			kMasterDescription,
+			kMasterUnlock,
+			kMasterUnlockStart,
+			kResult,
+			kUseAutoSkill,
 		}
 
 		private HashSet<TutorialFlag> _clearedTutorials = new HashSet<TutorialFlag>();
+		private HashSet<SpeechFlag> _playedSpeeches = new HashSet<SpeechFlag>();
 
 		public bool IsClearTutorial(TutorialFlag flag)
 		{
 			return _clearedTutorials.Contains(flag);
+		}
+
+		/// <summary>
+		/// Whether a step of the tutorial is done: the tutorial is cleared, or the step's speech
+		/// has already been played.
+		/// </summary>
+		public bool IsTutorialComplete(TutorialFlag flag, SpeechFlag speech)
+		{
+			return IsClearTutorial(flag) || _playedSpeeches.Contains(speech);
 		}
 
 		/// <summary>
@@ -30,6 +80,7 @@ namespace MELNERIO
 		/// </summary>
 		public void StartTutorial(SpeechFlag speech, EventDelegate onEnd)
 		{
+			_playedSpeeches.Add(speech);
 			onEnd.Execute();
 		}
 	}

@@ -41,14 +41,15 @@ namespace Game.Tests
 			Assert.Equal(new[] { 10001, 10002, 20001 }, self.UserInfo.MyTeamEffectInfoList[SelfInfo.DeckName.Normal][0]);
 			Assert.Empty(self.UserInfo.MyTeamEffectInfoList[SelfInfo.DeckName.Normal][1]);
 
-			// Hero 1001 at reinforce 2 (x1.06) in sub class 102 (DEF x1.1, HP x1.05) wears the Iron
-			// Sword +2 (40 x1.05) and Leather Armor (30 DEF, 100 HP).
+			// Hero 1001 at level 12 (5 % more a level: x1.55) and reinforce 2 (x1.06) in sub class
+			// 102 (DEF x1.1, HP x1.05) wears the Iron Sword +2 (40 x1.05) and Leather Armor (30 DEF,
+			// 100 HP).
 			SelfInfo.Character hero = self.GetCharFromCharInven(1);
 			Assert.Equal(101UL, hero.GetEquipISN(Item.EPART.WEAPON));
 			Assert.Equal(1UL, self.ItemInven.GetEquipment(101).OwnerCSN);
-			Assert.Equal(95 + 42, hero.Attack);
-			Assert.Equal(140 + 30, hero.Defense);
-			Assert.Equal(1558 + 100, hero.MaxHP);
+			Assert.Equal(148 + 42, hero.Attack);
+			Assert.Equal(217 + 30, hero.Defense);
+			Assert.Equal(2415 + 100, hero.MaxHP);
 
 			// The other holders: tickets regenerated up to their cap since the seed's time,
 			// achievement levels from their goals, the guild with its leader.
