@@ -130,5 +130,17 @@ namespace Game.Tests
 			Assert.True(bridge.HasEnoughGoods(0, 1000));
 			Assert.False(bridge.HasEnoughGoods(7, 0));
 		}
+
+		[Fact]
+		public void BannedWordsCountOnlyForTheirUseIgnoringCaseAndSpaces()
+		{
+			StartEngine();
+			BaseData data = new BaseData();
+
+			Assert.True(data.BannedWordFilter("you I D I O T", BaseData.BannedWord.FilterType.CHAT));
+			Assert.False(data.BannedWordFilter("ask an admin", BaseData.BannedWord.FilterType.CHAT));
+			Assert.True(data.BannedWordFilter("TheAdmin", BaseData.BannedWord.FilterType.NICK));
+			Assert.False(data.BannedWordFilter("Aria", BaseData.BannedWord.FilterType.NICK));
+		}
 	}
 }
