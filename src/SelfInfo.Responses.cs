@@ -24,12 +24,7 @@ namespace MELNERIO
 			UserInfo = new User();
 			UserInfo.MemberNo = user.DecodeInt64("MemberNo");
 			UserInfo.Nick = user.DecodeStr("Nick");
-			UserInfo.Lv = user.DecodeInt("Lv");
-			UserInfo.EXP = user.DecodeInt64("EXP");
-			UserInfo.Gold = user.DecodeInt64("Gold");
-			UserInfo.Diamond = user.DecodeInt("Diamond");
-			UserInfo.HNP = user.DecodeInt("HNP");
-			UserInfo.TotalAP = user.DecodeInt("TotalAP");
+			ReadAccount(user);
 			UserInfo.MasterOrb = user.DecodeInt("MasterOrb");
 			UserInfo.MasterOrbUseLimit = user.DecodeInt("MasterOrbUseLimit");
 			UserInfo.FaceCSN = user.DecodeUInt64("FaceCSN");
@@ -169,8 +164,8 @@ namespace MELNERIO
 			UserInfo.MasterOrb += res.DecodeInt("MasterOrb");
 		}
 
-		/// <summary>The account after a battle: {Lv, EXP, Gold, Diamond, HNP, TotalAP}.</summary>
-		private void ReadUserAfterBattle(HTTPResponse user)
+		/// <summary>The account as sign-in and each battle's end give it: {Lv, EXP, Gold, Diamond, HNP, TotalAP}.</summary>
+		private void ReadAccount(HTTPResponse user)
 		{
 			if (user.IsEmpty())
 				return;
@@ -411,7 +406,7 @@ namespace MELNERIO
 		/// </summary>
 		public void EndPvE(HTTPResponse res, bool byMasterOrb)
 		{
-			ReadUserAfterBattle(new HTTPResponse(res.GetData(0)));
+			ReadAccount(new HTTPResponse(res.GetData(0)));
 			ReadHeroesAfterBattle(res.DecodeArr(1));
 			foreach (HTTPResponse cubic in res.DecodeArr(2))
 				CubicEnergy[cubic.DecodeInt("CubicID")] = cubic.DecodeInt("Cnt");
@@ -434,7 +429,7 @@ namespace MELNERIO
 		/// <summary>[account, heroes, next stage {ActID, DungeonID, Difficulty}].</summary>
 		public void EndHonorDungeon(HTTPResponse res)
 		{
-			ReadUserAfterBattle(new HTTPResponse(res.GetData(0)));
+			ReadAccount(new HTTPResponse(res.GetData(0)));
 			ReadHeroesAfterBattle(res.DecodeArr(1));
 			if (!res.IsEmpty(2))
 				ChallengeInfo.HonorDungeonInfo.SetNextDungeon(res.DecodeInt(2, "ActID"), res.DecodeInt(2, "DungeonID"), res.DecodeInt(2, "Difficulty"));
@@ -443,7 +438,7 @@ namespace MELNERIO
 		/// <summary>[account, heroes, items gained, equip dungeon state {Part, IsClear, NextKey}].</summary>
 		public void EndEquipDungeon(HTTPResponse res)
 		{
-			ReadUserAfterBattle(new HTTPResponse(res.GetData(0)));
+			ReadAccount(new HTTPResponse(res.GetData(0)));
 			ReadHeroesAfterBattle(res.DecodeArr(1));
 			AddItems(res.DecodeArr(2));
 			if (!res.IsEmpty(3))
@@ -459,7 +454,7 @@ namespace MELNERIO
 		/// <summary>[account, arena record {Win, Lose, ConsecutiveWin}].</summary>
 		public void EndPvP(HTTPResponse res)
 		{
-			ReadUserAfterBattle(new HTTPResponse(res.GetData(0)));
+			ReadAccount(new HTTPResponse(res.GetData(0)));
 			PvPArenaInfo.UpdatePVPUserInfo(res, 1);
 		}
 		#endregion
