@@ -9,9 +9,10 @@ namespace ServerStandIn
 {
 	/// <summary>
 	/// Each handler computes the "Res" of its request from the request and the server's state, or
-	/// throws GameError. To serve another request, add its name and handler to All.
+	/// throws GameError. To serve another request, add its name and handler to All; the handlers
+	/// of one area may stand in their own file of this partial class.
 	/// </summary>
-	public static class GameHandlers
+	public static partial class GameHandlers
 	{
 		public static readonly Dictionary<string, Func<GameRequest, JToken>> All = new Dictionary<string, Func<GameRequest, JToken>>
 		{
