@@ -61,6 +61,7 @@ namespace MELNERIO
 				break;
 			case SceneList.Lobby:
 				Util.CreatePrefabOnUI("UIPrefab/BackButton", true);
+				Util.CreatePrefabOnUI("UIPrefab/FixedUI", true).GetComponent<FixedUI>().UpdateUIData();
 				// The main screen opens when no view is asked for.
 				if (_nextView == ViewNo.kNone)
 				{

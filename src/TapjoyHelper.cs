@@ -20,5 +20,18 @@ namespace MELNERIO
 		{
 			TapjoyUnity.Tapjoy.TrackEvent(category.ToString(), eventName.ToString(), 0L);
 		}
+
+		/// <summary>
+		/// Whether a placement's content (an offer or an ad) is on screen.
+		/// </summary>
+		public bool IsShowPlacement { get; private set; }
+
+		/// <summary>
+		/// Asks for the placement's content; the service can't be had, so there is none to show.
+		/// </summary>
+		public void StartPlacement(string placementName)
+		{
+			IsShowPlacement = false;
+		}
 	}
 }

@@ -326,7 +326,7 @@ namespace MELNERIO
 		}
 
 		/// <summary>
-		/// Shows the player's goods again on the lobby's main screen, where they are shown.
+		/// Shows the player's goods again where the lobby shows them: its main screen and its top bar.
 		/// </summary>
 		public static void UpdateMainBar(MainBar effect = MainBar.EFFECT_NONE)
 		{
@@ -334,6 +334,11 @@ namespace MELNERIO
 			if (mainView != null)
 			{
 				mainView.ShowUserInfo();
+			}
+			FixedUI topBar = Object.FindObjectOfType<FixedUI>();
+			if (topBar != null)
+			{
+				topBar.UpdateUIData();
 			}
 		}
 
