@@ -1021,7 +1021,7 @@ namespace MELNERIO
         
         public class GuildMsg : Message
         {
-			public GuildMsg()	{ }
+			public GuildMsg() : base(MSG_TYPE.GUILD) { }
             public GuildMsg(string nick, string msg) : base(MSG_TYPE.GUILD, nick)
             {
                 Msg = msg;

@@ -427,7 +427,7 @@ namespace MELNERIO
 		{
 			string message = string.Empty;
 
-			if( systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE ) 
+			if( systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CUBIC_USE || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE ) 
 			{
 
 				message = string.Format( Util.StringFormat(_Lang.Str( 1280 ), " "), systemMsg.Nick, systemMsg.LocationStr );
@@ -471,7 +471,7 @@ namespace MELNERIO
 		{
 			string message = string.Empty;
 
-			if( systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE ) 
+			if( systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CUBIC_USE || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE ) 
 			{
 				message = string.Format( _Lang.Str( 1475 ), systemMsg.Nick, systemMsg.LocationStr, Singleton<BaseData>.Instance.GetCharacter( systemMsg.ID ).Name, Singleton<BaseData>.Instance.GetCharacter( systemMsg.ID ).GradeStar );
 
@@ -586,7 +586,7 @@ namespace MELNERIO
 				    c.UserNick = systemMsg.Nick;
 			    }
 
-			    else if( msg.Type == ChattingManager.Message.MSG_TYPE.USERCHAT || msg.Type == ChattingManager.Message.MSG_TYPE.GUILD )
+			    else if( msg.Type == ChattingManager.Message.MSG_TYPE.CHAT || msg.Type == ChattingManager.Message.MSG_TYPE.GUILD )
 			    {
 				    Chat c = chat.GetComponent<Chat>();
 				    c.UserNick = msg.Nick;

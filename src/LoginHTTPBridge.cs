@@ -538,6 +538,11 @@ namespace MELNERIO
             // new scene starts.
             UnityEngine.SceneManagement.SceneManager.LoadScene(1);
      		SelfInfo.Instance.CopyLoginResponseData(res);
+            // The chat servers come third; the chat stays connected across the scenes.
+            ChattingManager chat = MonoSingleton<ChattingManager>.Instance;
+            DontDestroyOnLoad(chat.gameObject);
+            chat.InitData(res, 2);
+            chat.ConnectAutomatically();
         }
         
         /// <summary>

@@ -29,11 +29,14 @@ namespace MELNERIO
 			FRIEND_ALREADY = 200,
 			FRIEND_ALREADY_ACCEPT_WAITING = 201,
 			FRIEND_NOT_FOUND = 202,
+			FRIEND_NOTHING_TO_TAKE = 203,
 
 			GUILD_HELPER_FULL = 300,
 			NEED_ONE_HELPER = 301,
 			INVALID_GUILD_GREETING_LENGTH = 302,
 			INVALID_GUILD_INTRO_LENGTH = 303,
+			GUILD_LEADER_ONLY = 304,
+			GUILD_NOT_JOINED = 305,
 		}
 
 		public static string Msg(CODE code)
@@ -59,10 +62,13 @@ namespace MELNERIO
 				case CODE.FRIEND_ALREADY: return "You are already friends.";
 				case CODE.FRIEND_ALREADY_ACCEPT_WAITING: return "A friend request is already waiting.";
 				case CODE.FRIEND_NOT_FOUND: return "No such player was found.";
+				case CODE.FRIEND_NOTHING_TO_TAKE: return "Your friend has sent you nothing to take.";
 				case CODE.GUILD_HELPER_FULL: return "The guild has no room for another helper.";
 				case CODE.NEED_ONE_HELPER: return "The guild needs at least one helper.";
 				case CODE.INVALID_GUILD_GREETING_LENGTH: return "The guild greeting is too long or too short.";
 				case CODE.INVALID_GUILD_INTRO_LENGTH: return "The guild introduction is too long or too short.";
+				case CODE.GUILD_LEADER_ONLY: return "Only the guild leader can do this.";
+				case CODE.GUILD_NOT_JOINED: return "You are not in a guild.";
 				default: return "A problem occurred on the server. (" + (int)code + ")";
 			}
 		}

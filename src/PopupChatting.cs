@@ -357,7 +357,7 @@ namespace MELNERIO
 
             // Branches match LocationStr against localized strings, so they follow the current
             // language's text. Any other value returns an empty string.
-            if (systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_UNDOUND || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE)
+            if (systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CUBIC_USE || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE)
             {
                 sentence = string.Format(Util.StringFormat(_Lang.Str(1280), " "), systemMsg.Nick, systemMsg.LocationStr);
             }
@@ -393,7 +393,7 @@ namespace MELNERIO
         {
             string sentence = string.Empty;
 
-            if (systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_UNDOUND || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE)
+            if (systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CUBIC_USE || systemMsg.LocationType == ChattingManager.SystemMsg.LOCATION_TYPE.CHAR_TICKET_USE)
             {
                 sentence = string.Format(_Lang.Str(1475),
                     systemMsg.Nick, systemMsg.LocationStr, Singleton<BaseData>.Instance.GetCharacter(systemMsg.ID).Name, Singleton<BaseData>.Instance.GetCharacter(systemMsg.ID).GradeStar);
@@ -498,7 +498,7 @@ namespace MELNERIO
                     tempChat.LocationType = systemMsg.LocationType;
                     tempChat.UserNick = systemMsg.Nick;
                 }
-                else if (msg.Type == ChattingManager.Message.MSG_TYPE.NORMAL || msg.Type == ChattingManager.Message.MSG_TYPE.GUILD)
+                else if (msg.Type == ChattingManager.Message.MSG_TYPE.CHAT || msg.Type == ChattingManager.Message.MSG_TYPE.GUILD)
                 {
                     Chat tempChat = newObj.GetComponent<Chat>();
                     tempChat.UserNick = msg.Nick;

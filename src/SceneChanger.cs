@@ -62,6 +62,8 @@ namespace MELNERIO
 			case SceneList.Lobby:
 				Util.CreatePrefabOnUI("UIPrefab/BackButton", true);
 				Util.CreatePrefabOnUI("UIPrefab/FixedUI", true).GetComponent<FixedUI>().UpdateUIData();
+				MonoSingleton<UIManager>.Instance.Init_UI(UIManager.eSCENE_UI_FLAG.CHATTING);
+				Util.CreatePrefabOnUI("UIPrefab/ChattingBox", true);
 				// The main screen opens when no view is asked for.
 				if (_nextView == ViewNo.kNone)
 				{

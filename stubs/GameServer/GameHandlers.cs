@@ -18,6 +18,22 @@ namespace ServerStandIn
 		{
 			{ "pjcharget", PjCharGet },
 			{ "sceneswitch", SceneSwitch },
+			{ "usersearchbynick", UserSearchByNick },
+			{ "friendrequest", FriendRequest },
+			{ "friendaccept", FriendAccept },
+			{ "friendreject", FriendReject },
+			{ "frienddelete", FriendDelete },
+			{ "friendapreceive", FriendApReceive },
+			{ "friendhnpreceive", FriendHnpReceive },
+			{ "uservisit", UserVisit },
+			{ "guild/chat", GuildChat },
+			{ "guild/deportFromGuild", DeportFromGuild },
+			{ "guild/transferLeaderOfGuild", TransferLeaderOfGuild },
+			{ "guild/setHelper", SetHelper },
+			{ "guild/unsetHelper", UnsetHelper },
+			{ "guild/greeting", GuildGreeting },
+			{ "guild/modifyIntro", ModifyGuildIntro },
+			{ "guild/visitGuild", VisitGuild },
 		};
 
 		/// <summary>
@@ -31,8 +47,9 @@ namespace ServerStandIn
 		private const int NewsSceneID = 1026;
 
 		/// <summary>
-		/// Trades a login ticket for the player: [User, Login sections] for the seeded player's
-		/// owner, {BlockInfo} when the seed blocks it, [{MemberNo: -1}] for a device with no player.
+		/// Trades a login ticket for the player: [User, Login sections, the chat servers {Host, Port}
+		/// (this server's own address)] for the seeded player's owner, {BlockInfo} when the seed
+		/// blocks it, [{MemberNo: -1}] for a device with no player.
 		/// </summary>
 		private static JToken PjCharGet(GameRequest req)
 		{
@@ -45,11 +62,11 @@ namespace ServerStandIn
 				return new JArray(new JObject { { "MemberNo", -1 } });
 			if (req.State.Player["BlockInfo"] != null)
 				return new JObject { { "BlockInfo", req.State.Player["BlockInfo"] } };
-			return new JArray(req.State.User, req.State.Player["Login"] ?? new JObject());
+			return new JArray(req.State.User, req.State.Player["Login"] ?? new JObject(), new JArray(new JObject { { "Host", req.Url.Host }, { "Port", req.Url.Port } }));
 		}
 
 		/// <summary>
-		/// [the asked-for data sections by name (and Gifts for the mailbox), {Cnt: friend requests}, {HasNewSimpleGift,
+		/// [the asked-for data sections by name (and Gifts for the mailbox, Friends for the friend screen), {Cnt: friend requests}, {HasNewSimpleGift,
 		/// HasNewSpecialGift} when GSN is sent, the operators' popups].
 		/// </summary>
 		private static JToken SceneSwitch(GameRequest req)
@@ -65,6 +82,8 @@ namespace ServerStandIn
 			// The mailbox (SceneID NEWS) gets the gifts themselves.
 			if ((int?)req.Params["SceneID"] == NewsSceneID)
 				data["Gifts"] = player["Gifts"] ?? new JArray();
+			if ((int?)req.Params["SceneID"] == FriendSceneID)
+				data["Friends"] = FriendLists(player);
 
 			JObject gifts = new JObject();
 			if (req.Params["GSN"] != null)

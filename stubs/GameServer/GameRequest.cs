@@ -10,6 +10,10 @@ namespace ServerStandIn
 		public JObject Params;
 		public ServerState State;
 		/// <summary>
+		/// The address the client reached the server at.
+		/// </summary>
+		public Uri Url;
+		/// <summary>
 		/// The session the request's cookie names; null for a sign-in request until it starts one.
 		/// </summary>
 		public ServerState.Session Session;

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the login, game, coupon and billing servers on one loopback port.
+// Stand-in for the game's servers: the login, game, coupon, billing and chat servers on one loopback port.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +15,8 @@ namespace ServerStandIn
 {
 	/// <summary>
 	/// Serves http://127.0.0.1:port/login/..., /game/&lt;request&gt;, /coupon/&lt;request&gt; and
-	/// /billing/&lt;request&gt;, one request at a time, from the state seeded by the data file.
+	/// /billing/&lt;request&gt;, one request at a time, from the state seeded by the data file, and
+	/// the chat server's WebSockets at /socket.io/ (ChatServer).
 	/// Game and coupon requests and answers are AES text (answers gzip-compressed when the client
 	/// accepts gzip); an answer is {Err, Res, ServerTime}.
 	/// </summary>
@@ -96,6 +97,12 @@ namespace ServerStandIn
 				{
 					return;
 				}
+				// The chat server's connections live on beside the requests.
+				if (ctx.Request.IsWebSocketRequest && ctx.Request.Url.AbsolutePath.StartsWith("/socket.io/"))
+				{
+					_ = State.Chat.Serve(ctx);
+					continue;
+				}
 				while (Stalled)
 					Thread.Sleep(20);
 				try
@@ -173,7 +180,7 @@ namespace ServerStandIn
 
 		private string Game(HttpListenerContext ctx, string type, JObject param)
 		{
-			GameRequest req = new GameRequest { Type = type, Params = param, State = State };
+			GameRequest req = new GameRequest { Type = type, Params = param, State = State, Url = ctx.Request.Url };
 			Match sid = Regex.Match(ctx.Request.Headers["Cookie"] ?? string.Empty, "SID=([^;]+)");
 			if (sid.Success)
 				State.Sessions.TryGetValue(sid.Groups[1].Value, out req.Session);

@@ -36,6 +36,7 @@ namespace ServerStandIn
 		/// </summary>
 		public string PlayerUdid;
 		public JArray Coupons;
+		public readonly ChatServer Chat = new ChatServer();
 		public readonly Dictionary<string, string> Tickets = new Dictionary<string, string>();
 		public readonly Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
 		public readonly List<string> SeenUdids = new List<string>();
