@@ -108,7 +108,7 @@ namespace MELNERIO
 		}
 
 		/// <summary>The player's friends, friend requests and the users looked at.</summary>
-		public class FriendList
+		public partial class FriendList
 		{
 			/// <summary>Raised when a scene switch reports friend requests.</summary>
 			public bool HasNew;
@@ -236,11 +236,16 @@ namespace MELNERIO
 				friend.FaceCharID = wait.FaceCharID;
 				friend.LastLoggedInTime = wait.LastLoggedInTime;
 				GameFriendsDic[usn] = friend;
+				Notify("OnFriendListChanged", usn);
 			}
 
 			public void RejectWait(ulong usn)
 			{
-				SendFriendRequest("friendreject", usn, (res, param) => WaitAcceptUserDic.Remove((ulong)param[0]));
+				SendFriendRequest("friendreject", usn, (res, param) =>
+				{
+					WaitAcceptUserDic.Remove((ulong)param[0]);
+					Notify("OnFriendListChanged", param[0]);
+				});
 			}
 
 			public void EndRelationship(ulong usn)
@@ -249,6 +254,7 @@ namespace MELNERIO
 				{
 					GameFriendsDic.Remove((ulong)param[0]);
 					BrifeInfoDic.Remove((ulong)param[0]);
+					Notify("OnEndRelationship", param[0]);
 				});
 			}
 
@@ -272,6 +278,7 @@ namespace MELNERIO
 				SendFriendRequest(type, usn, (res, param) =>
 				{
 					SelfInfo.Instance.ApplyGoodsDelta(res);
+					Util.UpdateMainBar();
 					taken();
 					if (receiver != null)
 						receiver.SendMessage(method, SendMessageOptions.DontRequireReceiver);

@@ -73,7 +73,7 @@ namespace MELNERIO
 
 		/// <summary>
 		/// Applies a scene switch's answer: [sections by ELOGIN_RESPONSE_TYPE name, ...]. The
-		/// mailbox's switch also carries the gifts (section Gifts).
+		/// mailbox's switch also carries the gifts (section Gifts), the friend screen's its lists (Friends).
 		/// </summary>
 		public void SetDataForView(HTTPResponse res)
 		{
@@ -147,6 +147,9 @@ namespace MELNERIO
 						break;
 					case "Gifts":
 						Gifts.OnResponse(data);
+						break;
+					case "Friends":
+						FriendListInfo.UpdateFriendList(data);
 						break;
 				}
 			}

@@ -66,9 +66,10 @@ namespace MELNERIO
 		}
 		
 		/// <summary>
-		/// Sets the data.
+		/// Sets the data: a friend request the player sent (Status 0: waits for the other's answer,
+		/// which Reject takes back) or got (Status 1: Accept takes it).
 		/// </summary>
-		public void SetData()
+		public void SetData(ulong usn, OtherUserInfo.WaitAccept wait)
 		{
 			// Lookups and click handler registration run once per instance, however often the row
 			// is refilled.
@@ -77,6 +78,14 @@ namespace MELNERIO
 				OnInitialize();
 				_isInitialize = true;
 			}
+
+			_usn = usn;
+			_userNick.text = wait.Nick;
+			_userRank.text = wait.Lv.ToString();
+			_faceChar.mainTexture = Util.GetThumbnailTexture(Singleton<BaseData>.Instance.GetCharacter(wait.FaceCharID).ImageName);
+			_requestIcon.SetActive(wait.Status != 1);
+			_acceptBtn.gameObject.SetActive(wait.Status == 1);
+			_lastLoginTime.text = Util.GetTimeString((ServerTime.Now - wait.LastLoggedInTime).Ticks, false, 2);
 		}
 		
 		/// <summary>
@@ -84,6 +93,7 @@ namespace MELNERIO
 		/// </summary>
 		private void OnReject()
 		{
+			SelfInfo.Instance.FriendListInfo.RejectWait(_usn);
 		}
 
 		/// <summary>
@@ -91,6 +101,7 @@ namespace MELNERIO
 		/// </summary>
 		private void OnVisit()
 		{
+			SelfInfo.Instance.FriendListInfo.Visit(_usn);
 		}
 
 		/// <summary>
@@ -98,6 +109,7 @@ namespace MELNERIO
 		/// </summary>
 		private void OnAccept()
 		{
+			SelfInfo.Instance.FriendListInfo.AcceptWait(_usn);
 		}
 	}
 }
