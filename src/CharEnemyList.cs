@@ -36,6 +36,7 @@ namespace MELNERIO
 				item.Initialize(round);
 				foreach (CharEnemySlot slot in item.CharEnemySlotArr)
 				{
+					slot.name = "Slot" + System.Array.IndexOf(item.CharEnemySlotArr, slot);
 					EventDelegate.Add(slot.transform.FindChild("Main").GetComponent<UIButton>().onClick, new EventDelegate(slot, "OnCharClick"));
 				}
 			}

@@ -47,6 +47,8 @@ namespace MELNERIO
 		{
 			BaseData.PvEDungeon.Key key = (BaseData.PvEDungeon.Key)param[0];
 			Transform row = _list.transform.FindChild("Grid").GetChild(index);
+			// Named after its dungeon ("Act_Dungeon_Difficulty"), so that each row has a path of its own.
+			row.name = key.ToString();
 			HonorDungeonSelectItem honorItem = row.GetComponent<HonorDungeonSelectItem>();
 			if (honorItem != null)
 			{

@@ -104,21 +104,22 @@ namespace MELNERIO
 		}
 
 		/// <summary>
-		/// Shows one of the goods less consumed (what a choice on the screen would spend).
+		/// Shows one of the goods with change added (what a choice on the screen would spend is a
+		/// negative change).
 		/// </summary>
-		public void UpdateUISingleData(InfoType type, long consumed)
+		public void UpdateUISingleData(InfoType type, long change)
 		{
 			SelfInfo.User user = SelfInfo.Instance.UserInfo;
 			switch (type)
 			{
 			case InfoType.kGold:
-				Part<UILabel>(PART.GOLD).text = Util.GetNumberStr(user.Gold - consumed);
+				Part<UILabel>(PART.GOLD).text = Util.GetNumberStr(user.Gold + change);
 				break;
 			case InfoType.kDiamond:
-				Part<UILabel>(PART.DIAMOND).text = Util.GetNumberStr(user.Diamond - consumed);
+				Part<UILabel>(PART.DIAMOND).text = Util.GetNumberStr(user.Diamond + change);
 				break;
 			case InfoType.kHonorPoint:
-				Part<UILabel>(PART.HONOR_POINT).text = Util.GetNumberStr(user.HNP - consumed);
+				Part<UILabel>(PART.HONOR_POINT).text = Util.GetNumberStr(user.HNP + change);
 				break;
 			}
 		}

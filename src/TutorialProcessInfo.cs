@@ -62,6 +62,9 @@ namespace MELNERIO
 
 		public bool IsClearTutorial(TutorialFlag flag)
 		{
+			// The dungeon-clear tutorial ends with the first stage's first clear.
+			if (flag == TutorialFlag.kDungeonClear && Util.DidClearDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY))
+				return true;
 			return _clearedTutorials.Contains(flag);
 		}
 

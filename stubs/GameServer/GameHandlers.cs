@@ -18,6 +18,16 @@ namespace ServerStandIn
 		{
 			{ "pjcharget", PjCharGet },
 			{ "sceneswitch", SceneSwitch },
+			{ "pvestart", PvEStart },
+			{ "missiondailydungeonstart", DailyDungeonStart },
+			{ "missionhadesdungeonstart", HadesDungeonStart },
+			{ "startPvEHonor", HonorStart },
+			{ "startPvEEquip", EquipStart },
+			{ "startSandbagBoss", SandbagBossStart },
+			{ "pvepass", PvEPass },
+			{ "battleitembuy", BattleItemBuy },
+			{ "briefuserinfoget", BriefUserInfoGet },
+			{ "chardeckupdate", CharDeckUpdate },
 		};
 
 		/// <summary>
