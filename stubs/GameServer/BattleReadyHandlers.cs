@@ -21,8 +21,6 @@ namespace ServerStandIn
 	{
 		private const int BoostGold = 5000;
 		private const int RandomItemGold = 5000;
-		/// <summary>The random battle item that makes an adventure's entry cost no AP.</summary>
-		private const int FreeAPItem = 10008;
 		/// <summary>BaseData.PvEDungeon.EREWARD's gold.</summary>
 		private const int RewardGold = 1;
 		/// <summary>EREWARD of each Item.ETYPE (1 equipment, 2 enchant scroll, 3 enchant stone, 4 recipe).</summary>
@@ -59,7 +57,7 @@ namespace ServerStandIn
 			if (mode == "Adventure")
 			{
 				ticket = null;
-				ap = heldItem == FreeAPItem ? 0 : Tables.Int(Tables.StageRows("PvEDungeon", key).First(), "NeedAP");
+				ap = Tables.Int(Tables.StageRows("PvEDungeon", key).First(), "NeedAP");
 			}
 			else if (mode == "Honor")
 			{
