@@ -34,6 +34,12 @@ namespace MELNERIO
 			NEED_ONE_HELPER = 301,
 			INVALID_GUILD_GREETING_LENGTH = 302,
 			INVALID_GUILD_INTRO_LENGTH = 303,
+
+			NOT_ENOUGH_DIAMOND = 400,
+			ITEM_NOT_ON_SALE = 401,
+			PURCHASE_NOT_PAID = 402,
+			GIFT_NOT_RECEIVABLE = 403,
+			COUPON_NOT_VERIFIED = 404,
 		}
 
 		public static string Msg(CODE code)
@@ -63,6 +69,11 @@ namespace MELNERIO
 				case CODE.NEED_ONE_HELPER: return "The guild needs at least one helper.";
 				case CODE.INVALID_GUILD_GREETING_LENGTH: return "The guild greeting is too long or too short.";
 				case CODE.INVALID_GUILD_INTRO_LENGTH: return "The guild introduction is too long or too short.";
+				case CODE.NOT_ENOUGH_DIAMOND: return "Not enough diamonds.";
+				case CODE.ITEM_NOT_ON_SALE: return "This item is not on sale.";
+				case CODE.PURCHASE_NOT_PAID: return "The payment was not completed, so nothing was bought.";
+				case CODE.GIFT_NOT_RECEIVABLE: return "This gift has expired or was already received.";
+				case CODE.COUPON_NOT_VERIFIED: return "This coupon code is not valid or has already been used.";
 				default: return "A problem occurred on the server. (" + (int)code + ")";
 			}
 		}

@@ -18,6 +18,12 @@ namespace ServerStandIn
 		{
 			{ "pjcharget", PjCharGet },
 			{ "sceneswitch", SceneSwitch },
+			{ "shopitembuy", ShopItemBuy },
+			{ "timeSaleList", TimeSaleList },
+			{ "resetTimeSale", ResetTimeSale },
+			{ "giftreceive", GiftReceive },
+			{ "giftreceiveall", GiftReceiveAll },
+			{ "rewardcoupon", RewardCoupon },
 		};
 
 		/// <summary>
