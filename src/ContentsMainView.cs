@@ -18,6 +18,7 @@ namespace MELNERIO
 			DIAMOND = 4,
 			HONOR_POINT = 5,
 			SCREENS = 6,
+			COUPON = 7,
 		}
 
 		protected override void OnInitialize()
@@ -27,6 +28,8 @@ namespace MELNERIO
 				ViewNo viewNo = (ViewNo)Enum.Parse(typeof(ViewNo), "k" + button.name);
 				EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => OpenScreen(viewNo));
 			}
+			// The coupon's place is the settings popup; until that is in the build, it opens from here.
+			EventDelegate.Add(GetPart<UIButton>(PART.COUPON).onClick, () => PopupBase.GetPopup(PopupUINo.kCouponInputPopup).OpenDefaultPopup());
 		}
 
 		public override void OpenView()
@@ -52,6 +55,12 @@ namespace MELNERIO
 			if (prefab == null || prefab.GetComponent<ContentsViewBase>() == null)
 			{
 				Debug.Log("ContentsMainView: the screen " + viewNo + " is not in this build yet");
+				return;
+			}
+			// The time-sale shop opens on its shop type's list.
+			if (viewNo == ViewNo.kRandomShopView)
+			{
+				ContentsViewBase.GetView<RandomShopView>(viewNo).OpenRandomShopView(RandomShopManager.TYPE.ARENA);
 				return;
 			}
 			ContentsViewBase.GetView(viewNo).OpenView();

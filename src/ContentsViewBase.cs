@@ -72,6 +72,12 @@ namespace MELNERIO
 			_currentView = this;
 			gameObject.SetActive(true);
 			MonoSingleton<BackButton>.Instance.AddView(ViewNo);
+			// The title a view gives itself shows in its "Title" label, where its layout has one.
+			Transform title = transform.Find("Title");
+			if (title != null)
+			{
+				title.GetComponent<UILabel>().text = GetTitleName();
+			}
 		}
 
 		public virtual void CloseView()

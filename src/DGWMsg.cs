@@ -8,6 +8,9 @@ namespace MELNERIO
 		public const string ASK_BUY_DIAMOND = "Not enough diamonds. Go to the shop?";
 		public const string ASK_BUY_GOLD = "Not enough gold. Go to the shop?";
 		public const string ASK_GO_SHOP = "Go to the shop?";
+		public const string ITEM_GOT = "You got {0}.";
+		public const string ITEM_SENT_TO_MAILBOX = "{0} was sent to your mailbox.";
+		public const string GIFT_TIME_LEFT = "{0} left";
 		public const string ASK_BUY_OR_DAILY_RECIPE = "No dungeon drops this material. Buy it in the shop or get it from the daily recipe?";
 		public const string ASK_MOVETODUNGEON = "Go to the dungeon where it drops?";
 		public const string NOTOPEN_DUNGEON = "The dungeon where it drops is not open yet.";

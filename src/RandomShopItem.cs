@@ -221,12 +221,12 @@ namespace MELNERIO
             {
                 if (_shopItemData.IsPackage)
                 {
-                    var InfoIDs = MELNERIO.Singleton<ShopData>.Instance.GetPackageItem(_shopItemData.ShopID).ShopInfoID;
+                    var InfoIDs = Singleton<ShopData>.Instance.GetPackageItem(_shopItemData.ShopID).ShopInfoID;
                     int cubicTemp = 0;
 
                     foreach (var id in InfoIDs)
                     {
-                        var _itemdata = MELNERIO.Singleton<ShopData>.Instance.GetShopItem(id);
+                        var _itemdata = Singleton<ShopData>.Instance.GetShopItem(id);
                         cubicTemp = cubicTemp + _itemdata.GaugeValue;
                     }
 
@@ -300,7 +300,7 @@ namespace MELNERIO
 
 		void OnShopItemBuyResponse(HTTPResponse res, params object[] param)
 		{
-            MELNERIO.Singleton<ShopData>.Instance.OnShopItemBuyResponse(res, param);
+            Singleton<ShopData>.Instance.OnShopItemBuyResponse(res, param);
 
 
 

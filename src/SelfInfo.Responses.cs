@@ -324,6 +324,7 @@ namespace MELNERIO
 				case ShopData.SALE_TYPE.DIAMOND: UserInfo.Diamond -= price.InstantResetCostValue; break;
 				case ShopData.SALE_TYPE.HNP: UserInfo.HNP -= price.InstantResetCostValue; break;
 			}
+			Util.UpdateMainBar();
 		}
 
 		/// <summary>{CSN, Part, ISN}: the hero now wears ISN in that part (0: takes it off).</summary>

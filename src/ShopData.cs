@@ -106,13 +106,22 @@ namespace MELNERIO
 			return _packageDic.TryGetValue(shopID, out package) ? package : null;
 		}
 
-		/// <summary>A purchase went through: the player's state takes what the answer carries.</summary>
+		/// <summary>
+		/// A purchase went through: the player's state takes what the answer carries, and the
+		/// item-get popup tells what came (goods at once; what the answer sends as gifts, in the
+		/// mailbox).
+		/// </summary>
 		public void OnShopItemBuyResponse(HTTPResponse res, object[] param)
 		{
 			SelfInfo.Instance.UpdateForBuyItem(res);
 			ShopItemData item = param != null && param.Length > 0 ? param[0] as ShopItemData : null;
 			if (item != null)
+			{
 				item.LogEvent("fb_mobile_purchase");
+				string msg = string.Format(res.DecodeArrCnt(1) > 0 ? DGWMsg.ITEM_SENT_TO_MAILBOX : DGWMsg.ITEM_GOT, item.GetName);
+				MonoSingleton<UIManager>.Instance.ShopItemBuyWithoutEffect(msg, Item.ETYPE.ETC, (int)item.ItemID);
+			}
+			Util.UpdateMainBar();
 		}
 	}
 }

@@ -27,6 +27,7 @@ namespace MELNERIO
 			GoodsItemListParent,
 			SummonItemListParent,
 			ListDragScrollView,
+			VipButton,
 		}
 			
 		/// <summary>
@@ -73,6 +74,7 @@ namespace MELNERIO
 			_honorTab = GetPart<UIButton>(Parts.HonorTabButton);				EventDelegate.Add(_honorTab.onClick, HonorTabClick);
 			_goldTab = GetPart<UIButton>(Parts.GoldTabButton);					EventDelegate.Add(_goldTab.onClick, GoldTabClick);
 			_ticketTab = GetPart<UIButton>(Parts.TicketTabButton);				EventDelegate.Add(_ticketTab.onClick, TicketTabClick);
+			EventDelegate.Add(GetPart<UIButton>(Parts.VipButton).onClick, () => GetView(ViewNo.kVipView).OpenView());
 
 			_featuredTabCheck = GetPart<GameObject>(Parts.FeaturedTabCheckMark);
 			_diaTabCheck = GetPart<GameObject>(Parts.DiaTabCheckMark);

@@ -87,10 +87,14 @@ namespace MELNERIO
 			return GetNumberStr(value);
 		}
 
-		/// <summary>The amount a shop item gives (its CommonValue), as GetNumberStr writes it.</summary>
+		/// <summary>
+		/// The amount a shop item gives, as GetNumberStr writes it: CommonValue of goods and tickets,
+		/// GaugeValue of the other kinds (as RandomShopItem counts them).
+		/// </summary>
 		public static string GetShopDataValueStr(ShopData.ShopItemData shopItem)
 		{
-			return GetNumberStr(shopItem.CommonValue);
+			bool isGoods = shopItem.ItemID >= ShopData.ITEM_ID.DIAMOND && shopItem.ItemID <= ShopData.ITEM_ID.INFINITY_DUNGEON_TICKET;
+			return GetNumberStr(isGoods ? shopItem.CommonValue : shopItem.GaugeValue);
 		}
 
 		/// <summary>

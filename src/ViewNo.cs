@@ -37,6 +37,7 @@ namespace MELNERIO
         kAdventureMapView = 42,
         kChallengeView = 51,
         kShopView = 61,
+        kVipView = 62,
         kBattleReadyView = 71,
         kRankingInfoView = 81,
         kCharacterBookView = 101,

@@ -66,7 +66,7 @@ namespace MELNERIO
 
         void ShopOpenClick()
         {
-
+            GetView(ViewNo.kShopView).OpenView();
         }
     }
 }

@@ -1,0 +1,4 @@
+// The game's namespace DG, which RandomShopView names in a using and takes nothing from.
+namespace DG
+{
+}
