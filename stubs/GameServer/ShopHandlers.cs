@@ -16,7 +16,22 @@ namespace ServerStandIn
 	/// </summary>
 	public static partial class GameHandlers
 	{
-		private static readonly string[] GoodsFields = { "DeltaGold", "DeltaDiamond", "DeltaHNP", "AddedAP", "MasterOrb" };
+		/// <summary>
+		/// The answer's field for the goods an ItemID (or a sale type) stands for.
+		/// </summary>
+		private static readonly Dictionary<string, string> GoodsFields = new Dictionary<string, string>
+		{
+			{ "GOLD", "DeltaGold" }, { "DIAMOND", "DeltaDiamond" }, { "HNP", "DeltaHNP" }, { "FRIEND_DECK_USE_HNP", "DeltaHNP" },
+			{ "AP", "AddedAP" }, { "MASTER_ORB", "MasterOrb" },
+		};
+
+		/// <summary>
+		/// The player's User field an answer's goods field changes.
+		/// </summary>
+		private static readonly Dictionary<string, string> UserFields = new Dictionary<string, string>
+		{
+			{ "DeltaGold", "Gold" }, { "DeltaDiamond", "Diamond" }, { "DeltaHNP", "HNP" }, { "AddedAP", "TotalAP" }, { "MasterOrb", "MasterOrb" },
+		};
 
 		/// <summary>
 		/// {ShopID, OrderID, repeatPurchase, ShopType}: the price paid, what the item gives as
@@ -124,17 +139,17 @@ namespace ServerStandIn
 		/// </summary>
 		private static void Pay(JObject player, string saleType, int price, JObject delta)
 		{
-			string[] goods;
+			MELNERIOError.CODE shortOf;
 			switch (saleType)
 			{
-				case "GOLD": goods = new[] { "Gold", "DeltaGold", ((int)MELNERIOError.CODE.NOT_ENOUGH_GOLD).ToString() }; break;
-				case "DIAMOND": goods = new[] { "Diamond", "DeltaDiamond", ((int)MELNERIOError.CODE.NOT_ENOUGH_DIAMOND).ToString() }; break;
-				case "HNP": goods = new[] { "HNP", "DeltaHNP", ((int)MELNERIOError.CODE.NOT_ENOUGH_HNP).ToString() }; break;
+				case "GOLD": shortOf = MELNERIOError.CODE.NOT_ENOUGH_GOLD; break;
+				case "DIAMOND": shortOf = MELNERIOError.CODE.NOT_ENOUGH_DIAMOND; break;
+				case "HNP": shortOf = MELNERIOError.CODE.NOT_ENOUGH_HNP; break;
 				default: return;
 			}
-			if ((long)player["User"][goods[0]] < price)
-				throw new GameError(int.Parse(goods[2]));
-			AddGoods(player, delta, goods[1], -price);
+			if ((long)player["User"][UserFields[GoodsFields[saleType]]] < price)
+				throw new GameError((int)shortOf);
+			AddGoods(player, delta, GoodsFields[saleType], -price);
 		}
 
 		/// <summary>
@@ -179,10 +194,10 @@ namespace ServerStandIn
 
 		private static bool GiveGoods(JObject player, Dictionary<string, string> item, JObject delta)
 		{
-			int field = Array.IndexOf(new[] { "GOLD", "DIAMOND", "HNP", "AP", "MASTER_ORB" }, item["ItemID"]);
-			if (field < 0)
+			string field;
+			if (!GoodsFields.TryGetValue(item["ItemID"], out field))
 				return false;
-			AddGoods(player, delta, GoodsFields[field], int.Parse(item["CommonValue"]));
+			AddGoods(player, delta, field, int.Parse(item["CommonValue"]));
 			return true;
 		}
 
@@ -225,8 +240,7 @@ namespace ServerStandIn
 
 		private static void AddGoods(JObject player, JObject delta, string field, long amount)
 		{
-			string user = new Dictionary<string, string> { { "DeltaGold", "Gold" }, { "DeltaDiamond", "Diamond" }, { "DeltaHNP", "HNP" },
-				{ "AddedAP", "TotalAP" }, { "MasterOrb", "MasterOrb" } }[field];
+			string user = UserFields[field];
 			player["User"][user] = (long)player["User"][user] + amount;
 			delta[field] = ((long?)delta[field] ?? 0) + amount;
 		}
