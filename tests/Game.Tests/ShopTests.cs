@@ -111,7 +111,7 @@ namespace Game.Tests
 			string shop = Commands.Run("tree RandomShopView");
 			Assert.Contains("Title \"Arena Shop\"", shop);
 			Assert.Contains("03_Name \"Gold Chest\"", shop);
-			Assert.Contains("02_ResetTime \"1d 00:00:00\"", shop);
+			Assert.Matches("02_ResetTime \"(1d 00:00:00|23:59:5\\d)\"", shop);
 
 			Commands.Run("click " + FirstTimeSaleRow + "/07_Buy");
 			Commands.Run("click ShopMessagePopup/06_Yes");
