@@ -28,6 +28,12 @@ namespace ServerStandIn
 			{ "battleitembuy", BattleItemBuy },
 			{ "briefuserinfoget", BriefUserInfoGet },
 			{ "chardeckupdate", CharDeckUpdate },
+			{ "shopitembuy", ShopItemBuy },
+			{ "timeSaleList", TimeSaleList },
+			{ "resetTimeSale", ResetTimeSale },
+			{ "giftreceive", GiftReceive },
+			{ "giftreceiveall", GiftReceiveAll },
+			{ "rewardcoupon", RewardCoupon },
 		};
 
 		/// <summary>
