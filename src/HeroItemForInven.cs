@@ -183,11 +183,11 @@ namespace MELNERIO
             _level.color = heroData.Transcendence != 0 ? new Color(0.95f, 0.2f, 0.04f) : new Color(0.9f, 0.47f, 0.04f);
             _level.text = Util.StringFormat("{0} {1}", _Lang.Str(125), _heroData.Lv);
             
-            _class.spriteName = Util.StringFormat("class_{0}", _heroData.tableData.Class.ToString().ToLower());
+            _class.spriteName = Util.StringFormat("class_", _heroData.tableData.Class.ToString().ToLower());
             // Nonzero Transcendence switches to the awaken frame, matching the redder level
             // colour.
             _mainFrame.spriteName = ( _heroData.Transcendence != 0 ) ? "card_awaken" : "card_frame";
-            _frameRarity.spriteName = Util.StringFormat("card_{0}", _heroData.tableData.GradeStar.ToString().ToLower());
+            _frameRarity.spriteName = Util.StringFormat("card_", _heroData.tableData.GradeStar.ToString().ToLower());
             _elemental.spriteName = _heroData.tableData.Element.ToString().ToLower();
             bool isMaxLevel = false;
             // A hero ID missing from CharLib counts as not at max level instead of throwing.

@@ -5,8 +5,8 @@ namespace MELNERIO
 {
 	/// <summary>
 	/// A slot of a list (a hero card ...) built from its numbered parts. It reads them itself on
-	/// Start, or earlier when its code calls Initialize first. The slot being clicked is _current
-	/// while its click is handled.
+	/// Awake (or Start), or earlier when its code calls Initialize first. The slot being clicked is
+	/// _current while its click is handled.
 	/// </summary>
 	public class SlotBase : MonoBehaviour
 	{
@@ -35,6 +35,15 @@ namespace MELNERIO
 		/// </summary>
 		protected virtual void OnSelectSlot(bool isSelect)
 		{
+		}
+
+		/// <summary>
+		/// A slot made and filled in the same frame (a list row, a deck card) has its parts before
+		/// its first SetData; a copy of a slot reads its own.
+		/// </summary>
+		protected virtual void Awake()
+		{
+			Initialize();
 		}
 
 		protected virtual void Start()
