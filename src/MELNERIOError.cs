@@ -37,6 +37,12 @@ namespace MELNERIO
 			INVALID_GUILD_INTRO_LENGTH = 303,
 			GUILD_LEADER_ONLY = 304,
 			GUILD_NOT_JOINED = 305,
+
+			NOT_ENOUGH_DIAMOND = 400,
+			ITEM_NOT_ON_SALE = 401,
+			PURCHASE_NOT_PAID = 402,
+			GIFT_NOT_RECEIVABLE = 403,
+			COUPON_NOT_VERIFIED = 404,
 		}
 
 		public static string Msg(CODE code)
@@ -69,6 +75,11 @@ namespace MELNERIO
 				case CODE.INVALID_GUILD_INTRO_LENGTH: return "The guild introduction is too long or too short.";
 				case CODE.GUILD_LEADER_ONLY: return "Only the guild leader can do this.";
 				case CODE.GUILD_NOT_JOINED: return "You are not in a guild.";
+				case CODE.NOT_ENOUGH_DIAMOND: return "Not enough diamonds.";
+				case CODE.ITEM_NOT_ON_SALE: return "This item is not on sale.";
+				case CODE.PURCHASE_NOT_PAID: return "The payment was not completed, so nothing was bought.";
+				case CODE.GIFT_NOT_RECEIVABLE: return "This gift has expired or was already received.";
+				case CODE.COUPON_NOT_VERIFIED: return "This coupon code is not valid or has already been used.";
 				default: return "A problem occurred on the server. (" + (int)code + ")";
 			}
 		}

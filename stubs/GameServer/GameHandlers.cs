@@ -34,6 +34,22 @@ namespace ServerStandIn
 			{ "guild/greeting", GuildGreeting },
 			{ "guild/modifyIntro", ModifyGuildIntro },
 			{ "guild/visitGuild", VisitGuild },
+			{ "pvestart", PvEStart },
+			{ "missiondailydungeonstart", DailyDungeonStart },
+			{ "missionhadesdungeonstart", HadesDungeonStart },
+			{ "startPvEHonor", HonorStart },
+			{ "startPvEEquip", EquipStart },
+			{ "startSandbagBoss", SandbagBossStart },
+			{ "pvepass", PvEPass },
+			{ "battleitembuy", BattleItemBuy },
+			{ "briefuserinfoget", BriefUserInfoGet },
+			{ "chardeckupdate", CharDeckUpdate },
+			{ "shopitembuy", ShopItemBuy },
+			{ "timeSaleList", TimeSaleList },
+			{ "resetTimeSale", ResetTimeSale },
+			{ "giftreceive", GiftReceive },
+			{ "giftreceiveall", GiftReceiveAll },
+			{ "rewardcoupon", RewardCoupon },
 		};
 
 		/// <summary>
