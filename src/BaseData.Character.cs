@@ -104,7 +104,7 @@ namespace MELNERIO
 		}
 
 		/// <summary>A skill (Skill.txt): what it targets, its cooldown and up to five effect rows.</summary>
-		public class skill_table
+		public partial class skill_table
 		{
 			public int key;
 			public string Name;

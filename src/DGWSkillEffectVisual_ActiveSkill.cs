@@ -89,7 +89,7 @@ namespace MELNERIO
 			// Created once and consumed by only one of the two branches below, so each target's
 			// affect list is walked exactly once.
 			IDictionaryEnumerator affectDataIter = (IDictionaryEnumerator)tool.GetData ().GetAffectDataByChr ().GetEnumerator ();
-			if (SkillEffectInfo._actionType != DGWSkillEffectController.ActionType.NoAction) {
+			if (SkillEffectInfo._actionType != DGWSkillEffectController.ActionType.None) {
 				useVisualInfo = tool.GetShooterVisual ();
 				hitVisualInfo = tool.GetTargetVisual ();
 				switch (SkillEffectInfo._actionType) {

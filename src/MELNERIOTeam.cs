@@ -170,6 +170,13 @@ namespace MELNERIO
 			return _preselectedChar;
 		}
 
+		/// <summary>The player chose character's ActiveSkill slot skillIdx to fire next.</summary>
+		public void SetPreselectedSkill(DGWCharacter character, int skillIdx)
+		{
+			_preselectedChar = character;
+			_preselectedSkillIdx = skillIdx;
+		}
+
 		public void ClearPresettedSkill()
 		{
 			_preselectedChar = null;

@@ -68,6 +68,9 @@ namespace MELNERIO
 					_nextView = ViewNo.kContentsMainView;
 				}
 				break;
+			case SceneList.Battle:
+				PanelBattle.CreateBattleScene();
+				break;
 			}
 
 			if (_nextView != ViewNo.kNone)

@@ -387,10 +387,12 @@ namespace MELNERIO
 			ChallengeInfo.EquipDungeonInfo.SetEquipDungeonNextKey(part, new BaseData.PvEDungeon.Key(res.DecodeInt("NextKey", "ActID"), res.DecodeInt("NextKey", "DungeonID"), (BaseData.PvEDungeon.EDIFFICULTY)res.DecodeInt("NextKey", "Difficulty")));
 		}
 
-		/// <summary>What entering a battle cost: the goods changes, first in the answer's array or the answer itself.</summary>
+		/// <summary>What entering a battle cost: the goods changes, first in the answer's array or the answer itself (with the battle's drops).</summary>
 		private void ApplyStartCost(HTTPResponse res)
 		{
-			ApplyGoodsDelta(res.GetData() is IList ? new HTTPResponse(res.GetData(0)) : res);
+			HTTPResponse start = res.GetData() is IList ? new HTTPResponse(res.GetData(0)) : res;
+			ApplyGoodsDelta(start);
+			ReadBattleStart(start);
 		}
 
 		public void StartPvE(HTTPResponse res) { ApplyStartCost(res); }

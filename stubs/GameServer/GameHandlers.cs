@@ -18,6 +18,11 @@ namespace ServerStandIn
 		{
 			{ "pjcharget", PjCharGet },
 			{ "sceneswitch", SceneSwitch },
+			{ "pveend", PvEEnd },
+			{ "endPvEHonor", HonorEnd },
+			{ "endPvEEquip", EquipEnd },
+			{ "endSandbagBoss", SandbagBossEnd },
+			{ "pvpend", PvPEnd },
 		};
 
 		/// <summary>
