@@ -603,7 +603,7 @@ namespace MELNERIO
 		/// </summary>
 		protected virtual void ProceedGameResult()
 		{
-			GameObject window = MonoSingleton<UIManager>.Instance.OpenBattleResult(_resultInfoBase.IsWin);
+			GameObject window = MonoSingleton<UIManager>.Instance.OpenBattleResult(_resultInfoBase.IsWin || _battleResultShowWinPrefab);
 			_panelBattleResult = window.GetComponent<DGWPanelBattleResult>();
 			_panelBattleResult.InitializeBattle(_resultInfoBase, _drops);
 			_panelBattleResult.onOkClickedDelegate = OnGameResultWindow_OkClicked;

@@ -78,14 +78,15 @@ namespace MELNERIO
 		}
 
 		/// <summary>
-		/// Shows a battle's result: won or lost, and as InitializeMasterOrb what the server's
+		/// Shows a battle's result: won or lost (a guild battle: its score), and as InitializeMasterOrb what the server's
 		/// answer changed (result holds the player as before it) and what the battle dropped. The
 		/// other buttons run their delegates.
 		/// </summary>
 		public void InitializeBattle(ResultInfoBase result, List<DGWGameRewardManager.Item> rewardList)
 		{
 			InitializeMasterOrb(result.PrevUserLevel, result.PrevUserEXP, result.PrevGold, result.PrevCharInven, rewardList);
-			_parts[(int)Parts.kTitle].GetComponent<UILabel>().text = result.IsWin ? "Victory" : "Defeat";
+			SandbagResultInfo score = result as SandbagResultInfo;
+			_parts[(int)Parts.kTitle].GetComponent<UILabel>().text = score != null ? "Score " + Util.GetNumberStr(score.Score) : result.IsWin ? "Victory" : "Defeat";
 			SetButton(Parts.kPlayAgainButton, () => onPlayAgainClickedDelegate());
 			SetButton(Parts.kShopButton, () => onShopMoveClickedDelegate());
 			SetButton(Parts.kHeroInvenButton, () => onHeroInvenMoveClickedDelegate());

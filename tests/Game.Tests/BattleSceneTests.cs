@@ -8,7 +8,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The battle scene: each mode's battle from the Battle scene's load to its result window and
-	/// back to the lobby, against the server stand-in.
+	/// back to the lobby, against the server stand-in; and the turn loop's rules the battles rest
+	/// on (its end on each result, round advance, the friend's deck, the player's choices).
 	/// </summary>
 	public class BattleSceneTests
 	{
@@ -17,11 +18,16 @@ namespace Game.Tests
 		/// chosen, the drops got, the mode set), then the Battle scene loaded as the battle-ready
 		/// screen loads it.
 		/// </summary>
-		private static void EnterBattle(PanelBattle.GameMode mode, int actID, int dungeonID, PanelBattle.BattleMode battleMode, string drops = "{}")
+		private static void EnterBattle(PanelBattle.GameMode mode, int actID, PanelBattle.BattleMode battleMode, string drops = "{}")
 		{
 			SignInTests.SignInAsGuest();
-			TestServer.Server.State.Player["Battle"] = JObject.Parse("{ActID: " + actID + ", DungeonID: " + dungeonID + ", Difficulty: 0, Drops: " + drops + "}");
-			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(actID, dungeonID, BaseData.PvEDungeon.EDIFFICULTY.EASY);
+			StartBattle(mode, actID, battleMode, drops);
+		}
+
+		private static void StartBattle(PanelBattle.GameMode mode, int actID, PanelBattle.BattleMode battleMode = PanelBattle.BattleMode.FullAuto, string drops = "{}")
+		{
+			TestServer.Server.State.Player["Battle"] = JObject.Parse("{ActID: " + actID + ", DungeonID: 0, Difficulty: 0, Drops: " + drops + "}");
+			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(actID, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
 			SelfInfo.Instance.StartPvE(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0, \"GainedPvERoundRewards\": " + drops + "}]")));
 			PanelBattle.initialGameMode = mode;
 			PanelBattle.initialBattleMode = battleMode;
@@ -29,8 +35,17 @@ namespace Game.Tests
 			Commands.Run("wait 1");
 		}
 
+		/// <summary>The battle mode button clicked until the battle plays itself (the modes that start in manual).</summary>
+		private static void SetFullAuto()
+		{
+			while (DGWGameRule_Visual.Instance.BattleMode != PanelBattle.BattleMode.FullAuto)
+			{
+				Commands.Run("click InGameUI/Auto");
+			}
+		}
+
 		/// <summary>Game time runs until the result window shows (at most limit seconds); the UI tree then.</summary>
-		private static string PlayToResult(int limit = 600)
+		private static string PlayToResult(int limit = 900)
 		{
 			string tree = string.Empty;
 			for (int second = 0; second < limit && !tree.Contains("07_Title"); second += 10)
@@ -41,11 +56,25 @@ namespace Game.Tests
 			return tree;
 		}
 
+		private static JObject EndRequest(string type)
+		{
+			return TestServer.Server.State.Requests.Last(r => r.Type == type).Params;
+		}
+
+		/// <summary>The result window's OK: the lobby's main screen, showing the player's gold.</summary>
+		private static void BackToLobby(string gold)
+		{
+			Commands.Run("click 06_OK");
+			Commands.Run("wait 1");
+			Assert.Equal(SceneList.Lobby, SceneChanger.curScene);
+			Assert.Contains("03_Gold \"" + gold + "\"", Commands.Run("tree"));
+		}
+
 		[Fact]
 		public void AnAdventureBattleIsWonAndItsResultReturnsToTheLobbyWithTheServersRewards()
 		{
 			// The start dropped a recipe (id 21) on round 0's goblin (slot 1).
-			EnterBattle(PanelBattle.GameMode.Adventure, 0, 0, PanelBattle.BattleMode.FullAuto, "{\"0\": {\"1\": [7, 21]}}");
+			EnterBattle(PanelBattle.GameMode.Adventure, 0, PanelBattle.BattleMode.FullAuto, "{\"0\": {\"1\": [7, 21]}}");
 			Item.Key recipe = new Item.Key(0, Item.ETYPE.EQUIP_RECIPE, 21);
 			int recipes = SelfInfo.Instance.ItemInven.GetItemCount(recipe);
 
@@ -57,12 +86,59 @@ namespace Game.Tests
 			Assert.Contains("05_Rewards \"Equipment Recipe x1\"", tree);
 			Assert.Equal(4, SelfInfo.Instance.GetPvEDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY).ClrCnt);
 			Assert.Equal(recipes + 1, SelfInfo.Instance.ItemInven.GetItemCount(recipe));
-			Assert.True((bool)TestServer.Server.State.Requests.Last(r => r.Type == "pveend").Params["IsWin"]);
+			Assert.True((bool)EndRequest("pveend")["IsWin"]);
 
-			Commands.Run("click DGWPanelBattleResult/06_OK");
-			Commands.Run("wait 1");
-			Assert.Equal(SceneList.Lobby, SceneChanger.curScene);
-			Assert.Contains("03_Gold \"15,179\"", Commands.Run("tree"));
+			BackToLobby("15,179");
+		}
+
+		[Fact]
+		public void AWeakDeckLosesAndTheLossGivesNothing()
+		{
+			SignInTests.SignInAsGuest();
+			// The second deck with its one hero left: Lume (level 7) alone.
+			SelfInfo.HeroDeckInfo decks = SelfInfo.Instance.HeroDeckInfoList[SelfInfo.DeckName.Normal];
+			decks.CharDeckList[1].CharInvenCSNs = new ulong[] { 6, 0, 0, 0, 0, 0 };
+			decks.SelCharDeckIdx = 1;
+			StartBattle(PanelBattle.GameMode.Honor, 400);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			Assert.Contains("DGWPanelBattleResultDefeat", tree);
+			Assert.Contains("07_Title \"Defeat\"", tree);
+			Assert.Contains("03_Gold \"15,000 > 15,000\"", tree);
+			Assert.False((bool)EndRequest("endPvEHonor")["IsWin"]);
+			BackToLobby("15,000");
+		}
+
+		[Theory]
+		[InlineData(PanelBattle.GameMode.Daily, 200, "pveend", "15,064")]
+		[InlineData(PanelBattle.GameMode.Hades, 100, "pveend", "15,060")]
+		[InlineData(PanelBattle.GameMode.Honor, 400, "endPvEHonor", "15,114")]
+		[InlineData(PanelBattle.GameMode.Equip, 500, "endPvEEquip", "15,054")]
+		public void EachDungeonsBattleIsWonAndItsEndAnswerShownAndKept(PanelBattle.GameMode mode, int actID, string endRequest, string gold)
+		{
+			EnterBattle(mode, actID, PanelBattle.BattleMode.Manual);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			Assert.Contains("07_Title \"Victory\"", tree);
+			Assert.Contains("03_Gold \"15,000 > " + gold + "\"", tree);
+			Assert.True((bool)EndRequest(endRequest)["IsWin"]);
+			BackToLobby(gold);
+		}
+
+		[Fact]
+		public void TheGuildBattlesDamageIsItsScoreAddedToTheGuilds()
+		{
+			EnterBattle(PanelBattle.GameMode.SandbagBoss, 600, PanelBattle.BattleMode.Manual);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			int score = (int)EndRequest("endSandbagBoss")["Score"];
+			Assert.True(score > 0);
+			Assert.Contains("07_Title \"Score " + Util.GetNumberStr(score) + "\"", tree);
+			Assert.Equal(1200 + score, SelfInfo.Instance.GuildInfo.GuildBattleScore);
+			BackToLobby("15,000");
 		}
 	}
 }
