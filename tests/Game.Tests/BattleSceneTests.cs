@@ -140,5 +140,110 @@ namespace Game.Tests
 			Assert.Equal(1200 + score, SelfInfo.Instance.GuildInfo.GuildBattleScore);
 			BackToLobby("15,000");
 		}
+
+		/// <summary>Game time runs until the player is asked to pick a target (at most 60 seconds): a marked bar's name.</summary>
+		private static string WaitForTargetChoice()
+		{
+			for (int frame = 0; frame < 1800; frame++)
+			{
+				foreach (UnityEngine.Transform bar in DGWInGameUI.Instance.BarParent)
+				{
+					if (bar.Find("Target").gameObject.activeSelf)
+					{
+						return bar.name;
+					}
+				}
+				Commands.Run("wait 0.033");
+			}
+			return null;
+		}
+
+		[Fact]
+		public void InManualModeThePlayerPicksASkillToFireOrTheTarget()
+		{
+			EnterBattle(PanelBattle.GameMode.Adventure, 0, PanelBattle.BattleMode.Manual);
+			Assert.NotNull(WaitForTargetChoice());
+
+			// Kaia (slot 1) picked: her skills; Shield Wall fires instead of the turn's attack.
+			Commands.Run("click InGameUI/Heroes/1");
+			Assert.Contains("Label \"Shield Wall\"", Commands.Run("tree InGameUI/Skills"));
+			Commands.Run("click InGameUI/Skills/0");
+			DGWNewSkill shieldWall = DGWGameRule.Instance.PlayerTeam.Deck[1].ActiveSkill[0];
+			Assert.True(shieldWall.CurrentCoolTime > DGWNewSkill.GLOBAL_COOLTIME);
+			Assert.Equal("Shield Wall", UnityEngine.GameObject.Find("SkillInfo").GetComponentInChildren<UILabel>().text);
+			Assert.DoesNotContain("Skills", Commands.Run("tree InGameUI"));
+
+			// The next hero's turn: the bar clicked is the one hit.
+			string target = WaitForTargetChoice();
+			DGWCharacter enemy = System.Array.Find(DGWGameRule.Instance.LeftTeam.Deck, c => c != null && "Bar" + c.ID == target);
+			Commands.Run("click InGameUI/Bars/" + target);
+			Commands.Run("wait 2");
+			Assert.True(enemy.CurrentHP < enemy.MaxHP);
+		}
+
+		[Fact]
+		public void ARoundThatRunsOutOfTurnsEndsTheBattleAsLost()
+		{
+			EnterBattle(PanelBattle.GameMode.Honor, 400, PanelBattle.BattleMode.Manual);
+			SetFullAuto();
+			DGWGameRule.Instance.RemainingTurns = 1;
+
+			string tree = PlayToResult();
+			Assert.Equal(DGWGameRule.GameResult.TurnOver, DGWGameRule.Instance.CurrentGameResult);
+			Assert.Contains("07_Title \"Defeat\"", tree);
+			Assert.False((bool)EndRequest("endPvEHonor")["IsWin"]);
+		}
+
+		[Fact]
+		public void AWonRoundAdvancesToTheNextRoundsEnemiesAndStageSlot()
+		{
+			EnterBattle(PanelBattle.GameMode.Adventure, 0, PanelBattle.BattleMode.FullAuto);
+			DGWGameRule rule = DGWGameRule.Instance;
+			for (int second = 0; second < 120 && rule.LeftTeam != rule.EnemyTeamList[1]; second++)
+			{
+				Commands.Run("wait 1");
+			}
+
+			// Round 1's team fights the heroes, who stand (and the camera looks) at the next stage slot.
+			Assert.Equal(1, rule.CurrentRound);
+			Assert.Same(rule.EnemyTeamList[1], rule.LeftTeam);
+			Assert.Equal(DGWGameRule.GameResult.Invalid, rule.CurrentGameResult);
+			Assert.Equal(1, DGWGameRule_Visual.Instance.PlayerTeamVisual.RoundPos);
+			Assert.Equal(new UnityEngine.Vector3(640, 140, 0), PanelBattle.Instance.camera.transform.localPosition);
+			Assert.Contains("Round \"Easy Forest Edge Round 2\"", Commands.Run("tree InGameUI"));
+		}
+
+		[Fact]
+		public void TheFriendsDeckFightsItsTurnsThenThePlayersDeckComesBackWithTheTurnsItHad()
+		{
+			SignInTests.SignInAsGuest();
+			// Borin (2002) lends his deck: Kaia at level 9.
+			SelfInfo.FriendList friends = SelfInfo.Instance.FriendListInfo;
+			friends.TogetherUsn = 2002;
+			friends.GameFriendsDic[2002] = new OtherUserInfo.Friend { Nick = "Borin", Lv = 9, FaceCharID = 1002 };
+			OtherUserInfo.BriefInfo deck = new OtherUserInfo.BriefInfo();
+			deck.OnBriefInfoGetResponse(new HTTPResponse(JsonReader.Deserialize("[[[{\"CSN\": 900, \"ID\": 1002, \"Lv\": 9, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {}, {}, {}, {}, {}]]]")), 0, false);
+			friends.BrifeInfoDic[2002] = deck;
+			StartBattle(PanelBattle.GameMode.Adventure, 0);
+			DGWGameRule_Adventure rule = (DGWGameRule_Adventure)DGWGameRule.Instance;
+
+			Commands.Run("click InGameUI/Friend");
+			for (int frame = 0; frame < 900 && rule.RightTeam != rule.FriendHandler.FriendTeam; frame++)
+			{
+				Commands.Run("wait 0.033");
+			}
+			Assert.Same(rule.FriendHandler.FriendTeam, rule.RightTeam);
+			Assert.Equal(2, rule.RemainingTurns);
+			int playersTurns = rule.FriendHandler.GetRemainingTurn();
+			Assert.DoesNotContain("Friend [UIButton]", Commands.Run("tree InGameUI"));
+
+			for (int frame = 0; frame < 1800 && rule.RightTeam != rule.PlayerTeam; frame++)
+			{
+				Commands.Run("wait 0.033");
+			}
+			Assert.Same(rule.PlayerTeam, rule.RightTeam);
+			Assert.Equal(playersTurns, rule.RemainingTurns);
+			Assert.True(rule.FriendHandler.UsedFriendDeck);
+		}
 	}
 }
