@@ -424,8 +424,13 @@ namespace MELNERIO
 		{
 			foreach (DGWGameRewardManager.Item drop in affectData.DropList)
 			{
-				// An item drop (its Kind set) is one of it.
-				_drops.Add(drop.Amount > 0 ? drop : new DGWGameRewardManager.Item { Type = drop.Type, Kind = drop.Kind, Amount = 1 });
+				// Drops of one kind are counted together; an item drop (its Kind set) is one of it.
+				DGWGameRewardManager.Item got = _drops.Find(d => d.Type == drop.Type && d.Kind == drop.Kind);
+				if (got == null)
+				{
+					_drops.Add(got = new DGWGameRewardManager.Item { Type = drop.Type, Kind = drop.Kind });
+				}
+				got.Amount += drop.Amount > 0 ? drop.Amount : 1;
 			}
 			if (affectData.GoldAmount >= 0)
 			{

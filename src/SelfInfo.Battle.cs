@@ -15,25 +15,27 @@ namespace MELNERIO
 		public string[] StartedBattleCharPieces;
 
 		/// <summary>
-		/// A battle's start answer ({..., GainedPvERoundRewards: {round: {slot: [type, value]}},
-		/// GainedCharPiece: ["round_slot"]}, alone or first in an array): its drops for the battle.
+		/// A dungeon's start answer: [goods changes, drops {round: {slot: [type, value]}}, hero
+		/// pieces ["round_slot"]]. The arena's start carries the enemy in their place, and no drops.
 		/// </summary>
 		private void ReadBattleStart(HTTPResponse start)
 		{
 			StartedBattleRewards = new Dictionary<int, Dictionary<int, ArrayList>>();
-			if (!start.IsEmpty("GainedPvERoundRewards"))
+			StartedBattleCharPieces = null;
+			if (!(start.GetData(1) is IDictionary<string, object>))
 			{
-				foreach (KeyValuePair<string, HTTPResponse> round in start.DecodeDic("GainedPvERoundRewards"))
-				{
-					Dictionary<int, ArrayList> slots = new Dictionary<int, ArrayList>();
-					foreach (KeyValuePair<string, HTTPResponse> slot in round.Value.DecodeDic())
-					{
-						slots[int.Parse(slot.Key)] = new ArrayList { slot.Value.DecodeInt(0), slot.Value.Decode<float>(1) };
-					}
-					StartedBattleRewards[int.Parse(round.Key)] = slots;
-				}
+				return;
 			}
-			StartedBattleCharPieces = start.IsEmpty("GainedCharPiece") ? null : start.Decode<string[]>("GainedCharPiece");
+			foreach (KeyValuePair<string, HTTPResponse> round in start.DecodeDic(1))
+			{
+				Dictionary<int, ArrayList> slots = new Dictionary<int, ArrayList>();
+				foreach (KeyValuePair<string, HTTPResponse> slot in round.Value.DecodeDic())
+				{
+					slots[int.Parse(slot.Key)] = new ArrayList { slot.Value.DecodeInt(0), slot.Value.Decode<float>(1) };
+				}
+				StartedBattleRewards[int.Parse(round.Key)] = slots;
+			}
+			StartedBattleCharPieces = start.Decode<string[]>(2);
 		}
 	}
 }

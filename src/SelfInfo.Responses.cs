@@ -324,6 +324,7 @@ namespace MELNERIO
 				case ShopData.SALE_TYPE.DIAMOND: UserInfo.Diamond -= price.InstantResetCostValue; break;
 				case ShopData.SALE_TYPE.HNP: UserInfo.HNP -= price.InstantResetCostValue; break;
 			}
+			Util.UpdateMainBar();
 		}
 
 		/// <summary>{CSN, Part, ISN}: the hero now wears ISN in that part (0: takes it off).</summary>
@@ -387,12 +388,11 @@ namespace MELNERIO
 			ChallengeInfo.EquipDungeonInfo.SetEquipDungeonNextKey(part, new BaseData.PvEDungeon.Key(res.DecodeInt("NextKey", "ActID"), res.DecodeInt("NextKey", "DungeonID"), (BaseData.PvEDungeon.EDIFFICULTY)res.DecodeInt("NextKey", "Difficulty")));
 		}
 
-		/// <summary>What entering a battle cost: the goods changes, first in the answer's array or the answer itself (with the battle's drops).</summary>
+		/// <summary>What entering a battle cost: the goods changes, first in the answer's array or the answer itself (and the battle's drops).</summary>
 		private void ApplyStartCost(HTTPResponse res)
 		{
-			HTTPResponse start = res.GetData() is IList ? new HTTPResponse(res.GetData(0)) : res;
-			ApplyGoodsDelta(start);
-			ReadBattleStart(start);
+			ApplyGoodsDelta(res.GetData() is IList ? new HTTPResponse(res.GetData(0)) : res);
+			ReadBattleStart(res);
 		}
 
 		public void StartPvE(HTTPResponse res) { ApplyStartCost(res); }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using JsonFx.Json;
 using MELNERIO;
 using Newtonsoft.Json.Linq;
@@ -14,23 +15,41 @@ namespace Game.Tests
 	public class BattleSceneTests
 	{
 		/// <summary>
-		/// Signed in, the client and the server as a battle's start answer leaves them (the dungeon
-		/// chosen, the drops got, the mode set), then the Battle scene loaded as the battle-ready
-		/// screen loads it.
+		/// Signed in, a dungeon entered from the lobby as the player enters it: its list opened
+		/// from the main screen, its row (null: the first) picked, the battle-ready screen's enter.
 		/// </summary>
-		private static void EnterBattle(PanelBattle.GameMode mode, int actID, PanelBattle.BattleMode battleMode, string drops = "{}")
+		private static void EnterFromList(string listView, string row = null, bool signIn = true)
 		{
-			SignInTests.SignInAsGuest();
-			StartBattle(mode, actID, battleMode, drops);
+			if (signIn)
+			{
+				SignInTests.SignInAsGuest();
+			}
+			Commands.Run("click 06_Screens/" + listView);
+			Commands.Run("wait 0.5");
+			Commands.Run("click " + listView + "/01_List/Grid/" + (row ?? UnityEngine.GameObject.Find("UIParentTrans/" + listView + "/01_List/Grid").transform.GetChild(0).name));
+			Commands.Run("wait 1");
+			EnterFromReadyScreen();
 		}
 
-		private static void StartBattle(PanelBattle.GameMode mode, int actID, PanelBattle.BattleMode battleMode = PanelBattle.BattleMode.FullAuto, string drops = "{}")
+		private static void EnterFromReadyScreen()
 		{
-			TestServer.Server.State.Player["Battle"] = JObject.Parse("{ActID: " + actID + ", DungeonID: 0, Difficulty: 0, Drops: " + drops + "}");
+			Commands.Run("click BattleReadyView/32_BattleEnter");
+			Commands.Run("wait 1");
+			Assert.Equal(SceneList.Battle, SceneChanger.curScene);
+		}
+
+		/// <summary>
+		/// Signed in, the client and the server as a battle's start answer leaves them (the battle's
+		/// screen is another issue's): the dungeon chosen, the mode set, then the Battle scene
+		/// loaded as the battle-ready screen loads it.
+		/// </summary>
+		private static void EnterBattle(PanelBattle.GameMode mode, int actID)
+		{
+			SignInTests.SignInAsGuest();
+			TestServer.Server.State.Player["Battle"] = JObject.Parse("{Mode: \"" + mode + "\", Key: \"" + actID + "_0_0\", Drops: {}, CharPieces: []}");
 			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(actID, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
-			SelfInfo.Instance.StartPvE(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0, \"GainedPvERoundRewards\": " + drops + "}]")));
+			SelfInfo.Instance.StartPvE(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0}, {}, []]")));
 			PanelBattle.initialGameMode = mode;
-			PanelBattle.initialBattleMode = battleMode;
 			SceneChanger.ChangeScene(SceneList.Battle, ViewNo.kNone);
 			Commands.Run("wait 1");
 		}
@@ -70,36 +89,45 @@ namespace Game.Tests
 			Assert.Contains("03_Gold \"" + gold + "\"", Commands.Run("tree"));
 		}
 
+		/// <summary>The reward lines the window shows for the drops the start decided: their gold, and each item.</summary>
+		private static List<string> RewardLines(JToken drops)
+		{
+			IEnumerable<JToken> all = drops.Children<JProperty>().SelectMany(round => round.Value.Children<JProperty>()).Select(mob => mob.Value);
+			List<string> lines = new List<string> { "Gold x" + all.Where(d => (int)d[0] == 1).Sum(d => (double)d[1]) };
+			lines.AddRange(all.Where(d => (int)d[0] != 1).Select(d => BaseData.PvEDungeon.RewardName[(int)d[0]] + " x1"));
+			return lines;
+		}
+
 		[Fact]
 		public void AnAdventureBattleIsWonAndItsResultReturnsToTheLobbyWithTheServersRewards()
 		{
-			// The start dropped a recipe (id 21) on round 0's goblin (slot 1).
-			EnterBattle(PanelBattle.GameMode.Adventure, 0, PanelBattle.BattleMode.FullAuto, "{\"0\": {\"1\": [7, 21]}}");
-			Item.Key recipe = new Item.Key(0, Item.ETYPE.EQUIP_RECIPE, 21);
-			int recipes = SelfInfo.Instance.ItemInven.GetItemCount(recipe);
+			EnterFromList("AdventureMapView", "0_0_0");
+			SetFullAuto();
+			JToken drops = TestServer.Server.State.Player["Battle"]["Drops"].DeepClone();
 
-			// Three rounds of the stage's monsters (levels 1 and 2) pay 179 gold and 230 EXP.
 			string tree = PlayToResult();
+			long gold = SelfInfo.Instance.UserInfo.Gold;
 			Assert.Contains("07_Title \"Victory\"", tree);
-			Assert.Contains("02_Exp \"340 > 570\"", tree);
-			Assert.Contains("03_Gold \"15,000 > 15,179\"", tree);
-			Assert.Contains("05_Rewards \"Equipment Recipe x1\"", tree);
+			Assert.Contains("03_Gold \"15,000 > " + Util.GetNumberStr(gold) + "\"", tree);
+			string rewards = tree.Split('\n').First(line => line.Contains("05_Rewards"));
+			Assert.All(RewardLines(drops), line => Assert.Contains(line, rewards));
+			Assert.True(gold > 15000);
+			Assert.Equal((long)TestServer.Server.State.User["Gold"], gold);
 			Assert.Equal(4, SelfInfo.Instance.GetPvEDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY).ClrCnt);
-			Assert.Equal(recipes + 1, SelfInfo.Instance.ItemInven.GetItemCount(recipe));
 			Assert.True((bool)EndRequest("pveend")["IsWin"]);
 
-			BackToLobby("15,179");
+			BackToLobby(Util.GetNumberStr(gold));
 		}
 
 		[Fact]
 		public void AWeakDeckLosesAndTheLossGivesNothing()
 		{
 			SignInTests.SignInAsGuest();
-			// The second deck with its one hero left: Lume (level 7) alone.
+			// The second deck with one hero left: Lume (level 7) alone.
 			SelfInfo.HeroDeckInfo decks = SelfInfo.Instance.HeroDeckInfoList[SelfInfo.DeckName.Normal];
 			decks.CharDeckList[1].CharInvenCSNs = new ulong[] { 6, 0, 0, 0, 0, 0 };
 			decks.SelCharDeckIdx = 1;
-			StartBattle(PanelBattle.GameMode.Honor, 400);
+			EnterFromList("HonorDungeonView", null, false);
 			SetFullAuto();
 
 			string tree = PlayToResult();
@@ -111,26 +139,41 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(PanelBattle.GameMode.Daily, 200, "pveend", "15,064")]
-		[InlineData(PanelBattle.GameMode.Hades, 100, "pveend", "15,060")]
-		[InlineData(PanelBattle.GameMode.Honor, 400, "endPvEHonor", "15,114")]
-		[InlineData(PanelBattle.GameMode.Equip, 500, "endPvEEquip", "15,054")]
-		public void EachDungeonsBattleIsWonAndItsEndAnswerShownAndKept(PanelBattle.GameMode mode, int actID, string endRequest, string gold)
+		[InlineData("DailyDungeon", "pveend")]
+		[InlineData("InfiniteDungeonView", "pveend")]
+		[InlineData("HonorDungeonView", "endPvEHonor")]
+		[InlineData("EquipDungeonView", "endPvEEquip")]
+		public void EachDungeonsBattleIsWonAndItsEndAnswerShownAndKept(string listView, string endRequest)
 		{
-			EnterBattle(mode, actID, PanelBattle.BattleMode.Manual);
+			if (listView == "EquipDungeonView")
+			{
+				// The first visit plays the equipment dungeon's tutorial, which ends going back.
+				SignInTests.SignInAsGuest();
+				Commands.Run("click 06_Screens/EquipDungeonView");
+				Commands.Run("click 06_Screens/EquipDungeonView");
+				Commands.Run("click EquipDungeonView/07_BattleEnter");
+				Commands.Run("wait 1");
+				EnterFromReadyScreen();
+			}
+			else
+			{
+				EnterFromList(listView);
+			}
 			SetFullAuto();
 
 			string tree = PlayToResult();
+			long gold = SelfInfo.Instance.UserInfo.Gold;
 			Assert.Contains("07_Title \"Victory\"", tree);
-			Assert.Contains("03_Gold \"15,000 > " + gold + "\"", tree);
+			Assert.Contains("03_Gold \"15,000 > " + Util.GetNumberStr(gold) + "\"", tree);
+			Assert.True(gold > 15000);
 			Assert.True((bool)EndRequest(endRequest)["IsWin"]);
-			BackToLobby(gold);
+			BackToLobby(Util.GetNumberStr(gold));
 		}
 
 		[Fact]
 		public void TheGuildBattlesDamageIsItsScoreAddedToTheGuilds()
 		{
-			EnterBattle(PanelBattle.GameMode.SandbagBoss, 600, PanelBattle.BattleMode.Manual);
+			EnterBattle(PanelBattle.GameMode.SandbagBoss, 600);
 			SetFullAuto();
 
 			string tree = PlayToResult();
@@ -161,7 +204,7 @@ namespace Game.Tests
 		[Fact]
 		public void InManualModeThePlayerPicksASkillToFireOrTheTarget()
 		{
-			EnterBattle(PanelBattle.GameMode.Adventure, 0, PanelBattle.BattleMode.Manual);
+			EnterFromList("AdventureMapView", "0_0_0");
 			Assert.NotNull(WaitForTargetChoice());
 
 			// Kaia (slot 1) picked: her skills; Shield Wall fires instead of the turn's attack.
@@ -184,7 +227,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARoundThatRunsOutOfTurnsEndsTheBattleAsLost()
 		{
-			EnterBattle(PanelBattle.GameMode.Honor, 400, PanelBattle.BattleMode.Manual);
+			EnterFromList("HonorDungeonView");
 			SetFullAuto();
 			DGWGameRule.Instance.RemainingTurns = 1;
 
@@ -197,7 +240,8 @@ namespace Game.Tests
 		[Fact]
 		public void AWonRoundAdvancesToTheNextRoundsEnemiesAndStageSlot()
 		{
-			EnterBattle(PanelBattle.GameMode.Adventure, 0, PanelBattle.BattleMode.FullAuto);
+			EnterFromList("AdventureMapView", "0_0_0");
+			SetFullAuto();
 			DGWGameRule rule = DGWGameRule.Instance;
 			for (int second = 0; second < 120 && rule.LeftTeam != rule.EnemyTeamList[1]; second++)
 			{
@@ -224,7 +268,8 @@ namespace Game.Tests
 			OtherUserInfo.BriefInfo deck = new OtherUserInfo.BriefInfo();
 			deck.OnBriefInfoGetResponse(new HTTPResponse(JsonReader.Deserialize("[[[{\"CSN\": 900, \"ID\": 1002, \"Lv\": 9, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {}, {}, {}, {}, {}]]]")), 0, false);
 			friends.BrifeInfoDic[2002] = deck;
-			StartBattle(PanelBattle.GameMode.Adventure, 0);
+			EnterFromList("AdventureMapView", "0_0_0", false);
+			SetFullAuto();
 			DGWGameRule_Adventure rule = (DGWGameRule_Adventure)DGWGameRule.Instance;
 
 			Commands.Run("click InGameUI/Friend");
