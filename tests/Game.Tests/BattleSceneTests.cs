@@ -290,5 +290,35 @@ namespace Game.Tests
 			Assert.Equal(playersTurns, rule.RemainingTurns);
 			Assert.True(rule.FriendHandler.UsedFriendDeck);
 		}
+
+		[Fact]
+		public void AnArenaBattleAgainstAnotherPlayersDeckIsWonAndCountedInTheRecord()
+		{
+			SignInTests.SignInAsGuest();
+			// As the arena's start answer leaves the client: Borin's deck (two level 3 heroes) and his face.
+			TestServer.Server.State.Player["Battle"] = JObject.Parse("{Mode: \"PvP\", Key: \"300_0_0\", Drops: {}, CharPieces: []}");
+			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(300, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
+			SelfInfo.Instance.StartPvP(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0}]")));
+			OtherUserInfo.BriefInfo enemyDeck = new OtherUserInfo.BriefInfo();
+			enemyDeck.OnBriefInfoGetResponse(new HTTPResponse(JsonReader.Deserialize("[[[{\"CSN\": 901, \"ID\": 1001, \"Lv\": 3, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {\"CSN\": 902, \"ID\": 1003, \"Lv\": 3, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {}, {}, {}, {}]]]")), 0, true);
+			PanelBattle.initialEtcInfo.Clear();
+			PanelBattle.initialEtcInfo.Add("EnemyInfo", new OtherUserInfo.Base("Borin", 9, 1002));
+			PanelBattle.initialEtcInfo.Add("EnemyDeckInfo", enemyDeck);
+			PanelBattle.initialGameMode = PanelBattle.GameMode.PvPArena;
+			SceneChanger.ChangeScene(SceneList.Battle, ViewNo.kNone);
+			Commands.Run("wait 1");
+
+			string versus = Commands.Run("tree PvPVersusPopUp");
+			Assert.Contains("PlayerNameLabel \"Aria\"", versus);
+			Assert.Contains("EnemyNameLabel \"Borin\"", versus);
+			Assert.Contains("EnemyRankValue \"9\"", versus);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			Assert.Contains("07_Title \"Victory\"", tree);
+			Assert.True((bool)EndRequest("pvpend")["IsWin"]);
+			Assert.Equal(1, SelfInfo.Instance.PvPArenaInfo.PVPUserInfo.Win);
+			BackToLobby("15,000");
+		}
 	}
 }
