@@ -57,7 +57,7 @@ namespace Game.Tests
 		/// <summary>The battle mode button clicked until the battle plays itself (the modes that start in manual).</summary>
 		private static void SetFullAuto()
 		{
-			while (DGWGameRule_Visual.Instance.BattleMode != PanelBattle.BattleMode.FullAuto)
+			for (int click = 0; click < 3 && DGWGameRule_Visual.Instance.BattleMode != PanelBattle.BattleMode.FullAuto; click++)
 			{
 				Commands.Run("click InGameUI/Auto");
 			}
