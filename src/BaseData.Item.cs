@@ -26,6 +26,8 @@ namespace MELNERIO
 			public float Attack;
 			public float Defense;
 			public float HP;
+			/// <summary>Equipment only: the gold that reinforcing to this level (up to the next listed one) costs.</summary>
+			public int Gold;
 
 			public float Get(ESTAT stat)
 			{
@@ -111,6 +113,10 @@ namespace MELNERIO
 			public int ID;
 			public string Desc;
 			public string Buff;
+			/// <summary>The enchant scroll that gives this enchant (0 none), and the enchant stones it takes besides.</summary>
+			public int ScrollID;
+			public int StoneID;
+			public int StoneCnt;
 			private BuffData[] _lastingData;
 
 			public string GetDesc { get { return Desc; } }
@@ -242,12 +248,7 @@ namespace MELNERIO
 		/// <summary>The row of the grade with the highest Level not above level (0 when none).</summary>
 		private static float GetReinforcement(List<Reinforcement> rows, int level, Character.EGRADE grade, Reinforcement.ESTAT stat)
 		{
-			Reinforcement found = null;
-			foreach (Reinforcement row in rows)
-			{
-				if (row.Grade == grade && row.Level <= level && (found == null || row.Level > found.Level))
-					found = row;
-			}
+			Reinforcement found = FindReinforcement(rows, level, grade);
 			return found == null ? 0f : found.Get(stat);
 		}
 	}

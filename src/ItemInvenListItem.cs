@@ -99,7 +99,7 @@ namespace MELNERIO
                 cursor.name = ((ulong)param[0]).ToString();
                 image.FindChild("bgGrade").gameObject.SetActive(true);
                 // GradeStar 0 or 1 uses "light_2"; GradeStar 4 uses "light_4".
-                image.FindChild("bgGrade").GetComponent<UISprite>().spriteName = Util.StringFormat("light_{0}", tItem.GradeStar <= 1 ? "2" : tItem.GradeStar.ToString());
+                image.FindChild("bgGrade").GetComponent<UISprite>().spriteName = Util.StringFormat("light_", tItem.GradeStar <= 1 ? "2" : tItem.GradeStar.ToString());
                 image.FindChild("Icon").GetComponent<UITexture>().mainTexture = Util.GetEquipmentTexture(tItem.ImageName);
                 SetNewIcon(SelfInfo.Instance.IsNewItem(itemKey));
                 image.FindChild("Quantity").GetComponent<UILabel>().text = string.Empty;

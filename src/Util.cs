@@ -124,10 +124,10 @@ namespace MELNERIO
 		/// <summary>The grey that dims what may not be picked.</summary>
 		public static readonly Color DimColor = Color.gray;
 
-		/// <summary>The enum member named str (a toggle named after an Item.EPART member, say).</summary>
+		/// <summary>The enum member named str, in any case (a toggle named after an Item.EPART member, say).</summary>
 		public static T StrToEnum<T>(string str)
 		{
-			return (T)Enum.Parse(typeof(T), str);
+			return (T)Enum.Parse(typeof(T), str, true);
 		}
 
 		/// <summary>True when value lies outside min..max (both ends allowed).</summary>

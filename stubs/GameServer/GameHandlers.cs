@@ -18,6 +18,14 @@ namespace ServerStandIn
 		{
 			{ "pjcharget", PjCharGet },
 			{ "sceneswitch", SceneSwitch },
+			{ "sellEquipment", SellEquipment },
+			{ "sellItem", SellItem },
+			{ "charequipupdate", CharEquipUpdate },
+			{ "buyEquipRecipe", BuyEquipRecipe },
+			{ "reinforceEquipment", ReinforceEquipment },
+			{ "enchantEquipment", EnchantEquipment },
+			{ "breakEquipment", BreakEquipment },
+			{ "craftEquipment", CraftEquipment },
 		};
 
 		/// <summary>
