@@ -1,7 +1,6 @@
 // Stand-in for the game's servers: the player's items and equipment (selling, wearing, managing, crafting).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MELNERIO;
 using Newtonsoft.Json.Linq;
@@ -110,7 +109,7 @@ namespace ServerStandIn
 			JObject equip = Equipment(req, (ulong)req.Params["ISN"]);
 			string grade = Row("Equipment", (int)equip["ID"])["Grade"];
 			int level = (int)equip["ReinforceLv"] + 1;
-			List<Dictionary<string, string>> rows = Table("EquipReinforce").Where(r => r["Grade"] == grade).OrderBy(r => int.Parse(r["Level"])).ToList();
+			List<Dictionary<string, string>> rows = Tables.Rows("EquipReinforce").Where(r => r["Grade"] == grade).OrderBy(r => int.Parse(r["Level"])).ToList();
 			if (rows.Count == 0 || int.Parse(rows.Last()["Level"]) < level)
 				throw new GameError((int)MELNERIOError.CODE.INVALID_EQUIP_RECIPE);
 			int gold = int.Parse(rows.Last(r => int.Parse(r["Level"]) <= level)["Gold"]);
@@ -129,7 +128,7 @@ namespace ServerStandIn
 		{
 			JObject equip = Equipment(req, (ulong)req.Params["ISN"]);
 			int scrollID = (int)req.Params["ScrollID"];
-			Dictionary<string, string> enchant = Table("EquipEnchant").FirstOrDefault(r => r["ScrollID"] == scrollID.ToString());
+			Dictionary<string, string> enchant = Tables.Rows("EquipEnchant").FirstOrDefault(r => r["ScrollID"] == scrollID.ToString());
 			if (enchant == null)
 				throw new GameError((int)MELNERIOError.CODE.INVALID_EQUIP_RECIPE);
 			JArray spent = new JArray(Spent(2, scrollID, 1), Spent(3, int.Parse(enchant["StoneID"]), int.Parse(enchant["StoneCnt"])));
@@ -310,22 +309,10 @@ namespace ServerStandIn
 
 		private static Dictionary<string, string> Row(string table, int id)
 		{
-			Dictionary<string, string> row = Table(table).FirstOrDefault(r => r["ID"] == id.ToString());
+			Dictionary<string, string> row = Tables.Rows(table).FirstOrDefault(r => r["ID"] == id.ToString());
 			if (row == null)
 				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
 			return row;
-		}
-
-		/// <summary>
-		/// A client table (Resources/Table/name.txt): one row a line by its header's column names.
-		/// </summary>
-		private static List<Dictionary<string, string>> Table(string name)
-		{
-			string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Table", name + ".txt"))
-				.Where(l => l.Length > 0 && l[0] != '#').ToArray();
-			string[] header = lines[0].Split('\t');
-			return lines.Skip(1).Select(l => l.Split('\t')).Select(cells => header.Select((h, i) => new { h, v = i < cells.Length ? cells[i] : string.Empty })
-				.ToDictionary(p => p.h, p => p.v)).ToList();
 		}
 	}
 }
