@@ -50,6 +50,8 @@ namespace MELNERIO
 			foreach (KeyValuePair<int, GameObject> slot in UI.GetUIChildList<GameObject>(GetPart<GameObject>(PART.EQUIPMENT)))
 			{
 				_equipItems[slot.Key] = ResourceLoader.CreatePrefab("RenewalPrefab/EquipItem", slot.Value.transform).GetComponent<EquipItem>();
+				Item.EPART part = (Item.EPART)slot.Key;
+				UIEventListener.Get(slot.Value).onClick = go => OpenEquipManagement(part);
 			}
 			_gradeOriginPos = GetPart<Transform>(PART.GRADE).localPosition;
 			EventDelegate.Add(GetPart<UIButton>(PART.PREV).onClick, () => MoveHero(-1));
@@ -76,6 +78,17 @@ namespace MELNERIO
 		public void SetViewData(SelfInfo.Character hero, Dictionary<ulong, SelfInfo.Character> heroInven, bool bShowButton)
 		{
 			SetViewData(hero, new List<SelfInfo.Character>(heroInven.Values), bShowButton);
+		}
+
+		/// <summary>
+		/// The hero's equipment of the part to choose from (on the PopupManager's stack).
+		/// </summary>
+		private void OpenEquipManagement(Item.EPART part)
+		{
+			ulong isn = _hero.GetEquipISN(part);
+			GameObject popup = Util.CreatePrefabOnUI("RenewalPrefab/PopupCharEquipManagement", true);
+			MonoSingleton<PopupManager>.Instance.OpenPopup(popup);
+			popup.GetComponent<PopupCharEquipManagement>().Initialize(_hero.CSN, isn, part, isn == 0 ? EEQUIP_ACTION.EQUIP : EEQUIP_ACTION.CHANGE);
 		}
 
 		/// <summary>
