@@ -673,7 +673,7 @@ namespace MELNERIO
                 // whole key, replacing it. The cast throws if the item is not an EquipRecipe.
                 if ( ((BaseData.EquipRecipe)recipeItem).Type == 1)
                 {
-                    dungeonKey.ActID = 4;
+                    dungeonKey = new BaseData.PvEDungeon.Key(4, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
                 }
 
                 int selRecipeIndex = -1;

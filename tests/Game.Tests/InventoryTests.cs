@@ -80,6 +80,13 @@ namespace Game.Tests
 			Assert.Contains("Name \"Iron Sword\"", info);
 			Assert.Contains("Text \"[BDB76B]Attack [FFA500]+42\"", info);
 			Assert.Contains("[UISprite light_2]", info);
+
+			// A material's info (ore, which only dungeons drop): its count and description.
+			Commands.Run("click 4/20_12");
+			info = Commands.Run("tree " + Info);
+			Assert.Contains("Name \"Iron Ore\"", info);
+			Assert.Contains("Quantity \"X12\"", info);
+			Assert.Contains("Desc1 \"Raw ore from the mines.\"", info);
 		}
 
 		[Fact]
@@ -130,6 +137,24 @@ namespace Game.Tests
 			Assert.DoesNotContain(ServerItems(), item => (ulong)item["ISN"] == 103);
 			Assert.DoesNotContain("103", ShownRows());
 			Assert.Contains("01_Gold \"15,080\"", Commands.Run("tree UIParentTrans/FixedUI"));
+		}
+
+		[Fact]
+		public void SellingAPieceAHeroWearsTakesItOffTheHeroFirst()
+		{
+			OpenInventory();
+
+			Commands.Run("click 1/104");
+			Commands.Run("click InventoryItemInfo/Btns/Sell");
+			Commands.Run("click MessagePopup/03_Yes");
+			Assert.Contains("This item is equipped. Sell it anyway?", Commands.Run("tree MessagePopup"));
+			Commands.Run("click MessagePopup/03_Yes");
+			Commands.Run("wait 0.5");
+
+			Assert.Equal(new[] { "charequipupdate", "sellEquipment" }, TestServer.Server.State.Requests.Select(r => r.Type).Skip(2));
+			Assert.Equal(0UL, SelfInfo.Instance.GetCharFromCharInven(4).GetEquipISN(Item.EPART.ACCESSORY));
+			Assert.Null(SelfInfo.Instance.ItemInven.GetEquipment(104));
+			Assert.Equal(15150, ServerGold());
 		}
 
 		[Fact]
