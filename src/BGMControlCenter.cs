@@ -115,6 +115,10 @@ namespace MELNERIO
 
         IEnumerator MusicTransitionSequence()
         {
+            // A coroutine runs at once up to its first yield: without this one, a track that starts
+            // at once would end the sequence before SetMusic keeps it in currentCoroutine, and every
+            // later SetMusic would wait for a sequence that has ended.
+            yield return null;
 			if (source.isPlaying) {
 				// Falls by originVolume per second: from the Awake value of 0.3 that takes about
 				// 0.3 seconds.

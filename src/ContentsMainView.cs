@@ -8,7 +8,7 @@ namespace MELNERIO
 	/// SelfInfo, and a button for each screen, named after the screen's ViewNo without the leading
 	/// k (as its prefab is), that opens it.
 	/// </summary>
-	public class ContentsMainView : ContentsViewBase
+	public partial class ContentsMainView : ContentsViewBase
 	{
 		private enum PART
 		{
@@ -24,7 +24,10 @@ namespace MELNERIO
 		{
 			foreach (Transform button in GetPart<Transform>(PART.SCREENS))
 			{
-				ViewNo viewNo = (ViewNo)Enum.Parse(typeof(ViewNo), "k" + button.name);
+				// A button named after no screen opens what its own layout binds it to.
+				ViewNo viewNo;
+				if (!Enum.TryParse("k" + button.name, out viewNo))
+					continue;
 				EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => OpenScreen(viewNo));
 			}
 		}

@@ -43,6 +43,7 @@ namespace MELNERIO
 			switch (curScene)
 			{
 			case SceneList.Logo:
+				new GameCenterManager().InitializeGameCenter();
 				Util.RunCoroutine(ChangeSceneAfter(LOGO_TIME, SceneList.Login));
 				break;
 			case SceneList.Login:
@@ -50,8 +51,14 @@ namespace MELNERIO
 				LoginHTTPBridge bridge = MonoSingleton<LoginHTTPBridge>.Instance;
 				UnityEngine.Object.DontDestroyOnLoad(bridge.gameObject);
 				GameObject loginMenu = Util.CreatePrefabOnUI("UIPrefab/LoginMenu", true);
-				EventDelegate.Add(loginMenu.transform.Find("GuestLogin").GetComponent<UIButton>().onClick,
-					() => bridge.SendOAuthRequest(LoginHTTPBridge.OAUTH_TYPE.GUEST));
+				BGMControlCenter.Instance.SetMusic(BGMControlCenter.INTRO);
+				// A button for each sign-in kind, named after it: GuestLogin, FacebookLogin, ParanoidjoyLogin, GoogleLogin.
+				foreach (LoginHTTPBridge.OAUTH_TYPE kind in Enum.GetValues(typeof(LoginHTTPBridge.OAUTH_TYPE)))
+				{
+					Transform button = loginMenu.transform.Find(kind.ToString().Substring(0, 1) + kind.ToString().Substring(1).ToLower() + "Login");
+					if (button != null)
+						EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => bridge.SendOAuthRequest(kind));
+				}
 				break;
 			case SceneList.StartUp:
 				// The lobby's data comes with its scene switch, then the lobby opens. NetHandler keeps
@@ -61,6 +68,7 @@ namespace MELNERIO
 				break;
 			case SceneList.Lobby:
 				Util.CreatePrefabOnUI("UIPrefab/BackButton", true);
+				BGMControlCenter.Instance.SetMusic(BGMControlCenter.LOBBY_DAYTIME);
 				// The main screen opens when no view is asked for.
 				if (_nextView == ViewNo.kNone)
 				{

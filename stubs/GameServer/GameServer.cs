@@ -130,7 +130,9 @@ namespace ServerStandIn
 			switch (server)
 			{
 				case "login":
-					Send(ctx, Login(name, ctx.Request.QueryString["udid"]), false);
+					// A fault set for a sign-in page is answered as the page's error, by its code's name.
+					int loginFault = NextFault(name);
+					Send(ctx, loginFault != 0 ? "Error: " + (MELNERIOError.CODE)loginFault : LoginPages.Answer(State, name, ctx.Request.QueryString), false);
 					break;
 				case "game":
 				case "coupon":
@@ -147,28 +149,6 @@ namespace ServerStandIn
 					ctx.Response.StatusCode = 404;
 					break;
 			}
-		}
-
-		/// <summary>
-		/// The sign-in pages: their body is what the page hands the client's web view callback.
-		/// </summary>
-		private string Login(string name, string udid)
-		{
-			if (name == "logout")
-			{
-				State.Tickets.Clear();
-				State.Sessions.Clear();
-				return "Logout";
-			}
-			if (name != "auth/guest")
-				return "Error: Sign-in with this service is not available here.";
-
-			State.SeenUdids.Add(udid);
-			if (State.PlayerUdid == null)
-				State.PlayerUdid = udid;
-			string ticket = Guid.NewGuid().ToString("N");
-			State.Tickets[ticket] = udid;
-			return ticket;
 		}
 
 		private string Game(HttpListenerContext ctx, string type, JObject param)

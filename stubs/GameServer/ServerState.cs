@@ -10,7 +10,7 @@ namespace ServerStandIn
 	/// device that owns it, the login tickets and sessions handed out, the coupons, and a log of
 	/// what the client asked.
 	/// </summary>
-	public class ServerState
+	public partial class ServerState
 	{
 		public class Session
 		{

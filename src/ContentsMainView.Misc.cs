@@ -1,0 +1,14 @@
+namespace MELNERIO
+{
+	/// <summary>
+	/// The main screen's buttons for popups (the settings, the guide book), which their layout binds
+	/// to these methods by name.
+	/// </summary>
+	public partial class ContentsMainView
+	{
+		private void OpenSetupPopup()
+		{
+			MonoSingleton<UIManager>.Instance.OpenSetupPopup();
+		}
+	}
+}
