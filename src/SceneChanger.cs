@@ -68,6 +68,7 @@ namespace MELNERIO
 				break;
 			case SceneList.Lobby:
 				Util.CreatePrefabOnUI("UIPrefab/BackButton", true);
+				Util.CreatePrefabOnUI("UIPrefab/FixedUI", true).GetComponent<FixedUI>().UpdateUIData();
 				BGMControlCenter.Instance.SetMusic(BGMControlCenter.LOBBY_DAYTIME);
 				// The main screen opens when no view is asked for.
 				if (_nextView == ViewNo.kNone)
