@@ -10,5 +10,10 @@ namespace MELNERIO
 		{
 			MonoSingleton<UIManager>.Instance.OpenSetupPopup();
 		}
+
+		private void OpenGuideBook()
+		{
+			PopupBase.GetPopup(PopupUINo.kGuideBookPopup).OpenDefaultPopup();
+		}
 	}
 }

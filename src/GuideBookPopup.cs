@@ -6,7 +6,7 @@ namespace MELNERIO
 	/// <summary>
 	/// 소개 팝업
 	/// </summary>
-	public class GuideBookPopup : PopupBase
+	public partial class GuideBookPopup : PopupBase
 	{
 		/// <summary>
 		/// The list entry selected by default. SetTipPage sets _dataKey to this value.

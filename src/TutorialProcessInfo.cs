@@ -62,7 +62,7 @@ namespace MELNERIO
 
 		public bool IsClearTutorial(TutorialFlag flag)
 		{
-			return _clearedTutorials.Contains(flag);
+			return _clearedTutorials.Contains(flag) || DGWPlayerPrefs.GetInt("Tutorial_" + flag, 0) == 1;
 		}
 
 		/// <summary>
@@ -81,6 +81,12 @@ namespace MELNERIO
 		public void StartTutorial(SpeechFlag speech, EventDelegate onEnd)
 		{
 			_playedSpeeches.Add(speech);
+			// A speech named after a tutorial (kGuideBookComplete ...) completes it, kept on the device.
+			TutorialFlag flag;
+			if (System.Enum.TryParse(speech.ToString(), out flag))
+			{
+				DGWPlayerPrefs.SetInt("Tutorial_" + flag, 1);
+			}
 			onEnd.Execute();
 		}
 	}

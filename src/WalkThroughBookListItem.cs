@@ -68,7 +68,8 @@ namespace MELNERIO
 			if(isActive)
 			{
 				_contentDesc.text	= _data.GetDesc;
-				PopupBase.GetPopup<GuideBookPopup>(PopupUINo.kGuideBookPopup).SetDataKey(_data.GetName);
+				// The row's name is its entry's key, which the book compares to choose a row again.
+				PopupBase.GetPopup<GuideBookPopup>(PopupUINo.kGuideBookPopup).SetDataKey(name);
 				
 			}
 		}

@@ -96,6 +96,9 @@ public class UIToggle : MonoBehaviour
 	public bool startsActive;
 	public bool optionCanBeNone;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
+	/// <summary>NGUI's older way to hear a change: functionName(bool) is sent to eventReceiver.</summary>
+	public GameObject eventReceiver;
+	public string functionName = "OnActivate";
 	bool mIsActive = true;
 	bool mStarted;
 
@@ -118,7 +121,8 @@ public class UIToggle : MonoBehaviour
 		if (mStarted) return;
 		mIsActive = !startsActive;
 		mStarted = true;
-		Set(startsActive, false);
+		// As NGUI does, the starting state is announced like a change.
+		Set(startsActive, true);
 	}
 
 	protected virtual void OnClick()
@@ -140,6 +144,8 @@ public class UIToggle : MonoBehaviour
 			current = this;
 			try { EventDelegate.Execute(onChange); }
 			finally { current = null; }
+			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+				eventReceiver.SendMessage(functionName, mIsActive, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
