@@ -18,6 +18,11 @@ namespace ServerStandIn
 		{
 			{ "pjcharget", PjCharGet },
 			{ "sceneswitch", SceneSwitch },
+			{ "event/list", EventList },
+			{ "event/halloween/info", StepEventInfo },
+			{ "event/halloween/run", StepEventDraw },
+			{ "event/halloween/receiveReward", StepEventReward },
+			{ "currentShopSaleList", ShopSaleList },
 		};
 
 		/// <summary>
