@@ -140,6 +140,9 @@ namespace MELNERIO
 			public long[] Goal = new long[0];
 			/// <summary>The social achievement id of each level ("none" for none).</summary>
 			public string[] GooglePlayID = new string[0];
+			/// <summary>What reaching a level gives, and how much for each level.</summary>
+			public REWARD RewardType;
+			public int[] RewardQty = new int[0];
 		}
 
 		public class DailyMission

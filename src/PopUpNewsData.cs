@@ -442,8 +442,9 @@ namespace MELNERIO
 			}
 			list.Sort(delegate(SingleNews n1, SingleNews n2)
 			{
-				// Compares the showTime strings, negated so the greater text comes first.
-				return -n1.showTime.CompareTo(n2.showTime);
+				// Compares the showTimes as times (their text, month first, does not sort by time),
+				// negated so the latest comes first.
+				return -Convert.ToDateTime(n1.showTime).CompareTo(Convert.ToDateTime(n2.showTime));
 			});
 			return list;
 		}
@@ -485,7 +486,7 @@ namespace MELNERIO
 
 		/// <summary>
 		/// AddNews and AddNewsAt call this only when Count &gt;= MaxMessageNum, so list[0] exists
-		/// there. It removes the entry with the smallest showTime text.
+		/// there. It removes the entry with the earliest showTime.
 		/// </summary>
 		public void RemoveLastNews()
 		{
@@ -501,7 +502,7 @@ namespace MELNERIO
 			}
 			list.Sort(delegate(SingleNews n1, SingleNews n2)
 			{
-				return n1.showTime.CompareTo(n2.showTime);
+				return Convert.ToDateTime(n1.showTime).CompareTo(Convert.ToDateTime(n2.showTime));
 			});
 			RemoveNews(list[0].idx);
 		}

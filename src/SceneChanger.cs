@@ -70,6 +70,9 @@ namespace MELNERIO
 				Util.CreatePrefabOnUI("UIPrefab/BackButton", true);
 				Util.CreatePrefabOnUI("UIPrefab/FixedUI", true).GetComponent<FixedUI>().UpdateUIData();
 				BGMControlCenter.Instance.SetMusic(BGMControlCenter.LOBBY_DAYTIME);
+				// The news kept on the device, shown as banners while the lobby is open.
+				MonoSingleton<PopUpNewsData>.Instance.Load();
+				MonoSingleton<PopUpNewsData>.Instance.OnShowNewsRoutine();
 				// The main screen opens when no view is asked for.
 				if (_nextView == ViewNo.kNone)
 				{

@@ -23,6 +23,7 @@ namespace ServerStandIn
 			{ "event/halloween/run", StepEventDraw },
 			{ "event/halloween/receiveReward", StepEventReward },
 			{ "currentShopSaleList", ShopSaleList },
+			{ "achievementReward", AchievementReward },
 		};
 
 		/// <summary>
