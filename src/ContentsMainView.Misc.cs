@@ -1,7 +1,7 @@
 namespace MELNERIO
 {
 	/// <summary>
-	/// The main screen's buttons for popups (the settings, the achievements, the guide book), which their layout binds
+	/// The main screen's buttons for popups (the settings, the achievements, the guide book, the ads), which their layout binds
 	/// to these methods by name.
 	/// </summary>
 	public partial class ContentsMainView
@@ -14,6 +14,11 @@ namespace MELNERIO
 		private void OpenAchievement()
 		{
 			PopupManager.Instance.OpenPopup(Util.CreatePopup("Prefab/PopupAchievement", MonoSingleton<UIManager>.Instance.UIParentTrans.transform, UnityEngine.Vector3.zero));
+		}
+
+		private void OpenAdvertisingPopup()
+		{
+			PopupBase.GetPopup(PopupUINo.kAdvertisingPopup).OpenDefaultPopup();
 		}
 
 		private void OpenGuideBook()

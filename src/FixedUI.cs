@@ -9,7 +9,7 @@ namespace MELNERIO
 	/// honour points, the action points or, in ticket mode, the tickets of one kind, and the mark
 	/// of new mail.
 	/// </summary>
-	public class FixedUI : MonoSingleton<FixedUI>
+	public partial class FixedUI : MonoSingleton<FixedUI>
 	{
 		public enum InfoType
 		{

@@ -18,11 +18,16 @@ namespace MELNERIO
 			public System.DateTime FireTime;
 		}
 
-		private readonly Dictionary<int, PushAlarm> _alarms = new Dictionary<int, PushAlarm>();
+		/// <summary>The device's, so they outlive the scene.</summary>
+		private static readonly Dictionary<int, PushAlarm> _alarms = new Dictionary<int, PushAlarm>();
 
-		/// <summary>Schedules (or reschedules) the reminder of this id and returns the id.</summary>
+		private static int _lastPushID;
+
+		/// <summary>Schedules (or reschedules) the reminder of this id and returns the id; id 0 asks for a new one.</summary>
 		public int AddPushAlarm(string title, string message, int delayMilliseconds, int pushID)
 		{
+			if (pushID == 0)
+				pushID = ++_lastPushID;
 			_alarms[pushID] = new PushAlarm { Title = title, Message = message, FireTime = System.DateTime.UtcNow.AddMilliseconds(delayMilliseconds) };
 			Debug.Log("LocalPushManager: reminder " + pushID + " in " + delayMilliseconds + " ms: " + title);
 			return pushID;

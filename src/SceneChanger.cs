@@ -44,6 +44,8 @@ namespace MELNERIO
 			{
 			case SceneList.Logo:
 				new GameCenterManager().InitializeGameCenter();
+				// The ad helper outlives the scenes (its own Awake keeps it).
+				new GameObject("VungleHelper").AddComponent<VungleHelper>().VungleInit();
 				Util.RunCoroutine(ChangeSceneAfter(LOGO_TIME, SceneList.Login));
 				break;
 			case SceneList.Login:
@@ -64,6 +66,8 @@ namespace MELNERIO
 				// The lobby's data comes with its scene switch, then the lobby opens. NetHandler keeps
 				// what it was sent for the switches after.
 				UnityEngine.Object.DontDestroyOnLoad(MonoSingleton<NetHandler>.Instance.gameObject);
+				// The tickets the switch gives are kept for the lobby and the battles.
+				UnityEngine.Object.DontDestroyOnLoad(MonoSingleton<DungeonTicketManager>.Instance.gameObject);
 				MonoSingleton<NetHandler>.Instance.SendViewChangeMessage(res => ChangeScene(SceneList.Lobby, ViewNo.kNone), REQUEST_KEY.LOBBY);
 				break;
 			case SceneList.Lobby:

@@ -24,6 +24,7 @@ namespace ServerStandIn
 			{ "event/halloween/receiveReward", StepEventReward },
 			{ "currentShopSaleList", ShopSaleList },
 			{ "achievementReward", AchievementReward },
+			{ "endPPV", EndPPV },
 		};
 
 		/// <summary>

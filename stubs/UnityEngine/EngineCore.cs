@@ -435,6 +435,12 @@ namespace UnityEngine
             SceneManager.ProcessPendingLoads();
         }
 
+        internal static void ApplicationPause(bool paused)
+        {
+            foreach (var b in behaviours.ToArray())
+                if (!b.m_Destroyed && b.m_Life.OnApplicationPause != null) SafeCall(b, b.m_Life.OnApplicationPause, new object[] { paused });
+        }
+
         internal static void ApplicationQuit()
         {
             foreach (var b in behaviours.ToArray())

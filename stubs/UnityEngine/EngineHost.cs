@@ -85,6 +85,8 @@ namespace UnityEngine
             while (done + frameTime * 0.5f < seconds && !EngineCore.quitRequested);
         }
 
+        // The device sends the app to the background (paused) or brings it back: OnApplicationPause on every behaviour.
+        public static void Pause(bool paused) => EngineCore.ApplicationPause(paused);
         public static void PressKey(KeyCode key) => Input.QueuePress(key);
         public static void SetMouse(Vector3 position, bool buttonDown) => Input.SetMouse(position, buttonDown);
     }

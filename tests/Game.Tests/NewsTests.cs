@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using MELNERIO;
 using Player;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
