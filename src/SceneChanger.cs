@@ -61,6 +61,19 @@ namespace MELNERIO
 					if (button != null)
 						EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => bridge.SendOAuthRequest(kind));
 				}
+				// A new player (or a new version) first sees the intro while the game's data loads;
+				// its skip and back buttons go on to the sign-in menu.
+				if (DGWPlayerPrefs.GetString("AppVersion", string.Empty) != DeviceController.GetAppVersion())
+				{
+					loginMenu.SetActive(false);
+					DownloadCutScene intro = Util.CreatePrefabOnUI("UIPrefab/DownloadCutScene", true).GetComponent<DownloadCutScene>();
+					intro.Initialize(() =>
+					{
+						UnityEngine.Object.Destroy(intro.gameObject);
+						loginMenu.SetActive(true);
+					});
+					Util.RunCoroutine(LoadDuringIntro(intro));
+				}
 				break;
 			case SceneList.StartUp:
 				// The lobby's data comes with its scene switch, then the lobby opens. NetHandler keeps
@@ -91,6 +104,15 @@ namespace MELNERIO
 				_nextView = ViewNo.kNone;
 				ContentsViewBase.GetView(view).OpenView();
 			}
+		}
+
+		private static IEnumerator LoadDuringIntro(DownloadCutScene intro)
+		{
+			yield return null;
+			BaseData tables = Singleton<BaseData>.Instance;
+			ShopData shop = Singleton<ShopData>.Instance;
+			yield return null;
+			intro.LoadEnd();
 		}
 
 		private static IEnumerator ChangeSceneAfter(float seconds, SceneList scene)

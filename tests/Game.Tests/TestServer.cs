@@ -32,7 +32,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The seeded server, and the game started afresh (own data folder) in the given scenes.
+		/// The seeded server, and the game started afresh (own data folder, past the intro) in the given scenes.
 		/// </summary>
 		public static void BootClient(params string[] scenes)
 		{
@@ -40,6 +40,8 @@ namespace Game.Tests
 			EngineHost.Reset();
 			EngineHost.DataPath = Path.Combine(Overlay, "data-" + Guid.NewGuid().ToString("N"));
 			EngineHost.ResourceOverlays.Add(Overlay);
+			// This device has seen the intro of this version (a test of the intro deletes the key).
+			PlayerPrefs.SetString("AppVersion", Application.version);
 			Commands.Boot(scenes.Length > 0 ? scenes : null);
 		}
 	}
