@@ -50,6 +50,13 @@ namespace ServerStandIn
 			{ "guild/greeting", GuildGreeting },
 			{ "guild/modifyIntro", ModifyGuildIntro },
 			{ "guild/visitGuild", VisitGuild },
+			{ "event/list", EventList },
+			{ "event/halloween/info", StepEventInfo },
+			{ "event/halloween/run", StepEventDraw },
+			{ "event/halloween/receiveReward", StepEventReward },
+			{ "currentShopSaleList", ShopSaleList },
+			{ "achievementReward", AchievementReward },
+			{ "endPPV", EndPPV },
 		};
 
 		/// <summary>
