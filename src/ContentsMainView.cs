@@ -18,7 +18,6 @@ namespace MELNERIO
 			DIAMOND = 4,
 			HONOR_POINT = 5,
 			SCREENS = 6,
-			COUPON = 7,
 		}
 
 		protected override void OnInitialize()
@@ -31,8 +30,6 @@ namespace MELNERIO
 					continue;
 				EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => OpenScreen(viewNo));
 			}
-			// The coupon's place is the settings popup; until that is in the build, it opens from here.
-			EventDelegate.Add(GetPart<UIButton>(PART.COUPON).onClick, () => PopupBase.GetPopup(PopupUINo.kCouponInputPopup).OpenDefaultPopup());
 		}
 
 		public override void OpenView()

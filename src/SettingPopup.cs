@@ -20,7 +20,8 @@ namespace MELNERIO
 			Logout,
 			LinkFacebook,
 			LinkGoogle,
-			Close = 10,
+			Coupon,
+			Close,
 		}
 
 		private void Awake()
@@ -51,6 +52,7 @@ namespace MELNERIO
 			parts[(int)Parts.LinkGoogle].SetActive(isGuest);
 			EventDelegate.Add(parts[(int)Parts.LinkFacebook].GetComponent<UIButton>().onClick, () => bridge.SendOAuthRequest(LoginHTTPBridge.OAUTH_TYPE.FACEBOOK, true));
 			EventDelegate.Add(parts[(int)Parts.LinkGoogle].GetComponent<UIButton>().onClick, () => bridge.SendOAuthRequest(LoginHTTPBridge.OAUTH_TYPE.GOOGLE, true));
+			EventDelegate.Add(parts[(int)Parts.Coupon].GetComponent<UIButton>().onClick, () => PopupBase.GetPopup(PopupUINo.kCouponInputPopup).OpenDefaultPopup());
 			EventDelegate.Add(parts[(int)Parts.Close].GetComponent<UIButton>().onClick, () => PopupManager.Instance.ClosePopup(gameObject));
 		}
 

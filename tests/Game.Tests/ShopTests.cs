@@ -176,7 +176,8 @@ namespace Game.Tests
 		public void ASeededCouponGivesItsRewardOnceAndAnEmptyCodeCannotBeSent()
 		{
 			SignInTests.SignInAsGuest();
-			Commands.Run("click ContentsMainView/07_Coupon");
+			Commands.Run("click 06_Screens/Settings");
+			Commands.Run("click SettingPopup/09_Coupon");
 			Assert.StartsWith("error: disabled", Commands.Run("click CouponInputPopup/02_OK"));
 
 			Commands.Run("type CouponInputPopup/01_Code WELCOME-2024");
