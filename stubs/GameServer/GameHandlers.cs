@@ -57,6 +57,14 @@ namespace ServerStandIn
 			{ "currentShopSaleList", ShopSaleList },
 			{ "achievementReward", AchievementReward },
 			{ "endPPV", EndPPV },
+			{ "sellEquipment", SellEquipment },
+			{ "sellItem", SellItem },
+			{ "charequipupdate", CharEquipUpdate },
+			{ "buyEquipRecipe", BuyEquipRecipe },
+			{ "reinforceEquipment", ReinforceEquipment },
+			{ "enchantEquipment", EnchantEquipment },
+			{ "breakEquipment", BreakEquipment },
+			{ "craftEquipment", CraftEquipment },
 		};
 
 		/// <summary>
