@@ -8,7 +8,7 @@ namespace MELNERIO
 	/// SelfInfo, and a button for each screen, named after the screen's ViewNo without the leading
 	/// k (as its prefab is), that opens it.
 	/// </summary>
-	public class ContentsMainView : ContentsViewBase
+	public partial class ContentsMainView : ContentsViewBase
 	{
 		private enum PART
 		{
@@ -18,18 +18,18 @@ namespace MELNERIO
 			DIAMOND = 4,
 			HONOR_POINT = 5,
 			SCREENS = 6,
-			COUPON = 7,
 		}
 
 		protected override void OnInitialize()
 		{
 			foreach (Transform button in GetPart<Transform>(PART.SCREENS))
 			{
-				ViewNo viewNo = (ViewNo)Enum.Parse(typeof(ViewNo), "k" + button.name);
+				// A button named after no screen opens what its own layout binds it to.
+				ViewNo viewNo;
+				if (!Enum.TryParse("k" + button.name, out viewNo))
+					continue;
 				EventDelegate.Add(button.GetComponent<UIButton>().onClick, () => OpenScreen(viewNo));
 			}
-			// The coupon's place is the settings popup; until that is in the build, it opens from here.
-			EventDelegate.Add(GetPart<UIButton>(PART.COUPON).onClick, () => PopupBase.GetPopup(PopupUINo.kCouponInputPopup).OpenDefaultPopup());
 		}
 
 		public override void OpenView()

@@ -137,19 +137,20 @@ namespace Game.Tests
 
 			Click("BattleReadyView/21_AttackUp");
 
-			Assert.Contains("01_Gold \"10,000\"", Tree("UIParentTrans/FixedUI"));
+			// The seeded battle-item event takes 1,000 off the 5,000 of a boost in this act.
+			Assert.Contains("01_Gold \"11,000\"", Tree("UIParentTrans/FixedUI"));
 			Assert.Contains("On [UISprite boost_on]", Tree("BattleReadyView/21_AttackUp"));
 			AssertEntered("pvestart", PanelBattle.GameMode.Adventure);
 			Assert.True((bool)Player["Battle"]["IsATTUpItemUsed"]);
-			Assert.Equal(10000, (long)TestServer.Server.State.User["Gold"]);
-			Assert.Equal(10000, SelfInfo.Instance.UserInfo.Gold);
+			Assert.Equal(11000, (long)TestServer.Server.State.User["Gold"]);
+			Assert.Equal(11000, SelfInfo.Instance.UserInfo.Gold);
 		}
 
 		[Fact]
 		public void ABoostThePendingGoldCannotPayIsRefusedByTheScreen()
 		{
 			OpenReady("AdventureMapView", "0_0_0");
-			SelfInfo.Instance.UserInfo.Gold = 8000;
+			SelfInfo.Instance.UserInfo.Gold = 7000;
 
 			Click("BattleReadyView/21_AttackUp");
 			Click("BattleReadyView/22_DefenseUp");
