@@ -93,8 +93,10 @@ namespace ServerStandIn
 			int count = (int)req.Params["BuyCount"];
 			Dictionary<string, string> recipe = Row("EquipRecipe", id);
 			int price = int.Parse(recipe["Diamond"]) * count;
-			if (recipe["Type"] == "1" || count <= 0 || (int)req.State.User["Diamond"] < price)
+			if (recipe["Type"] == "1" || count <= 0)
 				throw new GameError((int)MELNERIOError.CODE.INVALID_EQUIP_RECIPE);
+			if ((int)req.State.User["Diamond"] < price)
+				throw new GameError((int)MELNERIOError.CODE.NOT_ENOUGH_DIAMOND);
 			req.State.User["Diamond"] = (int)req.State.User["Diamond"] - price;
 			AddStack(req, EQUIP_RECIPE, id, count);
 			return new JObject { { "DeltaDiamond", -price }, { "ID", id }, { "Cnt", count } };
