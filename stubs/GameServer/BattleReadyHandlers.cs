@@ -69,7 +69,9 @@ namespace ServerStandIn
 					diamonds = Tables.Int(honor, "HonorDungeonDia");
 				}
 			}
-			int gold = BoostGold * new[] { "IsATTUpItemUsed", "IsDEFUpItemUsed", "IsFriendTurnItemUsed" }.Count(name => (bool?)p[name] == true);
+			int gold = ((bool?)p["IsATTUpItemUsed"] == true ? BoostCost(player, key, 1) : 0)
+				+ ((bool?)p["IsDEFUpItemUsed"] == true ? BoostCost(player, key, 2) : 0)
+				+ ((bool?)p["IsFriendTurnItemUsed"] == true ? BoostGold : 0);
 
 			Require((int)user["TotalAP"] >= ap, MELNERIOError.CODE.NOT_ENOUGH_AP);
 			Require(ticket == null || TicketCount(player, ticket) >= tickets, MELNERIOError.CODE.NOT_ENOUGH_TICKET);
@@ -266,6 +268,24 @@ namespace ServerStandIn
 				battles.Add(new JObject { { "Drops", drops }, { "CharPieces", pieces } });
 			}
 			return new JObject { { "PvEInfo", GrantStage(player, key, rounds, battles) }, { "OrbInfo", orbs } };
+		}
+
+		/// <summary>
+		/// A boost's gold at the stage: BoostGold less the operators' battle-item events (AdminEvents
+		/// "8") whose Stage covers it (-1: any) and whose BattleItem is the boost's (1 attack, 2
+		/// defence) or 0 (all), as the client's AdminEvent reckons the price it shows.
+		/// </summary>
+		private static int BoostCost(JObject player, string key, int item)
+		{
+			string[] stage = key.Split('_');
+			int cost = BoostGold;
+			foreach (JToken e in player["Login"]?["AdminEvents"]?["8"] ?? new JArray())
+			{
+				string[] covered = ((string)e["Stage"]).Split('_');
+				if (Enumerable.Range(0, 3).All(i => covered[i] == "-1" || covered[i] == stage[i]) && ((int)e["BattleItem"] <= 0 || (int)e["BattleItem"] == item))
+					cost -= (int)e["Value"];
+			}
+			return cost;
 		}
 
 		/// <summary>The random battle item (IsSpecial false): one of the BattleItem table for its gold. {DeltaGold, IsSpecial, ItemID}.</summary>

@@ -163,9 +163,12 @@ namespace Game.Tests
 
 			string tree = PlayToResult();
 			long gold = SelfInfo.Instance.UserInfo.Gold;
+			long exp = SelfInfo.Instance.UserInfo.EXP;
 			Assert.Contains("07_Title \"Victory\"", tree);
+			Assert.Contains("02_Exp \"340 > " + Util.GetNumberStr(exp) + "\"", tree);
 			Assert.Contains("03_Gold \"15,000 > " + Util.GetNumberStr(gold) + "\"", tree);
-			Assert.True(gold > 15000);
+			Assert.True(exp > 340);
+			Assert.Equal((long)TestServer.Server.State.User["Gold"], gold);
 			Assert.True((bool)EndRequest(endRequest)["IsWin"]);
 			BackToLobby(Util.GetNumberStr(gold));
 		}
