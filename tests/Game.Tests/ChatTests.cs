@@ -14,11 +14,6 @@ namespace Game.Tests
 	public class ChatTests
 	{
 		private const string Popup = "ChattingPopup/ChattingPopup/";
-		/// <summary>
-		/// Chat (and so the chat popups) needs EquipPopup, which is not in the build yet; with them
-		/// in, these tests pass.
-		/// </summary>
-		private const string NeedsPopup = "the chat popups are out of the build until EquipPopup comes in";
 
 		/// <summary>
 		/// Signed in, with the chat popup open; the waiting lets the popup forget the lines an
@@ -71,7 +66,7 @@ namespace Game.Tests
 			Assert.Contains("ChattingBox [UIButton] [UISprite chat_box]\n      Label \"[FFFFFF][Borin] [FFDC8C]hi all\"", Commands.Run("tree"));
 			other.Close();
 		}
-		[Fact(Skip = NeedsPopup)]
+		[Fact]
 		public void ALineTypedInChannelAllComesBackToTheChatBoxAndToASecondPlayer()
 		{
 			OpenChat();
@@ -86,7 +81,7 @@ namespace Game.Tests
 			other.Close();
 		}
 
-		[Fact(Skip = NeedsPopup)]
+		[Fact]
 		public void AnEmptyLineIsNotSent()
 		{
 			OpenChat();
@@ -99,7 +94,7 @@ namespace Game.Tests
 			other.Close();
 		}
 
-		[Fact(Skip = NeedsPopup)]
+		[Fact]
 		public void AnotherChannelShowsOnlyItsOwnLines()
 		{
 			OpenChat();
@@ -119,7 +114,7 @@ namespace Game.Tests
 			other.Close();
 		}
 
-		[Fact(Skip = NeedsPopup)]
+		[Fact]
 		public void AGuildLineGoesToTheGuildsMembersOnly()
 		{
 			OpenChat();
@@ -136,7 +131,7 @@ namespace Game.Tests
 			strangerClient.Close();
 		}
 
-		[Fact(Skip = NeedsPopup)]
+		[Fact]
 		public void TheFifthLineInAFewSecondsIsBlockedAndNotSent()
 		{
 			OpenChat();
@@ -168,7 +163,7 @@ namespace Game.Tests
 			Assert.Contains("Label \"[FFFFFF][Notice] [FFDC8C]Maintenance at noon\"", Commands.Run("tree ChattingBox"));
 		}
 
-		[Fact(Skip = NeedsPopup)]
+		[Fact]
 		public void ANickInChatOpensTheUserInfoAndItsFriendRequestReachesTheServer()
 		{
 			OpenChat();
