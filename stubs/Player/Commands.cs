@@ -247,7 +247,7 @@ namespace Player
 		{
 			if (index == parts.Count) { if (!result.Contains(t.gameObject)) result.Add(t.gameObject); return; }
 			for (int i = 0; i < t.childCount; i++)
-				if (t.GetChild(i).name == parts[index]) Walk(t.GetChild(i), parts, index + 1, result);
+				if (Is(t.GetChild(i), parts[index])) Walk(t.GetChild(i), parts, index + 1, result);
 		}
 
 		static void Collect(Transform t, List<GameObject> all)
@@ -260,8 +260,22 @@ namespace Player
 		{
 			Transform t = go.transform;
 			for (int i = parts.Count - 1; i >= 0; i--, t = t.parent)
-				if (t == null || t.name != parts[i]) return false;
+				if (t == null || !Is(t, parts[i])) return false;
 			return true;
+		}
+
+		/// <summary>Whether t is the path's part: its name, or with "name#N" the N-th (from 1) of the children so named.</summary>
+		static bool Is(Transform t, string part)
+		{
+			int hash = part.LastIndexOf('#');
+			int nth;
+			if (hash <= 0 || !int.TryParse(part.Substring(hash + 1), out nth))
+				return t.name == part;
+			string name = part.Substring(0, hash);
+			if (t.name != name || t.parent == null) return false;
+			for (int i = 0, seen = 0; i < t.parent.childCount; i++)
+				if (t.parent.GetChild(i).name == name && ++seen == nth) return t.parent.GetChild(i) == t;
+			return false;
 		}
 	}
 }

@@ -170,8 +170,8 @@ namespace Game.Tests
 			Listen(out SocketManager other);
 			Emit(other, "chat", "Borin", "hi Aria");
 
-			// The line's nick link, clicked as NGUI's camera would (the rows share one name).
-			UnityEngine.Object.FindObjectsOfType<UILabel>().Single(l => l.name == "label" && l.text.Contains("hi Aria")).transform.parent.gameObject.SendMessage("OnClick");
+			// The second line (the first is the server's greeting) and its nick link.
+			Commands.Run("click " + Popup + "List/Chat#2");
 			Commands.Run("wait 0.5");
 			Assert.Contains("Nick \"Borin\"", Commands.Run("tree ChatUserInfoPopup"));
 
