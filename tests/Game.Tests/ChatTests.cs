@@ -164,6 +164,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheServersAnnouncementOfAnotherPlayersHeroShowsWithItsLinks()
+		{
+			OpenChat();
+
+			TestServer.Server.State.Chat.Send("system", JsonConvert.SerializeObject(new { Nick = "Borin", ObjectType = 0, LocationType = 1, Grade = 3, ID = 1003 }));
+			Commands.Run("wait 0.5");
+
+			string line = "\"[url=NickLink]Borin[/url] got [FFFFFF][url=HeroLink]Rook[/url][-] (1 stars) from Hero Ticket.\"";
+			Assert.Contains("label " + line, Commands.Run("tree " + Popup + "List"));
+			Assert.Contains("Label " + line, Commands.Run("tree ChattingBox"));
+		}
+
+		[Fact]
 		public void ANickInChatOpensTheUserInfoAndItsFriendRequestReachesTheServer()
 		{
 			OpenChat();
