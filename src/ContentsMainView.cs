@@ -63,6 +63,12 @@ namespace MELNERIO
 				ContentsViewBase.GetView<RandomShopView>(viewNo).OpenRandomShopView(RandomShopManager.TYPE.ARENA);
 				return;
 			}
+			// The ranking screen shows the arena's ranking (id 2), fetched before it opens.
+			if (viewNo == ViewNo.kRankingInfoView)
+			{
+				ContentsViewBase.GetView<RankingInfoView>(viewNo).OpenRankingView(2);
+				return;
+			}
 			ContentsViewBase.GetView(viewNo).OpenView();
 		}
 	}

@@ -29,11 +29,11 @@ namespace MELNERIO
 			{ DeckName.Normal, new HeroDeckInfo() },
 			{ DeckName.GuildBattle, new HeroDeckInfo() },
 		};
-		/// <summary>Hero ids a special deck (the guild battle) has used and may not use again.</summary>
-		public Dictionary<DeckName, List<int>> SpecialDeckUsingCharList = new Dictionary<DeckName, List<int>>
+		/// <summary>The heroes (CSN) a special deck (the guild battle) has used and may not use again.</summary>
+		public Dictionary<DeckName, List<ulong>> SpecialDeckUsingCharList = new Dictionary<DeckName, List<ulong>>
 		{
-			{ DeckName.Normal, new List<int>() },
-			{ DeckName.GuildBattle, new List<int>() },
+			{ DeckName.Normal, new List<ulong>() },
+			{ DeckName.GuildBattle, new List<ulong>() },
 		};
 		public BattleItemList BattleItems = new BattleItemList();
 		public GiftList Gifts = new GiftList();
