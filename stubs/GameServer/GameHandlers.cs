@@ -50,6 +50,12 @@ namespace ServerStandIn
 			{ "guild/greeting", GuildGreeting },
 			{ "guild/modifyIntro", ModifyGuildIntro },
 			{ "guild/visitGuild", VisitGuild },
+			{ "getRanking", GetRanking },
+			{ "questClearReward", QuestClearReward },
+			{ "pvpstart", PvPStart },
+			{ "pvparenagetNext", PvPArenaGetNext },
+			{ "arena/reward/list", ArenaRewardList },
+			{ "arena/reward/get", ArenaRewardGet },
 		};
 
 		/// <summary>
