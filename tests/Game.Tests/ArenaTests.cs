@@ -42,7 +42,10 @@ namespace Game.Tests
 		[Fact]
 		public void TheArenaShowsThePlayersRankRecordAndTheWorldAndFriendRankings()
 		{
-			OpenArena();
+			SignInTests.SignInAsGuest();
+			Player["Data"]["PVP_RECORD"] = JObject.Parse("{Win: 2, Lose: 1, ConsecutiveWin: 1}");
+			Click("06_Screens/ArenaView", 1);
+			Click("RankingRewardPopup/06_OK", 0.5);
 
 			string info = Tree("UIParentTrans/ArenaView/01_MyRankingInfo");
 			Assert.Contains("01_Grade [UISprite rank_silver]", info);

@@ -1,0 +1,327 @@
+using System.Collections.Generic;
+using JsonFx.Json;
+using MELNERIO;
+using Newtonsoft.Json.Linq;
+using Player;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The battle scene: each mode's battle from the Battle scene's load to its result window and
+	/// back to the lobby, against the server stand-in; and the turn loop's rules the battles rest
+	/// on (its end on each result, round advance, the friend's deck, the player's choices).
+	/// </summary>
+	public class BattleSceneTests
+	{
+		/// <summary>
+		/// Signed in, a dungeon entered from the lobby as the player enters it: its list opened
+		/// from the main screen, its row (null: the first) picked, the battle-ready screen's enter.
+		/// </summary>
+		private static void EnterFromList(string listView, string row = null, bool signIn = true)
+		{
+			if (signIn)
+			{
+				SignInTests.SignInAsGuest();
+			}
+			Commands.Run("click 06_Screens/" + listView);
+			Commands.Run("wait 0.5");
+			Commands.Run("click " + listView + "/01_List/Grid/" + (row ?? UnityEngine.GameObject.Find("UIParentTrans/" + listView + "/01_List/Grid").transform.GetChild(0).name));
+			Commands.Run("wait 1");
+			EnterFromReadyScreen();
+		}
+
+		private static void EnterFromReadyScreen()
+		{
+			Commands.Run("click BattleReadyView/32_BattleEnter");
+			Commands.Run("wait 1");
+			Assert.Equal(SceneList.Battle, SceneChanger.curScene);
+		}
+
+		/// <summary>
+		/// Signed in, the client and the server as a battle's start answer leaves them (the battle's
+		/// screen is another issue's): the dungeon chosen, the mode set, then the Battle scene
+		/// loaded as the battle-ready screen loads it.
+		/// </summary>
+		private static void EnterBattle(PanelBattle.GameMode mode, int actID)
+		{
+			SignInTests.SignInAsGuest();
+			TestServer.Server.State.Player["Battle"] = JObject.Parse("{Mode: \"" + mode + "\", Key: \"" + actID + "_0_0\", Drops: {}, CharPieces: []}");
+			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(actID, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
+			SelfInfo.Instance.StartPvE(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0}, {}, []]")));
+			PanelBattle.initialGameMode = mode;
+			SceneChanger.ChangeScene(SceneList.Battle, ViewNo.kNone);
+			Commands.Run("wait 1");
+		}
+
+		/// <summary>The battle mode button clicked until the battle plays itself (the modes that start in manual).</summary>
+		private static void SetFullAuto()
+		{
+			for (int click = 0; click < 3 && DGWGameRule_Visual.Instance.BattleMode != PanelBattle.BattleMode.FullAuto; click++)
+			{
+				Commands.Run("click InGameUI/Auto");
+			}
+		}
+
+		/// <summary>Game time runs until the result window shows (at most limit seconds); the UI tree then.</summary>
+		private static string PlayToResult(int limit = 900)
+		{
+			string tree = string.Empty;
+			for (int second = 0; second < limit && !tree.Contains("07_Title"); second += 10)
+			{
+				Commands.Run("wait 10");
+				tree = Commands.Run("tree");
+			}
+			return tree;
+		}
+
+		private static JObject EndRequest(string type)
+		{
+			return TestServer.Server.State.Requests.Last(r => r.Type == type).Params;
+		}
+
+		/// <summary>The result window's OK: the lobby's main screen, showing the player's gold.</summary>
+		private static void BackToLobby(string gold)
+		{
+			Commands.Run("click 06_OK");
+			Commands.Run("wait 1");
+			Assert.Equal(SceneList.Lobby, SceneChanger.curScene);
+			Assert.Contains("03_Gold \"" + gold + "\"", Commands.Run("tree"));
+		}
+
+		/// <summary>The reward lines the window shows for the drops the start decided: their gold, and each item.</summary>
+		private static List<string> RewardLines(JToken drops)
+		{
+			IEnumerable<JToken> all = drops.Children<JProperty>().SelectMany(round => round.Value.Children<JProperty>()).Select(mob => mob.Value);
+			List<string> lines = new List<string> { "Gold x" + all.Where(d => (int)d[0] == 1).Sum(d => (double)d[1]) };
+			lines.AddRange(all.Where(d => (int)d[0] != 1).Select(d => BaseData.PvEDungeon.RewardName[(int)d[0]] + " x1"));
+			return lines;
+		}
+
+		[Fact]
+		public void AnAdventureBattleIsWonAndItsResultReturnsToTheLobbyWithTheServersRewards()
+		{
+			EnterFromList("AdventureMapView", "0_0_0");
+			SetFullAuto();
+			JToken drops = TestServer.Server.State.Player["Battle"]["Drops"].DeepClone();
+
+			string tree = PlayToResult();
+			long gold = SelfInfo.Instance.UserInfo.Gold;
+			Assert.Contains("07_Title \"Victory\"", tree);
+			Assert.Contains("03_Gold \"15,000 > " + Util.GetNumberStr(gold) + "\"", tree);
+			string rewards = tree.Split('\n').First(line => line.Contains("05_Rewards"));
+			Assert.All(RewardLines(drops), line => Assert.Contains(line, rewards));
+			Assert.True(gold > 15000);
+			Assert.Equal((long)TestServer.Server.State.User["Gold"], gold);
+			Assert.Equal(4, SelfInfo.Instance.GetPvEDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY).ClrCnt);
+			Assert.True((bool)EndRequest("pveend")["IsWin"]);
+
+			BackToLobby(Util.GetNumberStr(gold));
+		}
+
+		[Fact]
+		public void AWeakDeckLosesAndTheLossGivesNothing()
+		{
+			SignInTests.SignInAsGuest();
+			// The second deck with one hero left: Lume (level 7) alone.
+			SelfInfo.HeroDeckInfo decks = SelfInfo.Instance.HeroDeckInfoList[SelfInfo.DeckName.Normal];
+			decks.CharDeckList[1].CharInvenCSNs = new ulong[] { 6, 0, 0, 0, 0, 0 };
+			decks.SelCharDeckIdx = 1;
+			EnterFromList("HonorDungeonView", null, false);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			Assert.Contains("DGWPanelBattleResultDefeat", tree);
+			Assert.Contains("07_Title \"Defeat\"", tree);
+			Assert.Contains("03_Gold \"15,000 > 15,000\"", tree);
+			Assert.False((bool)EndRequest("endPvEHonor")["IsWin"]);
+			BackToLobby("15,000");
+		}
+
+		[Theory]
+		[InlineData("DailyDungeon", "pveend")]
+		[InlineData("InfiniteDungeonView", "pveend")]
+		[InlineData("HonorDungeonView", "endPvEHonor")]
+		[InlineData("EquipDungeonView", "endPvEEquip")]
+		public void EachDungeonsBattleIsWonAndItsEndAnswerShownAndKept(string listView, string endRequest)
+		{
+			if (listView == "EquipDungeonView")
+			{
+				// The first visit plays the equipment dungeon's tutorial, which ends going back.
+				SignInTests.SignInAsGuest();
+				Commands.Run("click 06_Screens/EquipDungeonView");
+				Commands.Run("click 06_Screens/EquipDungeonView");
+				Commands.Run("click EquipDungeonView/07_BattleEnter");
+				Commands.Run("wait 1");
+				EnterFromReadyScreen();
+			}
+			else
+			{
+				EnterFromList(listView);
+			}
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			long gold = SelfInfo.Instance.UserInfo.Gold;
+			long exp = SelfInfo.Instance.UserInfo.EXP;
+			Assert.Contains("07_Title \"Victory\"", tree);
+			Assert.Contains("02_Exp \"340 > " + Util.GetNumberStr(exp) + "\"", tree);
+			Assert.Contains("03_Gold \"15,000 > " + Util.GetNumberStr(gold) + "\"", tree);
+			Assert.True(exp > 340);
+			Assert.Equal((long)TestServer.Server.State.User["Gold"], gold);
+			Assert.True((bool)EndRequest(endRequest)["IsWin"]);
+			BackToLobby(Util.GetNumberStr(gold));
+		}
+
+		[Fact]
+		public void TheGuildBattlesDamageIsItsScoreAddedToTheGuilds()
+		{
+			EnterBattle(PanelBattle.GameMode.SandbagBoss, 600);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			int score = (int)EndRequest("endSandbagBoss")["Score"];
+			Assert.True(score > 0);
+			Assert.Contains("07_Title \"Score " + Util.GetNumberStr(score) + "\"", tree);
+			Assert.Equal(1200 + score, SelfInfo.Instance.GuildInfo.GuildBattleScore);
+			BackToLobby("15,000");
+		}
+
+		/// <summary>Game time runs until the player is asked to pick a target (at most 60 seconds): a marked bar's name.</summary>
+		private static string WaitForTargetChoice()
+		{
+			for (int frame = 0; frame < 1800; frame++)
+			{
+				foreach (UnityEngine.Transform bar in DGWInGameUI.Instance.BarParent)
+				{
+					if (bar.Find("Target").gameObject.activeSelf)
+					{
+						return bar.name;
+					}
+				}
+				Commands.Run("wait 0.033");
+			}
+			return null;
+		}
+
+		[Fact]
+		public void InManualModeThePlayerPicksASkillToFireOrTheTarget()
+		{
+			EnterFromList("AdventureMapView", "0_0_0");
+			Assert.NotNull(WaitForTargetChoice());
+
+			// Kaia (slot 1) picked: her skills; Shield Wall fires instead of the turn's attack.
+			Commands.Run("click InGameUI/Heroes/1");
+			Assert.Contains("Label \"Shield Wall\"", Commands.Run("tree InGameUI/Skills"));
+			Commands.Run("click InGameUI/Skills/0");
+			DGWNewSkill shieldWall = DGWGameRule.Instance.PlayerTeam.Deck[1].ActiveSkill[0];
+			Assert.True(shieldWall.CurrentCoolTime > DGWNewSkill.GLOBAL_COOLTIME);
+			Assert.Equal("Shield Wall", UnityEngine.GameObject.Find("SkillInfo").GetComponentInChildren<UILabel>().text);
+			Assert.DoesNotContain("Skills", Commands.Run("tree InGameUI"));
+
+			// The next hero's turn: the bar clicked is the one hit.
+			string target = WaitForTargetChoice();
+			DGWCharacter enemy = System.Array.Find(DGWGameRule.Instance.LeftTeam.Deck, c => c != null && "Bar" + c.ID == target);
+			Commands.Run("click InGameUI/Bars/" + target);
+			Commands.Run("wait 2");
+			Assert.True(enemy.CurrentHP < enemy.MaxHP);
+		}
+
+		[Fact]
+		public void ARoundThatRunsOutOfTurnsEndsTheBattleAsLost()
+		{
+			EnterFromList("HonorDungeonView");
+			SetFullAuto();
+			DGWGameRule.Instance.RemainingTurns = 1;
+
+			string tree = PlayToResult();
+			Assert.Equal(DGWGameRule.GameResult.TurnOver, DGWGameRule.Instance.CurrentGameResult);
+			Assert.Contains("07_Title \"Defeat\"", tree);
+			Assert.False((bool)EndRequest("endPvEHonor")["IsWin"]);
+		}
+
+		[Fact]
+		public void AWonRoundAdvancesToTheNextRoundsEnemiesAndStageSlot()
+		{
+			EnterFromList("AdventureMapView", "0_0_0");
+			SetFullAuto();
+			DGWGameRule rule = DGWGameRule.Instance;
+			for (int second = 0; second < 120 && rule.LeftTeam != rule.EnemyTeamList[1]; second++)
+			{
+				Commands.Run("wait 1");
+			}
+
+			// Round 1's team fights the heroes, who stand (and the camera looks) at the next stage slot.
+			Assert.Equal(1, rule.CurrentRound);
+			Assert.Same(rule.EnemyTeamList[1], rule.LeftTeam);
+			Assert.Equal(DGWGameRule.GameResult.Invalid, rule.CurrentGameResult);
+			Assert.Equal(1, DGWGameRule_Visual.Instance.PlayerTeamVisual.RoundPos);
+			Assert.Equal(new UnityEngine.Vector3(640, 140, 0), PanelBattle.Instance.camera.transform.localPosition);
+			Assert.Contains("Round \"Easy Forest Edge Round 2\"", Commands.Run("tree InGameUI"));
+		}
+
+		[Fact]
+		public void TheFriendsDeckFightsItsTurnsThenThePlayersDeckComesBackWithTheTurnsItHad()
+		{
+			SignInTests.SignInAsGuest();
+			// Borin (2002) lends his deck: Kaia at level 9.
+			SelfInfo.FriendList friends = SelfInfo.Instance.FriendListInfo;
+			friends.TogetherUsn = 2002;
+			friends.GameFriendsDic[2002] = new OtherUserInfo.Friend { Nick = "Borin", Lv = 9, FaceCharID = 1002 };
+			OtherUserInfo.BriefInfo deck = new OtherUserInfo.BriefInfo();
+			deck.OnBriefInfoGetResponse(new HTTPResponse(JsonReader.Deserialize("[[[{\"CSN\": 900, \"ID\": 1002, \"Lv\": 9, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {}, {}, {}, {}, {}]]]")), 0, false);
+			friends.BrifeInfoDic[2002] = deck;
+			EnterFromList("AdventureMapView", "0_0_0", false);
+			SetFullAuto();
+			DGWGameRule_Adventure rule = (DGWGameRule_Adventure)DGWGameRule.Instance;
+
+			Commands.Run("click InGameUI/Friend");
+			for (int frame = 0; frame < 900 && rule.RightTeam != rule.FriendHandler.FriendTeam; frame++)
+			{
+				Commands.Run("wait 0.033");
+			}
+			Assert.Same(rule.FriendHandler.FriendTeam, rule.RightTeam);
+			Assert.Equal(2, rule.RemainingTurns);
+			int playersTurns = rule.FriendHandler.GetRemainingTurn();
+			Assert.DoesNotContain("Friend [UIButton]", Commands.Run("tree InGameUI"));
+
+			for (int frame = 0; frame < 1800 && rule.RightTeam != rule.PlayerTeam; frame++)
+			{
+				Commands.Run("wait 0.033");
+			}
+			Assert.Same(rule.PlayerTeam, rule.RightTeam);
+			Assert.Equal(playersTurns, rule.RemainingTurns);
+			Assert.True(rule.FriendHandler.UsedFriendDeck);
+		}
+
+		[Fact]
+		public void AnArenaBattleAgainstAnotherPlayersDeckIsWonAndCountedInTheRecord()
+		{
+			SignInTests.SignInAsGuest();
+			// As the arena's start answer leaves the client: Borin's deck (two level 3 heroes) and his face.
+			TestServer.Server.State.Player["Battle"] = JObject.Parse("{Mode: \"PvP\", Key: \"300_0_0\", Drops: {}, CharPieces: []}");
+			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(300, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
+			SelfInfo.Instance.StartPvP(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0}]")));
+			OtherUserInfo.BriefInfo enemyDeck = new OtherUserInfo.BriefInfo();
+			enemyDeck.OnBriefInfoGetResponse(new HTTPResponse(JsonReader.Deserialize("[[[{\"CSN\": 901, \"ID\": 1001, \"Lv\": 3, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {\"CSN\": 902, \"ID\": 1003, \"Lv\": 3, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {}, {}, {}, {}]]]")), 0, true);
+			PanelBattle.initialEtcInfo.Clear();
+			PanelBattle.initialEtcInfo.Add("EnemyInfo", new OtherUserInfo.Base("Borin", 9, 1002));
+			PanelBattle.initialEtcInfo.Add("EnemyDeckInfo", enemyDeck);
+			PanelBattle.initialGameMode = PanelBattle.GameMode.PvPArena;
+			SceneChanger.ChangeScene(SceneList.Battle, ViewNo.kNone);
+			Commands.Run("wait 1");
+
+			string versus = Commands.Run("tree PvPVersusPopUp");
+			Assert.Contains("PlayerNameLabel \"Aria\"", versus);
+			Assert.Contains("EnemyNameLabel \"Borin\"", versus);
+			Assert.Contains("EnemyRankValue \"9\"", versus);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			Assert.Contains("07_Title \"Victory\"", tree);
+			Assert.True((bool)EndRequest("pvpend")["IsWin"]);
+			Assert.Equal(1, SelfInfo.Instance.PvPArenaInfo.PVPUserInfo.Win);
+			BackToLobby("15,000");
+		}
+	}
+}
