@@ -12,7 +12,7 @@ namespace MELNERIO
 	/// battle's start answer, and hands it to the mode's visual, which runs the battle. The camera
 	/// moves and shakes are its own.
 	/// </summary>
-	public class PanelBattle : MonoBehaviour
+	public partial class PanelBattle : MonoBehaviour
 	{
 		public enum GameMode
 		{

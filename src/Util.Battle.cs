@@ -101,8 +101,9 @@ namespace MELNERIO
 		}
 
 		/// <summary>
-		/// "Func(a,b)" gives [Func, a, b]; a name without parentheses gives [name]; an empty text an
-		/// empty list.
+		/// "Func(a=1,b=2)" gives [Func, "a=1,b=2"]: the name, then the text between the first '('
+		/// and the last ')' when there is any (a story script's parameters are split by its caller);
+		/// a name without parentheses gives [name]; an empty text an empty list.
 		/// </summary>
 		public static List<string> GetFuncAndParamFromString(string text)
 		{
@@ -110,10 +111,16 @@ namespace MELNERIO
 			if (string.IsNullOrEmpty(text))
 				return result;
 
-			foreach (string part in text.Split('(', ')', ','))
+			int open = text.IndexOf('(');
+			int close = text.LastIndexOf(')');
+			string func = (open < 0 ? text : text.Substring(0, open)).Trim();
+			if (func.Length > 0)
+				result.Add(func);
+			if (open >= 0)
 			{
-				if (part.Trim().Length > 0)
-					result.Add(part.Trim());
+				string param = (close > open ? text.Substring(open + 1, close - open - 1) : text.Substring(open + 1)).Trim();
+				if (param.Length > 0)
+					result.Add(param);
 			}
 			return result;
 		}

@@ -1,0 +1,61 @@
+using MELNERIO;
+using Player;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The stories told where the battle asks for them: a dungeon's story event with its lines, and
+	/// the friend's help taught in its own battle.
+	/// </summary>
+	public class StoryTests
+	{
+		/// <summary>Signed in, the adventure stage key entered from the adventure map and the battle-ready screen.</summary>
+		private static void EnterAdventure(string key)
+		{
+			SignInTests.SignInAsGuest();
+			Commands.Run("click 06_Screens/AdventureMapView");
+			Commands.Run("wait 0.5");
+			Commands.Run("click AdventureMapView/01_List/Grid/" + key);
+			Commands.Run("wait 1");
+			Commands.Run("click BattleReadyView/32_BattleEnter");
+			Commands.Run("wait 1");
+		}
+
+		[Fact]
+		public void ADungeonsStoryEventShowsItsLinesBeforeTheBattleAndOnlyOnce()
+		{
+			EnterAdventure("0_1_0");
+			Assert.Equal(SceneList.Battle, SceneChanger.curScene);
+			string speech = Commands.Run("tree SpeechPanel");
+			Assert.Contains("02_Name \"Guide\"", speech);
+			Assert.Contains("03_Speech \"The woods ahead are dark. Stay close, and strike first!\"", speech);
+			// The battle waits for the story: no round has begun.
+			Assert.Contains("Round \"\"", Commands.Run("tree InGameUI"));
+
+			Commands.Run("click SpeechPanel/04_Next");
+			Assert.Contains("03_Speech \"We are ready. Lead the way!\"", Commands.Run("tree SpeechPanel"));
+			Commands.Run("click SpeechPanel/04_Next");
+			Commands.Run("wait 3");
+
+			Assert.DoesNotContain("SpeechPanel", Commands.Run("tree"));
+			Assert.DoesNotContain("Round \"\"", Commands.Run("tree InGameUI"));
+			Assert.Equal((int)StoryItem.Status.Ended, DGWPlayerPrefs.GetInt("Story_DeepWoods_Status", 0));
+		}
+
+		[Fact]
+		public void AfterFiveDungeonsWonTheFriendsHelpIsTaughtInItsOwnBattle()
+		{
+			DGWGameRule_FriendVisual.shouldShowFriendHelpingScene = true;
+			EnterAdventure("0_0_0");
+			Assert.Contains("03_Speech \"Friends can lend you their heroes. Let me show you how.\"", Commands.Run("tree SpeechPanel"));
+
+			Commands.Run("click SpeechPanel/04_Next");
+			Commands.Run("wait 1");
+			Assert.Equal(PanelBattle.GameMode.FriendHelpingTeaching, PanelBattle.initialGameMode);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<DGWGameRule_FriendVisual>());
+			Assert.False(DGWGameRule_FriendVisual.shouldShowFriendHelpingScene);
+		}
+	}
+}
