@@ -332,7 +332,9 @@ namespace MELNERIO
 			_geniiDic = ToDic(ReadTable<Genii>("Genii"), r => r.ID);
 			_heroGradeDic = ToDic(ReadTable<HeroGrade>("HeroGrade"), r => (int)r.Grade);
 			_teamEffectDic = ToDic(ReadTable<TeamEffect>("TeamEffect"), r => r.ID);
-			_masterDic = ToDic(ReadTable<MasterTableData>("Master"), r => r.MasterId);
+			// Keyed by deck number from 1 (the row order); MasterId is the master's own id (100, 200 ...).
+			List<MasterTableData> masters = ReadTable<MasterTableData>("Master");
+			_masterDic = ToDic(masters, r => masters.IndexOf(r) + 1);
 			_masterAbilityDic = ToDic(ReadTable<MasterAbilityTableData>("MasterAbility"), r => r.ID);
 			_transcendenceList = ReadTable<HeroTranscendenceTableData>("HeroTranscendence");
 			_cubicEnergyDic = ToDic(ReadTable<CubicEnergy>("CubicEnergy"), r => r.ID);

@@ -71,6 +71,8 @@ namespace MELNERIO
 			}
 			_currentView = this;
 			gameObject.SetActive(true);
+			// A view that had the way back turned off (My Home) leaves it off no longer.
+			MonoSingleton<BackButton>.Instance.ActiveBackButton(true);
 			MonoSingleton<BackButton>.Instance.AddView(ViewNo);
 		}
 

@@ -78,9 +78,9 @@ namespace MELNERIO
 		}
 
 		public static GameObject IconAndAmountYesNoSpritePopup(string msg, string spriteName, long amount, string yesText, string noText,
-			GameObject target, string onClickYes, object paramYes = null, GameObject targetNo = null, string onClickNo = null, object paramNo = null)
+			GameObject target, string onClickYes, object paramYes = null, GameObject targetNo = null, string DefaultNegativeCB = null, object paramNo = null)
 		{
-			return IconAndAmountYesNoPopup(msg, spriteName, false, amount, yesText, noText, target, onClickYes, paramYes, targetNo, onClickNo, paramNo);
+			return IconAndAmountYesNoPopup(msg, spriteName, false, amount, yesText, noText, target, onClickYes, paramYes, targetNo, DefaultNegativeCB, paramNo);
 		}
 
 		/// <summary>

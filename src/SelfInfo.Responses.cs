@@ -15,8 +15,8 @@ namespace MELNERIO
 		/// <summary>
 		/// Fills the state from pjcharget's answer: [User, Login]. User holds MemberNo, Nick, Lv,
 		/// EXP, Gold, Diamond, HNP, TotalAP, MasterOrb, MasterOrbUseLimit, FaceCSN; Login holds the
-		/// sections Chars, Decks, Masters, CubicEnergy, PvEDungeons, Challenge, Guild, AdminEvents
-		/// and SkillTactics (a section may be left out).
+		/// sections Chars, Decks, Masters, CubicEnergy, PvEDungeons, Challenge, Guild, AdminEvents,
+		/// SkillTactics and Tutorials (a section may be left out).
 		/// </summary>
 		public void CopyLoginResponseData(HTTPResponse res)
 		{
@@ -67,6 +67,7 @@ namespace MELNERIO
 
 			if (!login.IsEmpty("SkillTactics"))
 				_skillTactics = (BaseData.SkillTactics.ETYPE)login.DecodeInt("SkillTactics");
+			ReadClearedTutorials(login);
 
 			_isLoggedIn = true;
 		}

@@ -5,7 +5,7 @@ namespace MELNERIO
 	/// <summary>
 	/// The tutorials: which the player has cleared, and their speeches.
 	/// </summary>
-	public class TutorialProcessInfo : MonoSingleton<TutorialProcessInfo>
+	public partial class TutorialProcessInfo : MonoSingleton<TutorialProcessInfo>
 	{
 		public enum TutorialFlag
 		{

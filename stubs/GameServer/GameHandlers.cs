@@ -18,6 +18,8 @@ namespace ServerStandIn
 		{
 			{ "pjcharget", PjCharGet },
 			{ "sceneswitch", SceneSwitch },
+			{ "chardeckupdate", CharDeckUpdate },
+			{ "unlock_master", UnlockMaster },
 		};
 
 		/// <summary>
