@@ -95,6 +95,14 @@ namespace MELNERIO
                 // and the material list are rebuilt against the current inventory.
                 SetTargetHero(_targetHeroItem.heroData);
             }
+            else
+            {
+                // No hero is chosen yet, so the hero inventory picks the one to transcend.
+                _heroInventoryView.Attach(_heroInventoryParent);
+                _heroInventoryView.SetSelectEventDelegate(new EventDelegate(() => SetTargetHero(HeroItemForInven.current.heroData)));
+                _heroInventoryView.SetItemList(SelfInfo.Instance.CharCSNList.ConvertAll(SelfInfo.Instance.GetCharFromCharInven));
+                _heroInventoryView.SetHeroCountText(false, SelfInfo.Instance.CharInven.Count, SelfInfo.Instance.UserInfo.HeroInventoryCount);
+            }
         }
 
         public override void CloseView()

@@ -20,6 +20,10 @@ namespace ServerStandIn
 			{ "sceneswitch", SceneSwitch },
 			{ "chardeckupdate", CharDeckUpdate },
 			{ "unlock_master", UnlockMaster },
+			{ "charReinforce", CharReinforce },
+			{ "charRebirth", CharRebirth },
+			{ "facecharupdate", FaceCharUpdate },
+			{ "charTranscendence", CharTranscendence },
 		};
 
 		/// <summary>

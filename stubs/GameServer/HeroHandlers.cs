@@ -83,5 +83,117 @@ namespace ServerStandIn
 			masters.Add(masterData);
 			return new JObject { { "SaleType", saleType }, { "Cost", cost }, { "MasterData", masterData } };
 		}
+	
+		/// <summary>The grades as the tables number them (HeroTranscendence's Grade).</summary>
+		private static readonly string[] Grades = { "C", "B", "A", "S", "SS", "L", "LPLUS", "SSPLUS" };
+
+		private static readonly System.Random Dice = new System.Random();
+
+		private static JArray Chars(JObject player)
+		{
+			return (JArray)player["Login"]["Chars"];
+		}
+
+		/// <summary>The player's hero of this CSN; refused when there is none.</summary>
+		private static JObject OwnedChar(JObject player, ulong csn)
+		{
+			JObject hero = (JObject)Chars(player).FirstOrDefault(c => (ulong)c["CSN"] == csn);
+			if (hero == null)
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+			return hero;
+		}
+
+		private static bool InAnyDeck(JObject player, ulong csn)
+		{
+			return ((JObject)player["Login"]["Decks"]).Properties()
+				.Any(set => set.Value["Decks"].Any(deck => deck.Any(slot => (ulong)slot == csn)));
+		}
+
+		/// <summary>
+		/// The heroes spent on target: each the player's own, not the target, not the face hero
+		/// and in no deck (else the whole request is refused, nothing spent); then pay, when
+		/// given, takes the price (or refuses). They are gone, and what they wore is free.
+		/// </summary>
+		private static JArray SpendHeroes(JObject player, ulong target, IEnumerable<ulong> csns, System.Action pay = null)
+		{
+			List<JObject> heroes = csns.Select(csn => OwnedChar(player, csn)).ToList();
+			if (heroes.Count == 0 || heroes.Any(h => (ulong)h["CSN"] == target || (ulong)h["CSN"] == (ulong)player["User"]["FaceCSN"]
+				|| InAnyDeck(player, (ulong)h["CSN"])) || heroes.Distinct().Count() != heroes.Count)
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+			if (pay != null)
+				pay();
+			foreach (JObject hero in heroes)
+			{
+				ulong csn = (ulong)hero["CSN"];
+				hero.Remove();
+				foreach (JToken item in player["Data"]["ITEM_INVEN"].Where(i => (ulong)i["OwnerCSN"] == csn))
+					item["OwnerCSN"] = 0;
+				player["Data"]["CHAR_EQUIP"].Where(e => (ulong)e["CSN"] == csn).ToList().ForEach(e => e.Remove());
+			}
+			return new JArray(heroes.Select(h => h["CSN"]));
+		}
+
+		/// <summary>
+		/// {Target, Recipe}: the target's reinforce level one up (up to the Reinforce table's
+		/// last), the recipe hero spent; the answer is {Target: the hero, Recipe: [its CSN]}.
+		/// </summary>
+		private static JToken CharReinforce(GameRequest req)
+		{
+			JObject player = Owned(req);
+			JObject hero = OwnedChar(player, (ulong)req.Params["Target"]);
+			int maxLevel = Tables.Read("Reinforce").Max(row => int.Parse(row["Level"]));
+			if ((int)(hero["ReinforceLv"] ?? 0) >= maxLevel)
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+			JArray recipe = SpendHeroes(player, (ulong)hero["CSN"], new[] { (ulong)req.Params["Recipe"] });
+			hero["ReinforceLv"] = (int)(hero["ReinforceLv"] ?? 0) + 1;
+			return new JObject { { "Target", hero }, { "Recipe", recipe } };
+		}
+
+		/// <summary>
+		/// {Target, Recipe}: the target takes another sub class of the Genii table by chance, the
+		/// recipe hero spent; the answer is {Target: the hero, Recipe: [its CSN]}.
+		/// </summary>
+		private static JToken CharRebirth(GameRequest req)
+		{
+			JObject player = Owned(req);
+			JObject hero = OwnedChar(player, (ulong)req.Params["Target"]);
+			List<int> others = Tables.Read("Genii").Select(row => int.Parse(row["ID"])).Where(id => id != (int)hero["GeniiID"]).ToList();
+			JArray recipe = SpendHeroes(player, (ulong)hero["CSN"], new[] { (ulong)req.Params["Recipe"] });
+			hero["GeniiID"] = others[Dice.Next(others.Count)];
+			return new JObject { { "Target", hero }, { "Recipe", recipe } };
+		}
+
+		/// <summary>{FaceCSN}: that hero of the player's is the face hero; the answer is {FaceCSN}.</summary>
+		private static JToken FaceCharUpdate(GameRequest req)
+		{
+			JObject player = Owned(req);
+			JObject hero = OwnedChar(player, (ulong)req.Params["FaceCSN"]);
+			req.State.User["FaceCSN"] = hero["CSN"];
+			return new JObject { { "FaceCSN", hero["CSN"] } };
+		}
+
+		/// <summary>
+		/// {Target, Recipe: [CSN]}: by the HeroTranscendence row of the target's grade and level,
+		/// a target at its max level spends RecipeHeroQty heroes of its own id and the row's price,
+		/// and rises a level; the answer is {Target, Transcendence, Recipe, CostType, CostValue}.
+		/// </summary>
+		private static JToken CharTranscendence(GameRequest req)
+		{
+			JObject player = Owned(req);
+			JObject hero = OwnedChar(player, (ulong)req.Params["Target"]);
+			Dictionary<string, string> character = Tables.Find("Character", "ID", (int)hero["ID"]);
+			int grade = System.Array.IndexOf(Grades, character["Grade"]);
+			int level = (int)(hero["Transcendence"] ?? 0);
+			Dictionary<string, string> row = Tables.Read("HeroTranscendence").FirstOrDefault(r => int.Parse(r["Grade"]) == grade && int.Parse(r["Level"]) == level);
+			List<ulong> recipe = ((JArray)req.Params["Recipe"]).Select(csn => (ulong)csn).ToList();
+			if (row == null || row["TranscendencePossible"] != "1" || (int)hero["Lv"] < 30 + int.Parse(row["ExpansionLevel"])
+				|| recipe.Count != int.Parse(row["RecipeHeroQty"]) || recipe.Any(csn => (int)OwnedChar(player, csn)["ID"] != (int)hero["ID"]))
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+			int costType = int.Parse(row["CostType"]);
+			int costValue = int.Parse(row["CostValue"]);
+			JArray spent = SpendHeroes(player, (ulong)hero["CSN"], recipe, () => SpendGoods(req.State.User, costType, costValue));
+			hero["Transcendence"] = level + 1;
+			return new JObject { { "Target", hero["CSN"] }, { "Transcendence", level + 1 }, { "Recipe", spent }, { "CostType", costType }, { "CostValue", costValue } };
+		}
 	}
 }

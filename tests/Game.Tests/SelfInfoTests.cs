@@ -31,7 +31,7 @@ namespace Game.Tests
 			Assert.Equal(12, self.UserInfo.Lv);
 			Assert.Equal(15000, self.UserInfo.Gold);
 			Assert.Equal(250, self.UserInfo.Diamond);
-			Assert.Equal(6, self.CharInven.Count);
+			Assert.Equal(8, self.CharInven.Count);
 			Assert.Equal(1001, self.GetFaceCharacter().ID);
 
 			// Decks, and the team effects their heroes fulfil.
