@@ -74,6 +74,12 @@ namespace MELNERIO
 			// A view that had the way back turned off (My Home) leaves it off no longer.
 			MonoSingleton<BackButton>.Instance.ActiveBackButton(true);
 			MonoSingleton<BackButton>.Instance.AddView(ViewNo);
+			// The title a view gives itself shows in its "Title" label, where its layout has one.
+			Transform title = transform.Find("Title");
+			if (title != null)
+			{
+				title.GetComponent<UILabel>().text = GetTitleName();
+			}
 		}
 
 		public virtual void CloseView()

@@ -74,7 +74,7 @@ namespace MELNERIO
 
 		/// <summary>
 		/// Applies a scene switch's answer: [sections by ELOGIN_RESPONSE_TYPE name, ...]. The
-		/// mailbox's switch also carries the gifts (section Gifts).
+		/// mailbox's switch also carries the gifts (section Gifts), the friend screen's its lists (Friends).
 		/// </summary>
 		public void SetDataForView(HTTPResponse res)
 		{
@@ -148,6 +148,9 @@ namespace MELNERIO
 						break;
 					case "Gifts":
 						Gifts.OnResponse(data);
+						break;
+					case "Friends":
+						FriendListInfo.UpdateFriendList(data);
 						break;
 				}
 			}
@@ -325,6 +328,7 @@ namespace MELNERIO
 				case ShopData.SALE_TYPE.DIAMOND: UserInfo.Diamond -= price.InstantResetCostValue; break;
 				case ShopData.SALE_TYPE.HNP: UserInfo.HNP -= price.InstantResetCostValue; break;
 			}
+			Util.UpdateMainBar();
 		}
 
 		/// <summary>{CSN, Part, ISN}: the hero now wears ISN in that part (0: takes it off).</summary>

@@ -62,7 +62,10 @@ namespace MELNERIO
 
 		public bool IsClearTutorial(TutorialFlag flag)
 		{
-			return _clearedTutorials.Contains(flag);
+			// The dungeon-clear tutorial ends with the first stage's first clear.
+			if (flag == TutorialFlag.kDungeonClear && Util.DidClearDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY))
+				return true;
+			return _clearedTutorials.Contains(flag) || DGWPlayerPrefs.GetInt("Tutorial_" + flag, 0) == 1;
 		}
 
 		/// <summary>
@@ -81,6 +84,12 @@ namespace MELNERIO
 		public void StartTutorial(SpeechFlag speech, EventDelegate onEnd)
 		{
 			_playedSpeeches.Add(speech);
+			// A speech named after a tutorial (kGuideBookComplete ...) completes it, kept on the device.
+			TutorialFlag flag;
+			if (System.Enum.TryParse(speech.ToString(), out flag))
+			{
+				DGWPlayerPrefs.SetInt("Tutorial_" + flag, 1);
+			}
 			onEnd.Execute();
 		}
 	}

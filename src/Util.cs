@@ -87,10 +87,14 @@ namespace MELNERIO
 			return GetNumberStr(value);
 		}
 
-		/// <summary>The amount a shop item gives (its CommonValue), as GetNumberStr writes it.</summary>
+		/// <summary>
+		/// The amount a shop item gives, as GetNumberStr writes it: CommonValue of goods and tickets,
+		/// GaugeValue of the other kinds (as RandomShopItem counts them).
+		/// </summary>
 		public static string GetShopDataValueStr(ShopData.ShopItemData shopItem)
 		{
-			return GetNumberStr(shopItem.CommonValue);
+			bool isGoods = shopItem.ItemID >= ShopData.ITEM_ID.DIAMOND && shopItem.ItemID <= ShopData.ITEM_ID.INFINITY_DUNGEON_TICKET;
+			return GetNumberStr(isGoods ? shopItem.CommonValue : shopItem.GaugeValue);
 		}
 
 		/// <summary>
@@ -124,10 +128,10 @@ namespace MELNERIO
 		/// <summary>The grey that dims what may not be picked.</summary>
 		public static readonly Color DimColor = Color.gray;
 
-		/// <summary>The enum member named str (a toggle named after an Item.EPART member, say).</summary>
+		/// <summary>The enum member named str, in any case (a toggle named after an Item.EPART member, say).</summary>
 		public static T StrToEnum<T>(string str)
 		{
-			return (T)Enum.Parse(typeof(T), str);
+			return (T)Enum.Parse(typeof(T), str, true);
 		}
 
 		/// <summary>True when value lies outside min..max (both ends allowed).</summary>

@@ -9,51 +9,32 @@ namespace ServerStandIn
 	public static partial class GameHandlers
 	{
 		/// <summary>
-		/// The goods types (TableCode.GoodsType) and the account field that holds each.
+		/// The goods types (TableCode.GoodsType) as the shop names them (Pay's sale types).
 		/// </summary>
-		private static readonly Dictionary<int, string> GoodsFields = new Dictionary<int, string>
+		private static readonly Dictionary<int, string> GoodsTypeSaleTypes = new Dictionary<int, string>
 		{
-			{ TableCode.GoodsType.kGoodsPremium, "Diamond" },
+			{ TableCode.GoodsType.kGoodsPremium, "DIAMOND" },
 			{ TableCode.GoodsType.kGoodsHonor, "HNP" },
-			{ TableCode.GoodsType.kGoodsGold, "Gold" },
+			{ TableCode.GoodsType.kGoodsGold, "GOLD" },
 		};
 
 		/// <summary>
-		/// Takes cost of the goods type from the account; refused (the account untouched) when it
-		/// holds less. Type 0 costs nothing.
+		/// Takes cost of the goods type (TableCode.GoodsType), or refuses when the player holds
+		/// less; type 0 costs nothing.
 		/// </summary>
-		private static void SpendGoods(JObject user, int goodsType, long cost)
+		private static void SpendGoods(JObject player, int goodsType, int cost)
 		{
-			if (goodsType == 0 || cost == 0)
+			if (goodsType == 0)
 				return;
-			string field;
-			if (!GoodsFields.TryGetValue(goodsType, out field))
+			string saleType;
+			if (!GoodsTypeSaleTypes.TryGetValue(goodsType, out saleType))
 				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
-			if ((long)user[field] < cost)
-			{
-				MELNERIOError.CODE code = goodsType == TableCode.GoodsType.kGoodsGold ? MELNERIOError.CODE.NOT_ENOUGH_GOLD
-					: goodsType == TableCode.GoodsType.kGoodsHonor ? MELNERIOError.CODE.NOT_ENOUGH_HNP : MELNERIOError.CODE.UNHANDLED;
-				throw new GameError((int)code);
-			}
-			user[field] = (long)user[field] - cost;
+			Pay(player, saleType, cost, new JObject());
 		}
 
 		private static JArray NormalDecks(JObject player)
 		{
 			return (JArray)player["Login"]["Decks"]["Normal"]["Decks"];
-		}
-
-		/// <summary>
-		/// {DeckIdx}: that normal deck is the one chosen for battle; the answer is {DeckIdx}.
-		/// </summary>
-		private static JToken CharDeckUpdate(GameRequest req)
-		{
-			JObject player = Owned(req);
-			int deckIdx = (int)req.Params["DeckIdx"];
-			if (deckIdx < 0 || deckIdx >= NormalDecks(player).Count)
-				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
-			player["Login"]["Decks"]["Normal"]["SelIdx"] = deckIdx;
-			return new JObject { { "DeckIdx", deckIdx } };
 		}
 
 		/// <summary>
@@ -65,7 +46,7 @@ namespace ServerStandIn
 		{
 			JObject player = Owned(req);
 			int deckIdx = (int)req.Params["DeckIdx"];
-			Dictionary<string, string> master = Tables.Find("Master", "MasterId", (int)req.Params["MasterId"]);
+			Dictionary<string, string> master = Tables.Rows("Master").FirstOrDefault(row => row["MasterId"] == req.Params["MasterId"].ToString());
 			JArray masters = (JArray)player["Login"]["Masters"];
 			if (master == null || deckIdx < 0 || deckIdx >= NormalDecks(player).Count
 				|| masters.Any(m => (string)m["MasterId"] == master["MasterId"] || (int)m["Slot"] == deckIdx))
@@ -73,7 +54,7 @@ namespace ServerStandIn
 
 			int saleType = int.Parse(master["MasterSaleType"]);
 			int cost = int.Parse(master["MasterSaleValue"]);
-			SpendGoods(req.State.User, saleType, cost);
+			SpendGoods(player, saleType, cost);
 			JObject masterData = new JObject
 			{
 				{ "MasterId", int.Parse(master["MasterId"]) },
@@ -86,8 +67,6 @@ namespace ServerStandIn
 	
 		/// <summary>The grades as the tables number them (HeroTranscendence's Grade).</summary>
 		private static readonly string[] Grades = { "C", "B", "A", "S", "SS", "L", "LPLUS", "SSPLUS" };
-
-		private static readonly System.Random Dice = new System.Random();
 
 		private static JArray Chars(JObject player)
 		{
@@ -141,7 +120,7 @@ namespace ServerStandIn
 		{
 			JObject player = Owned(req);
 			JObject hero = OwnedChar(player, (ulong)req.Params["Target"]);
-			int maxLevel = Tables.Read("Reinforce").Max(row => int.Parse(row["Level"]));
+			int maxLevel = Tables.Rows("Reinforce").Max(row => int.Parse(row["Level"]));
 			if ((int)(hero["ReinforceLv"] ?? 0) >= maxLevel)
 				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
 			JArray recipe = SpendHeroes(player, (ulong)hero["CSN"], new[] { (ulong)req.Params["Recipe"] });
@@ -157,7 +136,7 @@ namespace ServerStandIn
 		{
 			JObject player = Owned(req);
 			JObject hero = OwnedChar(player, (ulong)req.Params["Target"]);
-			List<int> others = Tables.Read("Genii").Select(row => int.Parse(row["ID"])).Where(id => id != (int)hero["GeniiID"]).ToList();
+			List<int> others = Tables.Rows("Genii").Select(row => int.Parse(row["ID"])).Where(id => id != (int)hero["GeniiID"]).ToList();
 			JArray recipe = SpendHeroes(player, (ulong)hero["CSN"], new[] { (ulong)req.Params["Recipe"] });
 			hero["GeniiID"] = others[Dice.Next(others.Count)];
 			return new JObject { { "Target", hero }, { "Recipe", recipe } };
@@ -181,17 +160,17 @@ namespace ServerStandIn
 		{
 			JObject player = Owned(req);
 			JObject hero = OwnedChar(player, (ulong)req.Params["Target"]);
-			Dictionary<string, string> character = Tables.Find("Character", "ID", (int)hero["ID"]);
+			Dictionary<string, string> character = Tables.Rows("Character").First(row => row["ID"] == hero["ID"].ToString());
 			int grade = System.Array.IndexOf(Grades, character["Grade"]);
 			int level = (int)(hero["Transcendence"] ?? 0);
-			Dictionary<string, string> row = Tables.Read("HeroTranscendence").FirstOrDefault(r => int.Parse(r["Grade"]) == grade && int.Parse(r["Level"]) == level);
+			Dictionary<string, string> row = Tables.Rows("HeroTranscendence").FirstOrDefault(r => int.Parse(r["Grade"]) == grade && int.Parse(r["Level"]) == level);
 			List<ulong> recipe = ((JArray)req.Params["Recipe"]).Select(csn => (ulong)csn).ToList();
 			if (row == null || row["TranscendencePossible"] != "1" || (int)hero["Lv"] < 30 + int.Parse(row["ExpansionLevel"])
 				|| recipe.Count != int.Parse(row["RecipeHeroQty"]) || recipe.Any(csn => (int)OwnedChar(player, csn)["ID"] != (int)hero["ID"]))
 				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
 			int costType = int.Parse(row["CostType"]);
 			int costValue = int.Parse(row["CostValue"]);
-			JArray spent = SpendHeroes(player, (ulong)hero["CSN"], recipe, () => SpendGoods(req.State.User, costType, costValue));
+			JArray spent = SpendHeroes(player, (ulong)hero["CSN"], recipe, () => SpendGoods(player, costType, costValue));
 			hero["Transcendence"] = level + 1;
 			return new JObject { { "Target", hero["CSN"] }, { "Transcendence", level + 1 }, { "Recipe", spent }, { "CostType", costType }, { "CostValue", costValue } };
 		}
