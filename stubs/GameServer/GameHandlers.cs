@@ -70,6 +70,10 @@ namespace ServerStandIn
 			{ "charRebirth", CharRebirth },
 			{ "facecharupdate", FaceCharUpdate },
 			{ "charTranscendence", CharTranscendence },
+			{ "cubicuse", CubicUse },
+			{ "buyCharReset", BuyCharReset },
+			{ "resetCharPiece", ResetCharPiece },
+			{ "resetAllCharPieces", ResetAllCharPieces },
 		};
 
 		/// <summary>

@@ -174,5 +174,85 @@ namespace ServerStandIn
 			hero["Transcendence"] = level + 1;
 			return new JObject { { "Target", hero["CSN"] }, { "Transcendence", level + 1 }, { "Recipe", spent }, { "CostType", costType }, { "CostValue", costValue } };
 		}
+	
+		/// <summary>
+		/// {CubicID, Count (1 when left out)}: that many cubics of the kind spent, a hero drawn for
+		/// each among the heroes whose grade shows as many stars (HeroGrade) as the cubic's id
+		/// announces (CubicEnergy); the answer is {CubicID, Cnt (what is left), Chars: [heroes]}.
+		/// </summary>
+		private static JToken CubicUse(GameRequest req)
+		{
+			JObject player = Owned(req);
+			int cubicID = (int)req.Params["CubicID"];
+			int count = (int?)req.Params["Count"] ?? 1;
+			JObject cubic = (JObject)player["Login"]["CubicEnergy"].FirstOrDefault(c => (int)c["CubicID"] == cubicID);
+			if (count < 1 || cubic == null || (int)cubic["Cnt"] < count)
+				throw new GameError((int)MELNERIOError.CODE.NOT_ENOUGH_CUBIC_ENERGY);
+			string stars = cubicID.ToString();
+			List<Dictionary<string, string>> pool = Tables.Rows("Character").Where(row => int.Parse(row["ID"]) < 5000
+				&& Tables.Rows("HeroGrade").Any(grade => grade["Grade"] == row["Grade"] && grade["StarCount"] == stars)).ToList();
+			if (pool.Count == 0 || !Tables.Rows("CubicEnergy").Any(row => row["ID"] == stars))
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+
+			cubic["Cnt"] = (int)cubic["Cnt"] - count;
+			JArray drawn = new JArray();
+			for (int i = 0; i < count; i++)
+			{
+				Dictionary<string, string> row = pool[Dice.Next(pool.Count)];
+				JObject hero = new JObject
+				{
+					{ "CSN", Chars(player).Select(c => (ulong)c["CSN"]).DefaultIfEmpty(0UL).Max() + 1 },
+					{ "ID", int.Parse(row["ID"]) }, { "Lv", 1 }, { "EXP", 0 }, { "GeniiID", int.Parse(row["Genii"]) }, { "ReinforceLv", 0 },
+				};
+				Chars(player).Add(hero);
+				drawn.Add(hero);
+			}
+			return new JObject { { "CubicID", cubicID }, { "Cnt", cubic["Cnt"] }, { "Chars", drawn } };
+		}
+
+		/// <summary>
+		/// The summon result closed; the stand-in keeps no summon waiting to be bought again, so
+		/// the answer is empty.
+		/// </summary>
+		private static JToken BuyCharReset(GameRequest req)
+		{
+			Owned(req);
+			return new JObject();
+		}
+	
+		/// <summary>
+		/// The pieces of these heroes (CHAR_PIECE) cleared for the gold their grades cost
+		/// (HeroGrade's Cost); refused, nothing spent, when a hero holds none or the gold is short.
+		/// The answer's first entry is {DeltaGold}.
+		/// </summary>
+		private static JObject ResetPieces(JObject player, List<int> heroIDs)
+		{
+			JObject pieces = (JObject)player["Data"]["CHAR_PIECE"];
+			if (heroIDs.Count == 0 || heroIDs.Any(id => (int)(pieces[id.ToString()] ?? 0) <= 0))
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+			int cost = heroIDs.Sum(id => int.Parse(Tables.Rows("HeroGrade").First(grade =>
+				grade["Grade"] == Tables.Rows("Character").First(row => row["ID"] == id.ToString())["Grade"])["Cost"]));
+			SpendGoods(player, TableCode.GoodsType.kGoodsGold, cost);
+			heroIDs.ForEach(id => pieces[id.ToString()] = 0);
+			return new JObject { { "DeltaGold", -cost } };
+		}
+
+		/// <summary>{CharID}: that hero's pieces unlocked; the answer is [{DeltaGold}, {ID}, [achievement points]].</summary>
+		private static JToken ResetCharPiece(GameRequest req)
+		{
+			int id = (int)req.Params["CharID"];
+			return new JArray(ResetPieces(Owned(req), new List<int> { id }), new JObject { { "ID", id } }, new JArray());
+		}
+
+		/// <summary>
+		/// The pieces of every hero that holds some unlocked; the answer is [{DeltaGold}, [hero
+		/// id], [achievement points]].
+		/// </summary>
+		private static JToken ResetAllCharPieces(GameRequest req)
+		{
+			JObject player = Owned(req);
+			List<int> ids = ((JObject)player["Data"]["CHAR_PIECE"]).Properties().Where(p => (int)p.Value > 0).Select(p => int.Parse(p.Name)).ToList();
+			return new JArray(ResetPieces(player, ids), new JArray(ids), new JArray());
+		}
 	}
 }
