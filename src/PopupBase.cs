@@ -50,7 +50,9 @@ namespace MELNERIO
 			{
 				return popup;
 			}
-			GameObject go = Util.CreatePrefabOnUI("Popup/" + popupNo.ToString().Substring(1), false);
+			// Made shown, so that OnInitialize finds its parts as Unity finds them (on active
+			// objects only), and hidden after it.
+			GameObject go = Util.CreatePrefabOnUI("Popup/" + popupNo.ToString().Substring(1), true);
 			popup = go.GetComponent<PopupBase>();
 			popup.parts = UI.GetUIChildList<GameObject>(go);
 			if (popup._cancelButton != null)
@@ -58,6 +60,7 @@ namespace MELNERIO
 				EventDelegate.Add(popup._cancelButton.onClick, popup.ClosePopup);
 			}
 			popup.OnInitialize();
+			go.SetActive(false);
 			_popups[popupNo] = popup;
 			return popup;
 		}

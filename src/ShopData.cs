@@ -7,7 +7,7 @@ namespace MELNERIO
 	/// <summary>
 	/// The shop's goods (Resources/Table/Shop.txt) and packages (ShopPackage.txt).
 	/// </summary>
-	public class ShopData : Singleton<ShopData>
+	public partial class ShopData : Singleton<ShopData>
 	{
 		public enum CATEGORY { NONE, FEATURED, GOLD, DIAMOND, SUMMON, HONOR, TICKET }
 		public enum SALE_TYPE { NONE, GOLD, DIAMOND, HNP, DOLLAR, WON, RUPEE, COUPON }
@@ -115,7 +115,7 @@ namespace MELNERIO
 		{
 			SelfInfo.Instance.UpdateForBuyItem(res);
 			ShopItemData item = param != null && param.Length > 0 ? param[0] as ShopItemData : null;
-			if (item != null)
+			if (item != null && !ShowHeroesBought(res, item))
 			{
 				item.LogEvent("fb_mobile_purchase");
 				string msg = string.Format(res.DecodeArrCnt(1) > 0 ? DGWMsg.ITEM_SENT_TO_MAILBOX : DGWMsg.ITEM_GOT, item.GetName);

@@ -137,5 +137,26 @@ namespace Game.Tests
 			Assert.Contains(DGWMsg.ASK_GO_SHOP, Commands.Run("tree MessagePopup"));
 			Assert.Equal(12, (int)ServerPlayer["Data"]["CHAR_PIECE"]["1006"]);
 		}
+
+		[Fact]
+		public void AHeroBoughtInTheShopShowsInTheSummonDirectionWhichBuysItAgain()
+		{
+			const string Direction = "UIParentTrans/CharacterGetDirectionPopup/CharacterGetDirectionPopup/";
+			Open("ShopView");
+			Commands.Run("click ShopView/03_Summon");
+			Commands.Run("click UIParentTrans/ShopView/13_GoodsList/Grid/Item/06_Buy");
+			Commands.Run("click ShopMessagePopup/06_Yes");
+			Commands.Run("wait 3");
+
+			SelfInfo.Character hero = SelfInfo.Instance.GetCharFromCharInven(SelfInfo.Instance.CharCSNList[8]);
+			Assert.Contains("1_Name \"" + hero.tableData.Name + "\"", Commands.Run("tree " + Direction + "2_Directions/0_Single"));
+			Assert.Contains("Price \"100\"", Commands.Run("tree " + Direction + "1_Buttons/2_Repeat"));
+
+			Commands.Run("click " + Direction + "1_Buttons/2_Repeat/Button");
+			Commands.Run("wait 3");
+			Assert.Equal(10, SelfInfo.Instance.CharInven.Count);
+			Assert.Equal(50, (long)ServerPlayer["User"]["Diamond"]);
+			Assert.Contains("02_Diamond \"50\"", Commands.Run("tree FixedUI"));
+		}
 	}
 }
