@@ -76,6 +76,15 @@ namespace ServerStandIn
 			{ "endPvEEquip", EquipEnd },
 			{ "endSandbagBoss", SandbagBossEnd },
 			{ "pvpend", PvPEnd },
+			{ "unlock_master", UnlockMaster },
+			{ "charReinforce", CharReinforce },
+			{ "charRebirth", CharRebirth },
+			{ "facecharupdate", FaceCharUpdate },
+			{ "charTranscendence", CharTranscendence },
+			{ "cubicuse", CubicUse },
+			{ "buyCharReset", BuyCharReset },
+			{ "resetCharPiece", ResetCharPiece },
+			{ "resetAllCharPieces", ResetAllCharPieces },
 		};
 
 		/// <summary>
