@@ -39,18 +39,19 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Signed in, the client and the server as a battle's start answer leaves them (the battle's
-		/// screen is another issue's): the dungeon chosen, the mode set, then the Battle scene
-		/// loaded as the battle-ready screen loads it.
+		/// Signed in, a screen of the main screen opened (the popup it shows first, if named, closed)
+		/// and its enter clicked: the battle-ready screen.
 		/// </summary>
-		private static void EnterBattle(PanelBattle.GameMode mode, int actID)
+		private static void OpenReadyScreen(string view, string firstPopupsOK = null)
 		{
 			SignInTests.SignInAsGuest();
-			TestServer.Server.State.Player["Battle"] = JObject.Parse("{Mode: \"" + mode + "\", Key: \"" + actID + "_0_0\", Drops: {}, CharPieces: []}");
-			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(actID, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
-			SelfInfo.Instance.StartPvE(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0}, {}, []]")));
-			PanelBattle.initialGameMode = mode;
-			SceneChanger.ChangeScene(SceneList.Battle, ViewNo.kNone);
+			Commands.Run("click 06_Screens/" + view);
+			Commands.Run("wait 1");
+			if (firstPopupsOK != null)
+			{
+				Assert.Equal("ok", Commands.Run("click " + firstPopupsOK));
+			}
+			Commands.Run("click UIParentTrans/" + view + "/1000_Enter");
 			Commands.Run("wait 1");
 		}
 
@@ -176,7 +177,11 @@ namespace Game.Tests
 		[Fact]
 		public void TheGuildBattlesDamageIsItsScoreAddedToTheGuilds()
 		{
-			EnterBattle(PanelBattle.GameMode.SandbagBoss, 600);
+			OpenReadyScreen("GuildBattleView");
+			Commands.Run("click BattleReadyView/32_BattleEnter");
+			Commands.Run("click MessagePopup/03_Yes");
+			Commands.Run("wait 1");
+			Assert.Equal(PanelBattle.GameMode.SandbagBoss, PanelBattle.initialGameMode);
 			SetFullAuto();
 
 			string tree = PlayToResult();
@@ -297,24 +302,19 @@ namespace Game.Tests
 		[Fact]
 		public void AnArenaBattleAgainstAnotherPlayersDeckIsWonAndCountedInTheRecord()
 		{
-			SignInTests.SignInAsGuest();
-			// As the arena's start answer leaves the client: Borin's deck (two level 3 heroes) and his face.
-			TestServer.Server.State.Player["Battle"] = JObject.Parse("{Mode: \"PvP\", Key: \"300_0_0\", Drops: {}, CharPieces: []}");
-			SelfInfo.Instance.SelDungeonKey = new BaseData.PvEDungeon.Key(300, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY);
-			SelfInfo.Instance.StartPvP(new HTTPResponse(JsonReader.Deserialize("[{\"DeltaGold\": 0}]")));
-			OtherUserInfo.BriefInfo enemyDeck = new OtherUserInfo.BriefInfo();
-			enemyDeck.OnBriefInfoGetResponse(new HTTPResponse(JsonReader.Deserialize("[[[{\"CSN\": 901, \"ID\": 1001, \"Lv\": 3, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {\"CSN\": 902, \"ID\": 1003, \"Lv\": 3, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {}, {}, {}, {}]]]")), 0, true);
-			PanelBattle.initialEtcInfo.Clear();
-			PanelBattle.initialEtcInfo.Add("EnemyInfo", new OtherUserInfo.Base("Borin", 9, 1002));
-			PanelBattle.initialEtcInfo.Add("EnemyDeckInfo", enemyDeck);
-			PanelBattle.initialGameMode = PanelBattle.GameMode.PvPArena;
-			SceneChanger.ChangeScene(SceneList.Battle, ViewNo.kNone);
-			Commands.Run("wait 1");
+			OpenReadyScreen("ArenaView", "RankingRewardPopup/06_OK");
+			// The nearest score's player, Cyra, fields her two heroes at level 1 (at their own level
+			// the battle is a toss-up once the player's one damage dealer falls).
+			foreach (JToken hero in TestServer.Server.State.Player["Users"].First(u => (string)u["Nick"] == "Cyra")["Chars"])
+			{
+				hero["Lv"] = 1;
+			}
+			EnterFromReadyScreen();
 
 			string versus = Commands.Run("tree PvPVersusPopUp");
 			Assert.Contains("PlayerNameLabel \"Aria\"", versus);
-			Assert.Contains("EnemyNameLabel \"Borin\"", versus);
-			Assert.Contains("EnemyRankValue \"9\"", versus);
+			Assert.Contains("EnemyNameLabel \"Cyra\"", versus);
+			Assert.Contains("EnemyRankValue \"15\"", versus);
 			SetFullAuto();
 
 			string tree = PlayToResult();
