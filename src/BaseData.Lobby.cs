@@ -218,6 +218,8 @@ namespace MELNERIO
 			public int ItemInventoryCap;
 			public int HeroInventoryCap;
 			public int MaxActionPoint;
+			/// <summary>The player's total EXP at which the level is reached (the server levels up by it).</summary>
+			public long EXP;
 		}
 
 		public class ConstantValueDefinition
@@ -418,7 +420,7 @@ namespace MELNERIO
 			return GetUserLevel(lv).MaxActionPoint;
 		}
 
-		/// <summary>The row of the highest level not above lv (the table lists the levels where caps change).</summary>
+		/// <summary>The row of the highest level not above lv (the last row's caps hold past it).</summary>
 		private UserLevel GetUserLevel(int lv)
 		{
 			UserLevel result = new UserLevel();

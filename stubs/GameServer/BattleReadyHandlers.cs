@@ -193,6 +193,8 @@ namespace ServerStandIn
 			}
 			user["Gold"] = (long)user["Gold"] + gold;
 			user["EXP"] = (long)user["EXP"] + exp;
+			// The player's level: the highest the user level table's EXP reaches (a level is never lost).
+			user["Lv"] = Math.Max((int)user["Lv"], Tables.Rows("UserLevel").Where(r => long.Parse(r["EXP"]) <= (long)user["EXP"]).Max(r => Tables.Int(r, "Lv")));
 
 			JArray heroes = new JArray();
 			JObject decks = (JObject)login["Decks"]["Normal"];

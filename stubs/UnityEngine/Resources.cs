@@ -58,6 +58,8 @@ namespace UnityEngine
                 if (type != typeof(Object)) return null;
             }
             if (typeof(Component).IsAssignableFrom(type)) return null;
+            // Untyped missing art is a texture, unless its path names a prefab or an effect.
+            if (type == typeof(Object) && !System.Text.RegularExpressions.Regex.IsMatch(path, "Prefab|Fx", System.Text.RegularExpressions.RegexOptions.IgnoreCase)) type = typeof(Texture2D);
             if (type == typeof(Object) || type == typeof(GameObject)) return Cached(path + "|GameObject", () => Placeholder(last));
             if (type.IsAbstract || type.IsInterface || type == typeof(Transform)) return null;
             // Art and other assets: a blank object of the asked type named after the path.

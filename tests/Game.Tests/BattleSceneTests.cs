@@ -121,6 +121,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABattlesEXPReachingTheNextLevelRaisesItAndTheResultCongratulates()
+		{
+			SignInTests.SignInAsGuest();
+			// One EXP short of level 13 (390 in the user level table), on the server and as sign-in read it.
+			TestServer.Server.State.User["EXP"] = 389;
+			SelfInfo.Instance.UserInfo.EXP = 389;
+			EnterFromList("AdventureMapView", "0_0_0", false);
+			SetFullAuto();
+
+			string tree = PlayToResult();
+			Assert.Contains("01_Level \"12 > 13\"", tree);
+			Assert.Equal(13, (int)TestServer.Server.State.User["Lv"]);
+			// The first deck's master, the player, and the caps of level 13.
+			Assert.Contains("Title \"Level Up\"\n    LevelUp\n      Master [UITexture master_aldric_s]\n      Nick \"Aria\"\n      Level \"13\"\n"
+				+ "      ItemInven \"120\"\n      HeroInven \"60\"\n      MaxAP \"70\"", Commands.Run("tree CongratPopUp"));
+			Commands.Run("click CongratPopUp");
+			Commands.Run("wait 1");
+			Assert.StartsWith("error", Commands.Run("tree CongratPopUp"));
+
+			BackToLobby(Util.GetNumberStr(SelfInfo.Instance.UserInfo.Gold));
+			Assert.Contains("02_Level \"Lv.13\"", Commands.Run("tree"));
+		}
+
+		[Fact]
 		public void AWeakDeckLosesAndTheLossGivesNothing()
 		{
 			SignInTests.SignInAsGuest();
