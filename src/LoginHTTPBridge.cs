@@ -517,15 +517,15 @@ namespace MELNERIO
             }
             
             long memberNo = res.DecodeInt64(0, "MemberNo"); // skip Res
-            // MemberNo -1 means the account has no character yet, so the name-entry screen opens
-            // instead of loading the game.
+            // MemberNo -1 means the account has no character yet: the opening's battle plays, then
+            // the name-entry screen opens instead of loading the game.
             if (memberNo == -1)
             {
                 if (_loginCallBack != null)
                 {
                     _loginCallBack();
                 }
-                MonoSingleton<UIManager>.Instance.OpenGetUserName();
+                SceneChanger.ChangeScene(SceneList.Battle, ViewNo.kNone);
                 return;
             }
             if (_loginCallBack != null)

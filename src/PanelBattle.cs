@@ -96,6 +96,14 @@ namespace MELNERIO
 		/// <summary>The rule of initialGameMode, set up and handed to the mode's visual.</summary>
 		private void StartBattle()
 		{
+			// A player without a name, come from the start, first plays the opening's scripted battle.
+			if (string.IsNullOrEmpty(SelfInfo.Instance.UserInfo.Nick))
+			{
+				DGWGameRule_Cinematic cinematic = new DGWGameRule_Cinematic();
+				cinematic.InitCinematic();
+				gameObject.AddComponent<DGWGameRule_CinematicVisual>().InitCinematic(cinematic);
+				return;
+			}
 			switch (initialGameMode)
 			{
 			case GameMode.Adventure:

@@ -36,6 +36,7 @@ namespace MELNERIO
 
 		private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 		{
+			SceneList previous = curScene;
 			curScene = (SceneList)Enum.Parse(typeof(SceneList), scene.name);
 			GameObject uiRoot = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UIPrefab/UIRoot"));
 			uiRoot.name = "UI Root (2D)";
@@ -73,6 +74,11 @@ namespace MELNERIO
 						loginMenu.SetActive(true);
 					});
 					Util.RunCoroutine(LoadDuringIntro(intro));
+				}
+				// A new player back from the opening's battle (PanelBattle) is asked for a name.
+				if (previous == SceneList.Battle)
+				{
+					MonoSingleton<UIManager>.Instance.OpenGetUserName();
 				}
 				break;
 			case SceneList.StartUp:

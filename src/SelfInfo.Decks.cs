@@ -72,7 +72,8 @@ namespace MELNERIO
 		/// <summary>The decks of one deck set and the one chosen for battle.</summary>
 		public class HeroDeckInfo
 		{
-			public List<CharDeck> CharDeckList = new List<CharDeck>();
+			/// <summary>Before the sign-in (a new player's opening battle): one empty deck.</summary>
+			public List<CharDeck> CharDeckList = new List<CharDeck> { new CharDeck(null) };
 			public int SelCharDeckIdx;
 		}
 
@@ -156,8 +157,11 @@ namespace MELNERIO
 			public int KakaoInvitedCnt;
 			public bool KakaoMessageReceive;
 			public bool NewGuildChatting;
-			/// <summary>The team effects each deck of each deck set fulfils.</summary>
-			public Dictionary<DeckName, List<List<int>>> MyTeamEffectInfoList = new Dictionary<DeckName, List<List<int>>>();
+			/// <summary>The team effects each deck of each deck set fulfils (before the sign-in: none, of the empty decks).</summary>
+			public Dictionary<DeckName, List<List<int>>> MyTeamEffectInfoList = new Dictionary<DeckName, List<List<int>>>
+			{
+				{ DeckName.Normal, new List<List<int>> { new List<int>() } }, { DeckName.GuildBattle, new List<List<int>> { new List<int>() } },
+			};
 
 			public int HeroInventoryCount
 			{

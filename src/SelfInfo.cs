@@ -104,9 +104,10 @@ namespace MELNERIO
 			return CharInven.TryGetValue(csn, out character) ? character : null;
 		}
 
+		/// <summary>The face hero (FaceCSN); a blank one (ID -1) for a player without heroes (a new player's opening battle).</summary>
 		public Character GetFaceCharacter()
 		{
-			return GetCharFromCharInven(UserInfo.FaceCSN);
+			return GetCharFromCharInven(UserInfo.FaceCSN) ?? new Character(-1, 0, 0, 0, 0);
 		}
 
 		/// <summary>Adds (or replaces) a hero and records its id in the library.</summary>

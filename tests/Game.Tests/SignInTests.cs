@@ -42,10 +42,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ADeviceWithNoPlayerIsAskedForAName()
+		public void ADeviceWithNoPlayerPlaysTheOpeningBattleThenIsAskedForAName()
 		{
 			SignInAsGuest("another-device");
 
+			// The opening's scripted battle (CinematicBattleCharData's heroes) plays by itself.
+			Assert.Equal(SceneList.Battle, SceneChanger.curScene);
+			DGWGameRule_Cinematic cinematic = Assert.IsType<DGWGameRule_Cinematic>(DGWGameRule.Instance);
+			Assert.Contains("5 [UIButton]\n    Label \"Sela\"", Commands.Run("tree InGameUI/Heroes"));
+			for (int second = 0; second < 900 && SceneChanger.curScene == SceneList.Battle; second += 10)
+			{
+				Commands.Run("wait 10");
+			}
+
+			// Both enemy teams were fought; then back to the sign-in scene, asked for a name.
+			Assert.Same(cinematic.antagonistTeam[1], cinematic.LeftTeam);
 			Assert.Equal(SceneList.Login, SceneChanger.curScene);
 			Assert.Contains("PopupGetUserName", Commands.Run("tree"));
 		}
