@@ -28,6 +28,8 @@ namespace MELNERIO
 			UserInfo.MasterOrb = user.DecodeInt("MasterOrb");
 			UserInfo.MasterOrbUseLimit = user.DecodeInt("MasterOrbUseLimit");
 			UserInfo.FaceCSN = user.DecodeUInt64("FaceCSN");
+			// The garrison's name (none before it is made): the garrison asks for one while it has none.
+			MonoSingleton<GarrisonManager>.Instance.SetGarrisonName(user.DecodeStr("GarrisonName") ?? string.Empty);
 
 			HTTPResponse login = new HTTPResponse(res.GetData(1));
 			CharInven.Clear();

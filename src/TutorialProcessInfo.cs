@@ -5,7 +5,7 @@ namespace MELNERIO
 	/// <summary>
 	/// The tutorials: which the player has cleared, and their speeches.
 	/// </summary>
-	public class TutorialProcessInfo : MonoSingleton<TutorialProcessInfo>
+	public partial class TutorialProcessInfo : MonoSingleton<TutorialProcessInfo>
 	{
 		public enum TutorialFlag
 		{
@@ -65,6 +65,8 @@ namespace MELNERIO
 			// The dungeon-clear tutorial ends with the first stage's first clear.
 			if (flag == TutorialFlag.kDungeonClear && Util.DidClearDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY))
 				return true;
+			if (IsGarrisonTutorialClear(flag))
+				return true;
 			return _clearedTutorials.Contains(flag) || DGWPlayerPrefs.GetInt("Tutorial_" + flag, 0) == 1;
 		}
 
@@ -79,7 +81,8 @@ namespace MELNERIO
 
 		/// <summary>
 		/// Plays the speech, then runs onEnd. This build's data has no speech lines, so the speech
-		/// ends at once.
+		/// ends as soon as the player could tap it away: at once, or once the answer the game waits
+		/// for has come (the event blocker holds taps until then).
 		/// </summary>
 		public void StartTutorial(SpeechFlag speech, EventDelegate onEnd)
 		{
@@ -89,6 +92,11 @@ namespace MELNERIO
 			if (System.Enum.TryParse(speech.ToString(), out flag))
 			{
 				DGWPlayerPrefs.SetInt("Tutorial_" + flag, 1);
+			}
+			if (IsEventBlocked())
+			{
+				StartCoroutine(EndSpeechAfterAnswer(onEnd));
+				return;
 			}
 			onEnd.Execute();
 		}

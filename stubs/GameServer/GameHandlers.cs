@@ -65,6 +65,14 @@ namespace ServerStandIn
 			{ "enchantEquipment", EnchantEquipment },
 			{ "breakEquipment", BreakEquipment },
 			{ "craftEquipment", CraftEquipment },
+			{ "create_garrison", CreateGarrison },
+			{ "garrison_detail_info", GarrisonDetailInfo },
+			{ "unlock_location", UnlockLocation },
+			{ "upgrade_building", UpgradeBuilding },
+			{ "set_working_hero", SetWorkingHero },
+			{ "start_working", StartWorking },
+			{ "cancel_working", CancelWorking },
+			{ "request_acquire", RequestAcquire },
 		};
 
 		/// <summary>

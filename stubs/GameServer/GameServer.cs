@@ -225,12 +225,12 @@ namespace ServerStandIn
 			return faults.TryGetValue(type, out queue) && queue.Count > 0 ? queue.Dequeue() : 0;
 		}
 
-		private static string Envelope(int err, JToken res)
+		private string Envelope(int err, JToken res)
 		{
 			JObject envelope = new JObject { { "Err", err } };
 			if (res != null)
 				envelope["Res"] = res;
-			envelope["ServerTime"] = DateTime.UtcNow.ToString("o");
+			envelope["ServerTime"] = State.Now.ToString("o");
 			return envelope.ToString(Formatting.None);
 		}
 
