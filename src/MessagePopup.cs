@@ -84,6 +84,15 @@ namespace MELNERIO
 		}
 
 		/// <summary>
+		/// The same, for the callers that name the No answer DefaultNegativeCB.
+		/// </summary>
+		public static GameObject IconAndAmountYesNoSpritePopup(string msg, string spriteName, long amount, string yesText, string noText,
+			GameObject target, string onClickYes, object paramYes, GameObject targetNo, string DefaultNegativeCB)
+		{
+			return IconAndAmountYesNoPopup(msg, spriteName, false, amount, yesText, noText, target, onClickYes, paramYes, targetNo, DefaultNegativeCB);
+		}
+
+		/// <summary>
 		/// The box for a lost connection, with one button (its text comes with the prefab).
 		/// </summary>
 		public static GameObject ReConnectPopupOK(string msg, GameObject target, string onClickOK)

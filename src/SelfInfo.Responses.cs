@@ -15,8 +15,8 @@ namespace MELNERIO
 		/// <summary>
 		/// Fills the state from pjcharget's answer: [User, Login]. User holds MemberNo, Nick, Lv,
 		/// EXP, Gold, Diamond, HNP, TotalAP, MasterOrb, MasterOrbUseLimit, FaceCSN; Login holds the
-		/// sections Chars, Decks, Masters, CubicEnergy, PvEDungeons, Challenge, Guild, AdminEvents
-		/// and SkillTactics (a section may be left out).
+		/// sections Chars, Decks, Masters, CubicEnergy, PvEDungeons, Challenge, Guild, AdminEvents,
+		/// SkillTactics and Tutorials (a section may be left out).
 		/// </summary>
 		public void CopyLoginResponseData(HTTPResponse res)
 		{
@@ -69,6 +69,7 @@ namespace MELNERIO
 
 			if (!login.IsEmpty("SkillTactics"))
 				_skillTactics = (BaseData.SkillTactics.ETYPE)login.DecodeInt("SkillTactics");
+			ReadClearedTutorials(login);
 
 			_isLoggedIn = true;
 		}
@@ -393,10 +394,11 @@ namespace MELNERIO
 			ChallengeInfo.EquipDungeonInfo.SetEquipDungeonNextKey(part, new BaseData.PvEDungeon.Key(res.DecodeInt("NextKey", "ActID"), res.DecodeInt("NextKey", "DungeonID"), (BaseData.PvEDungeon.EDIFFICULTY)res.DecodeInt("NextKey", "Difficulty")));
 		}
 
-		/// <summary>What entering a battle cost: the goods changes, first in the answer's array or the answer itself.</summary>
+		/// <summary>What entering a battle cost: the goods changes, first in the answer's array or the answer itself (and the battle's drops).</summary>
 		private void ApplyStartCost(HTTPResponse res)
 		{
 			ApplyGoodsDelta(res.GetData() is IList ? new HTTPResponse(res.GetData(0)) : res);
+			ReadBattleStart(res);
 		}
 
 		public void StartPvE(HTTPResponse res) { ApplyStartCost(res); }

@@ -4,32 +4,11 @@ using System.Collections.Generic;
 namespace MELNERIO
 {
 	/// <summary>
-	/// The garrison's tutorials and soft guides. A garrison tutorial is done once the garrison is
+	/// The garrison's tutorials. A garrison tutorial is done once the garrison is
 	/// past it, so that a garrison made on another device is not taught again.
 	/// </summary>
 	public partial class TutorialProcessInfo
 	{
-		public enum SoftGuideFlag
-		{
-			GarrisonBuildingInfo,
-		}
-
-		/// <summary>
-		/// Whether the soft guide was shown on this device.
-		/// </summary>
-		public bool IsShowenSoftGuide(SoftGuideFlag flag)
-		{
-			return DGWPlayerPrefs.GetInt("SoftGuide_" + flag, 0) == 1;
-		}
-
-		/// <summary>
-		/// Shows the soft guide once. This build's data has no guide lines, so it is only marked shown.
-		/// </summary>
-		public void ShowSoftGuide(SoftGuideFlag flag)
-		{
-			DGWPlayerPrefs.SetInt("SoftGuide_" + flag, 1);
-		}
-
 		/// <summary>
 		/// Named, a location unlocked, a building built, work started (its end speech played, or a
 		/// location that works or has worked).

@@ -1,4 +1,4 @@
-// Stand-in for the game's servers: the friend requests and visits, answered from the other players the seed holds (Player.Users) and the player's friends (Friends: {USN, AP, HonorPoint, IsSNSFriend}), the requests the player got (FriendRequests: {USN}) and sent (FriendWaits: {USN}).
+// Stand-in for the game's servers: the friend requests and visits, answered from the other players the seed holds (Player.Users) and the player's friends (Friends: {USN, AP, HonorPoint, IsSNSFriend, Deck as briefuserinfoget gives it}), the requests the player got (FriendRequests: {USN}) and sent (FriendWaits: {USN}).
 using System.Linq;
 using MELNERIO;
 using Newtonsoft.Json.Linq;
