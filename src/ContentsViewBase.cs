@@ -42,11 +42,14 @@ namespace MELNERIO
 			{
 				return view;
 			}
-			GameObject go = Util.CreatePrefabOnUI("View/" + viewNo.ToString().Substring(1), false);
+			// Made shown, so that OnInitialize finds its parts as Unity finds them (on active
+			// objects only), and hidden after it.
+			GameObject go = Util.CreatePrefabOnUI("View/" + viewNo.ToString().Substring(1), true);
 			view = go.GetComponent<ContentsViewBase>();
 			view.ViewNo = viewNo;
 			view.parts = UI.GetUIChildList<GameObject>(go);
 			view.OnInitialize();
+			go.SetActive(false);
 			_views[viewNo] = view;
 			return view;
 		}

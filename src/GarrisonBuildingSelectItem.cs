@@ -30,8 +30,6 @@ namespace MELNERIO
 			_itemParts[(int)Parts.kBuildingDescription].GetComponent<UILabel>().text 	= garrisonBuildingData.StringDescription;
 			_itemParts[(int)Parts.kBuildingIcon].GetComponent<UISprite>().spriteName 	= garrisonBuildingData.BuildingInfoImage;
 			_buildingIndex = garrisonBuildingData.BuildingIndex;
-			// Named after its building, so that each row can be told apart by its path.
-			gameObject.name = Util.StringFormat("Building_", _buildingIndex.ToString());
 			_buttonAction = buttonAction;
 			
 			EventDelegate.Add(gameObject.GetComponent<UIButton>().onClick, Click);

@@ -177,7 +177,7 @@ namespace MELNERIO
 				createObject = ResourceLoader.CreatePrefab(BUILDING_HERO_SLOT_ITEM, _buildingHeroSlotListGrid.transform);
 				// Each name is the index followed by "_" and the prefab path.
 				createObject.name = Util.StringFormat(i.ToString(), "_", BUILDING_HERO_SLOT_ITEM);
-				garrisonBuildingHeroSlotItem = createObject.GetComponentInChildren<GarrisonBuildingHeroSlotItem>(true);
+				garrisonBuildingHeroSlotItem = createObject.GetComponentInChildren<GarrisonBuildingHeroSlotItem>();
 				garrisonBuildingHeroSlotItem.Initialize(new EventDelegate(HeroPlacementButton));
 				_buildingHeroSlotItemList.Add(garrisonBuildingHeroSlotItem);
 			}

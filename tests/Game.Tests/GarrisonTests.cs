@@ -76,7 +76,7 @@ namespace Game.Tests
 			SignInTests.SignInAsGuest();
 			OpenGarrison();
 			ClickLocation(1);
-			Commands.Run("click GarrisonBuildingSelectPopup/01_BuildingList/0_Grid/Building_2");
+			Commands.Run("click GarrisonBuildingSelectPopup/01_BuildingList/0_Grid/GarrisonBuildingSelectItem#2");
 			Answer("03_Yes");
 		}
 
@@ -219,7 +219,7 @@ namespace Game.Tests
 			Assert.Contains("01_Name \"Mine\"", choice);
 			Assert.Contains("01_Name \"Forge\"", choice);
 			Assert.Contains("01_Name \"Treasury\"", choice);
-			Commands.Run("click GarrisonBuildingSelectPopup/01_BuildingList/0_Grid/Building_2");
+			Commands.Run("click GarrisonBuildingSelectPopup/01_BuildingList/0_Grid/GarrisonBuildingSelectItem#2");
 			Assert.Contains("\"Build this building?\"", Tree("MessagePopup"));
 			Answer("03_Yes");
 
@@ -232,7 +232,7 @@ namespace Game.Tests
 			Answer("03_Yes");
 			Answer("02_OK");
 			ClickLocation(2);
-			Commands.Run("click GarrisonBuildingSelectPopup/01_BuildingList/0_Grid/Building_2");
+			Commands.Run("click GarrisonBuildingSelectPopup/01_BuildingList/0_Grid/GarrisonBuildingSelectItem#2");
 			Answer("03_Yes");
 			Assert.Contains("\"No more buildings of this kind can be built.\"", Tree("MessagePopup"));
 			Assert.Equal(1, Sent("upgrade_building"));
