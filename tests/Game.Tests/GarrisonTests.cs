@@ -112,14 +112,13 @@ namespace Game.Tests
 		/// <summary>
 		/// A garrison request sent as the client sends it; its answer.
 		/// </summary>
-		private static HTTPResponse Send(string type, int lsn, int bsn, int targetGrade = 0, params ulong[] heroes)
+		private static HTTPResponse Send(string type, int lsn, int bsn, int targetGrade = 0)
 		{
 			HTTPRequest req = new HTTPRequest(type);
 			req.EncodeInt("Gsn", 1);
 			req.EncodeInt("Lsn", lsn);
 			req.EncodeInt("Bsn", bsn);
 			req.EncodeInt("TargetGrade", targetGrade);
-			req.EncodeList("WorkingHeroes", heroes);
 			return Send(req);
 		}
 
@@ -389,22 +388,23 @@ namespace Game.Tests
 		[Fact]
 		public void AHeroOfTheGradeABuildingRewardsAddsItsExtraToTheWorksReward()
 		{
-			SignInTests.SignInAsGuest();
-			// The seeded work, with Rook (grade C, no extra at the mine).
-			HTTPResponse seeded = Send("request_acquire", 1, 1);
-			Assert.Equal(5, seeded.DecodeInt("AcquireValue"));
-			Assert.Equal(0, seeded.DecodeInt("HeroAcquireValue"));
+			OpenSeededMine();
+			Commands.Run("click " + Building + "03_Actions/02_Collect");
+			Commands.Run("click GarrisonBuildingRewardPopup/07_OK");
 
-			// Kaia is of grade S, whose one hero at the mine adds an iron ore.
-			Assert.Equal(1, Send("set_working_hero", 1, 1, 0, 2).DecodeInt("Bsn"));
-			Send("start_working", 1, 1);
+			// A free Kaia (grade S, a tanker) takes Rook's place: one hero of that grade adds an iron ore.
+			PickHeroes(3, 7);
+			Assert.Contains("05_PlusReward \"(+1)\"", Tree(Building + "02_Building"));
+			Commands.Run("click " + Building + "03_Actions/00_StartWorking");
+			Answer("03_Yes");
 			TestServer.Server.State.ClockAhead = TimeSpan.FromMinutes(61);
-			HTTPResponse reward = Send("request_acquire", 1, 1);
+			ReopenBuilding(0);
+			Commands.Run("click " + Building + "03_Actions/02_Collect");
+			Commands.Run("wait 0.5");
 
-			Assert.Equal(70000, reward.DecodeInt("AcquireType"));
-			Assert.Equal(5, reward.DecodeInt("AcquireValue"));
-			Assert.Equal(0, reward.DecodeInt("BuildingGradeAcquireValue"));
-			Assert.Equal(1, reward.DecodeInt("HeroAcquireValue"));
+			string reward = Tree("GarrisonBuildingRewardPopup");
+			Assert.Contains("03_Heroes\n    1_Icon [UITexture iron_ore]\n    2_Value \"1\"", reward);
+			Assert.Contains("04_Total\n    1_Icon [UITexture iron_ore]\n    2_Value \"6\"", reward);
 			Assert.Equal(12 + 5 + 6, ServerIronOre());
 		}
 	}
