@@ -132,14 +132,27 @@ namespace MELNERIO
 		}
 
 		/// <summary>
-		/// The hero's equipment of the part to choose from (on the PopupManager's stack).
+		/// The hero's equipment of the part to choose from (on the PopupManager's stack), for a hero
+		/// of the player's own.
 		/// </summary>
 		private void OpenEquipManagement(Item.EPART part)
 		{
+			if (!IsOwnHero)
+			{
+				return;
+			}
 			ulong isn = _hero.GetEquipISN(part);
 			GameObject popup = Util.CreatePrefabOnUI("RenewalPrefab/PopupCharEquipManagement", true);
 			MonoSingleton<PopupManager>.Instance.OpenPopup(popup);
 			popup.GetComponent<PopupCharEquipManagement>().Initialize(_hero.CSN, isn, part, isn == 0 ? EEQUIP_ACTION.EQUIP : EEQUIP_ACTION.CHANGE);
+		}
+
+		/// <summary>
+		/// The hero shown is the player's own, not a visited player's.
+		/// </summary>
+		private bool IsOwnHero
+		{
+			get { return SelfInfo.Instance.GetCharFromCharInven(_hero.CSN) == _hero; }
 		}
 
 		/// <summary>
@@ -179,14 +192,14 @@ namespace MELNERIO
 			foreach (KeyValuePair<int, EquipItem> slot in _equipItems)
 			{
 				ulong isn = hero.GetEquipISN((Item.EPART)slot.Key);
-				slot.Value.SetData(isn == 0 ? null : SelfInfo.Instance.ItemInven.GetEquipment(isn), (Item.EPART)slot.Key);
+				slot.Value.SetData(isn == 0 ? null : (hero.EquipInven ?? SelfInfo.Instance.ItemInven).GetEquipment(isn), (Item.EPART)slot.Key);
 			}
 
 			bool canPage = _heroList.Count > 1;
 			GetPart<GameObject>(PART.PREV).SetActive(canPage);
 			GetPart<GameObject>(PART.NEXT).SetActive(canPage);
 
-			GetPart<GameObject>(PART.ACTIONS).SetActive(SelfInfo.Instance.GetCharFromCharInven(hero.CSN) == hero);
+			GetPart<GameObject>(PART.ACTIONS).SetActive(IsOwnHero);
 			_actionParts[(int)ACTION_PART.FACE_HERO].SetActive(hero.CSN != SelfInfo.Instance.UserInfo.FaceCSN);
 			CloseMaterialWindow();
 		}

@@ -354,7 +354,7 @@ namespace MELNERIO
                     {
                         var isn = equipItemISN;
 
-                        Item.Equipment item = SelfInfo.Instance.ItemInven.GetEquipment(isn);
+                        Item.Equipment item = (heroData.EquipInven ?? SelfInfo.Instance.ItemInven).GetEquipment(isn);
                         _equipmentItemList[(int)part].SetData(item, part);
                     }
                     else

@@ -293,8 +293,9 @@ namespace MELNERIO
 			}
 
 			/// <summary>
-			/// Looks at another user: asks the server for their deck, heroes and items
-			/// ({Deck: [CSN by slot], Chars: [hero], Items: [item]}), kept as their DetailInfo.
+			/// Looks at another user: asks the server for their name, deck, heroes and items
+			/// ({Nick, Deck: [CSN by slot], Chars: [hero], Items: [item]}), kept as their DetailInfo
+			/// and shown in their expedition's view.
 			/// </summary>
 			public void Visit(ulong usn)
 			{
@@ -307,6 +308,7 @@ namespace MELNERIO
 			private void OnUserVisitResponse(HTTPResponse res, params object[] param)
 			{
 				OtherUserInfo.DetailInfo info = new OtherUserInfo.DetailInfo();
+				info.Nick = res.DecodeStr("Nick");
 				info.ItemInven = new ItemInventory();
 				info.ItemInven.Load(res.DecodeArr("Items"));
 				foreach (HTTPResponse hero in res.DecodeArr("Chars"))
@@ -317,6 +319,7 @@ namespace MELNERIO
 				}
 				info.CharDeck = new CharDeck(res.Decode<ulong[]>("Deck"), info.CharInven);
 				SetDetailInfo((ulong)param[0], info);
+				ContentsViewBase.GetView<FriendExpedition>(ViewNo.kFriendExpeditionView).Show(info);
 			}
 
 			/// <summary>

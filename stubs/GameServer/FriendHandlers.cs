@@ -157,12 +157,12 @@ namespace ServerStandIn
 		}
 
 		/// <summary>
-		/// {USN}: the other player's {Deck: [CSN by slot], Chars: [hero], Items: [item]}.
+		/// {USN}: the other player's {Nick, Deck: [CSN by slot], Chars: [hero], Items: [item]}.
 		/// </summary>
 		private static JToken UserVisit(GameRequest req)
 		{
 			JObject user = OtherUser(Owned(req), (ulong)req.Params["USN"]);
-			return new JObject { { "Deck", user["Deck"] ?? new JArray() }, { "Chars", user["Chars"] ?? new JArray() }, { "Items", user["Items"] ?? new JArray() } };
+			return new JObject { { "Nick", user["Nick"] }, { "Deck", user["Deck"] ?? new JArray() }, { "Chars", user["Chars"] ?? new JArray() }, { "Items", user["Items"] ?? new JArray() } };
 		}
 
 		/// <summary>

@@ -176,15 +176,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void VisitingAPlayerFromARankingRowKeepsTheirHeroes()
+		public void VisitingAPlayerFromARankingRowShowsTheirHeroesAndBackReturnsToTheArena()
 		{
 			OpenArena();
 			Click("UIParentTrans/ArenaView/02_Tabs/04_WorldTab");
 			Click("UIParentTrans/ArenaView/02_Tabs/01_WorldRanking/Grid/Row/05_Visit", 0.5);
 
-			Assert.Equal(3003UL, SelfInfo.Instance.FriendListInfo.VisitUsn);
-			OtherUserInfo.DetailInfo visited = SelfInfo.Instance.FriendListInfo.GetDetailInfo(3003);
-			Assert.Equal(new ulong[] { 31, 32 }, visited.CharInven.Keys.OrderBy(k => k));
+			string view = Tree("UIParentTrans/FriendExpeditionView");
+			Assert.Contains("01_Name \"Cyra\"", view);
+			Assert.Contains("12_Thumbnail [UITexture hero_rook]", view);
+			Assert.Contains("12_Thumbnail [UITexture hero_vex]", view);
+			Assert.Equal(3003UL, (ulong)TestServer.Server.State.Requests.Last(r => r.Type == "uservisit").Params["USN"]);
+
+			Commands.Run("key Escape");
+			Assert.StartsWith("error: inactive", Tree("UIParentTrans/FriendExpeditionView"));
+			Assert.Contains("02_Rank \"3\"", Tree("UIParentTrans/ArenaView"));
 		}
 
 		[Fact]

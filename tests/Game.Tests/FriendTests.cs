@@ -104,17 +104,54 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void VisitingAFriendKeepsTheirDeckHeroesAndItems()
+		public void VisitingAFriendShowsTheirDeckHeroesWithTheirEquipmentAndTheHeroesInfo()
+		{
+			VisitCyra();
+
+			Assert.Contains("01_Name \"Cyra\"", Commands.Run("tree FriendExpeditionView/01_Name"));
+			// Rook wears Cyra's Iron Sword +3 (the player holds no item of that ISN).
+			string rook = Commands.Run("tree FriendExpeditionView/02_HeroList/0_Slot");
+			Assert.Contains("12_Thumbnail [UITexture hero_rook]", rook);
+			Assert.Contains("0_Weapon\n        EquipItem\n          01_Icon [UITexture equip_10001]\n          02_Frame [UISprite equip_frame_2]\n          03_ReinforceLv \"+3\"", rook);
+			Assert.Contains("12_Thumbnail [UITexture hero_vex]", Commands.Run("tree FriendExpeditionView/02_HeroList/1_Slot"));
+
+			Commands.Run("click FriendExpeditionView/02_HeroList/0_Slot/HeroItemWithEquipment");
+			string info = Commands.Run("tree HeroInfoView");
+			Assert.Contains("01_Name \"Rook\"", info);
+			Assert.Contains("01_Icon [UITexture equip_10001]", info);
+			Assert.DoesNotContain("14_Actions", info);
+			Commands.Run("click HeroInfoView/10_Equipment/0_Weapon");
+			Assert.StartsWith("error: no object", Commands.Run("tree PopupCharEquipManagement"));
+
+			Commands.Run("key Escape");
+			Assert.Contains("01_Name \"Cyra\"", Commands.Run("tree FriendExpeditionView/01_Name"));
+			Commands.Run("key Escape");
+			Assert.Contains("02_Friends\n    Cyra\n", Commands.Run("tree FriendView"));
+		}
+
+		[Fact]
+		public void TheEquipmentPopupShowsTheVisitedPlayersPieceOnlyWhileTheirExpeditionIsOpen()
+		{
+			VisitCyra();
+
+			Commands.Run("click FriendExpeditionView/02_HeroList/0_Slot/HeroItemWithEquipment/41_Equipment/0_Weapon");
+			Assert.Contains("ReinforceLv \"+3\"", Commands.Run("tree EquipmentPopup/Box/Main/Equip/Image"));
+			Assert.Equal(0UL, EquipPopup.equipISN);
+			Commands.Run("click EquipmentPopup/Box/Main/Menu/0");
+			Assert.StartsWith("error: inactive", Commands.Run("tree EquipmentPopup"));
+
+			// Left, the visit is still the last one, and the player's own piece shows.
+			Commands.Run("key Escape");
+			EquipPopup.BtnOne(10001, EquipPopup.EPHASE.SHOW, null, "OK", string.Empty, 101);
+			Assert.Contains("ReinforceLv \"+2\"", Commands.Run("tree EquipmentPopup/Box/Main/Equip/Image"));
+			Assert.Equal(101UL, EquipPopup.equipISN);
+		}
+
+		private static void VisitCyra()
 		{
 			OpenFriends();
-
 			Commands.Run("click 02_Friends/Cyra/01_VisitButton");
 			Commands.Run("wait 0.5");
-
-			OtherUserInfo.DetailInfo visited = SelfInfo.Instance.FriendListInfo.GetDetailInfo(3003);
-			Assert.Equal(new ulong[] { 31, 32 }, visited.CharInven.Keys.OrderBy(k => k));
-			Assert.Equal(1003, visited.CharDeck.GetDeckIDArray()[0]);
-			Assert.Equal(301UL, visited.CharInven[31].GetEquipISN(Item.EPART.WEAPON));
 		}
 
 		[Fact]
