@@ -10,6 +10,7 @@ namespace MELNERIO
 		public enum SoftGuideFlag
 		{
 			Ranking,
+			GarrisonBuildingInfo,
 		}
 
 		private HashSet<SoftGuideFlag> _shownSoftGuides = new HashSet<SoftGuideFlag>();

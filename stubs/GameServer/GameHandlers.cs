@@ -85,6 +85,14 @@ namespace ServerStandIn
 			{ "buyCharReset", BuyCharReset },
 			{ "resetCharPiece", ResetCharPiece },
 			{ "resetAllCharPieces", ResetAllCharPieces },
+			{ "create_garrison", CreateGarrison },
+			{ "garrison_detail_info", GarrisonDetailInfo },
+			{ "unlock_location", UnlockLocation },
+			{ "upgrade_building", UpgradeBuilding },
+			{ "set_working_hero", SetWorkingHero },
+			{ "start_working", StartWorking },
+			{ "cancel_working", CancelWorking },
+			{ "request_acquire", RequestAcquire },
 		};
 
 		/// <summary>
