@@ -50,7 +50,8 @@ namespace Game.Tests
 			Assert.Equal(SceneList.Battle, SceneChanger.curScene);
 			DGWGameRule_Cinematic cinematic = Assert.IsType<DGWGameRule_Cinematic>(DGWGameRule.Instance);
 			Assert.Contains("5 [UIButton]\n    Label \"Sela\"", Commands.Run("tree InGameUI/Heroes"));
-			for (int second = 0; second < 900 && SceneChanger.curScene == SceneList.Battle; second += 10)
+			// It lasts some 800 to 900 seconds of game time, by the dice; the bound leaves room.
+			for (int second = 0; second < 3000 && SceneChanger.curScene == SceneList.Battle; second += 10)
 			{
 				Commands.Run("wait 10");
 			}
