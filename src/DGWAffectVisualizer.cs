@@ -116,9 +116,12 @@ namespace MELNERIO
 		public static void DeathAction(DGWAffectData affectData, bool isShooter)
 		{
 			DGWCharacter dead = isShooter ? affectData.Shooter : affectData.RealVictim;
+			if (!DGWGameRule_Visual.Instance.OnDeathShown(affectData, dead))
+			{
+				return;
+			}
 			Visual(dead).PlayDeath();
 			Util.PlayAudio("Audio_Global", "death", 1f);
-			DGWGameRule_Visual.Instance.OnDeathShown(affectData);
 		}
 
 		/// <summary>Each damaging affect of the action on its victim, one after another.</summary>

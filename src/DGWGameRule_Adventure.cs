@@ -151,7 +151,7 @@ namespace MELNERIO
                         affectData.GoldAmount = GoldCount;
                     }
 
-                    affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(this.CurrentRound, affectData.Victim.OrigIdx);
+                    affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(this.CurrentRound, deadCharacter.OrigIdx);
                     for (int dropIdx = 0; dropIdx < affectData.DropList.Count; dropIdx++) {
                         ItemCount++;
                     }

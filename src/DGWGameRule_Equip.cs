@@ -128,7 +128,7 @@ namespace MELNERIO
                 BaseData.BaseRound baseData = Singleton<BaseData>.Instance.GetBasePvERound(SelectedDungeonKey, CurrentRound);
                 if(deathPlayersChar.OrigIdx != -1)
                 {
-                    affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(CurrentRound, affectData.Victim.OrigIdx);
+                    affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(CurrentRound, deathPlayersChar.OrigIdx);
                     for(int k=0; k<affectData.DropList.Count;k++)
                     {
                         // ItemCount is a running total across deaths, so ItemAmount reports all

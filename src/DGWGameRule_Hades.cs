@@ -112,7 +112,7 @@ namespace MELNERIO
 						affectData.GoldAmount = GoldCount;
 					}
 					// 몬스터가 떨군 아이템
-					affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(CurrentRound, affectData.Victim.OrigIdx);
+					affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(CurrentRound, deathUnit.OrigIdx);
 					// ItemCount grows by the number of drops from this kill, and ItemAmount gets
 					// the running total.
 					for(int i = 0; i < affectData.DropList.Count; ++i)

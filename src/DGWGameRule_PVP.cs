@@ -122,7 +122,7 @@ namespace MELNERIO
 				{
  
 					// 몬스터가 떨군 아이템
-					affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(0, affectData.Victim.OrigIdx);
+					affectData.DropList = DGWGameRule.Instance.RewardManager.GetItemDropByRoundAndMobIdx(0, deathUnit.OrigIdx);
 					
 					for(int i = 0; i < affectData.DropList.Count; ++i)
 					{

@@ -63,6 +63,8 @@ namespace MELNERIO
 		private DGWVisualChar _pickedTarget;
 		private DGWNewSkill _pickedSkill;
 		private readonly List<DGWGameRewardManager.Item> _drops = new List<DGWGameRewardManager.Item>();
+		/// <summary>The fighters whose fall the action being shown has shown.</summary>
+		private readonly HashSet<DGWCharacter> _fallsShown = new HashSet<DGWCharacter>();
 
 		public DGWInGameUI InGameUI
 		{
@@ -335,6 +337,7 @@ namespace MELNERIO
 		private void OnSkillAffectData(DGWSkillAffectData affectData)
 		{
 			_actionPublished = true;
+			_fallsShown.Clear();
 			DGWAffectVisualizer.Tool tool = new DGWAffectVisualizer.Tool(affectData);
 			if (affectData.TypeValue == DGWSkillAffectData.Type.Action)
 			{
@@ -419,9 +422,16 @@ namespace MELNERIO
 			next();
 		}
 
-		/// <summary>A fighter's fall has been shown: what it dropped is counted.</summary>
-		public void OnDeathShown(DGWAffectData affectData)
+		/// <summary>
+		/// dead falls: what it dropped is counted. An action shows a fall once, though each of its
+		/// affects carries it (a shooter's death by its damage over time): false when shown already.
+		/// </summary>
+		public bool OnDeathShown(DGWAffectData affectData, DGWCharacter dead)
 		{
+			if (!_fallsShown.Add(dead))
+			{
+				return false;
+			}
 			foreach (DGWGameRewardManager.Item drop in affectData.DropList)
 			{
 				// Drops of one kind are counted together; an item drop (its Kind set) is one of it.
@@ -441,6 +451,7 @@ namespace MELNERIO
 				_ingameUi.SetItemCount(affectData.ItemAmount);
 			}
 			_ingameUi.UpdateHeroes();
+			return true;
 		}
 
 		public void OnGameEvent(GameEvent gameEvent, object param = null)

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using MELNERIO;
 using UnityEngine;
@@ -306,6 +308,29 @@ namespace Game.Tests
 			}
 			Assert.Equal(DGWGameRule.GameResult.Lost, RunTurns(rule));
 			Assert.Equal(0, rule.PlayerTeam.GetAliveCount());
+		}
+	
+
+		[Fact]
+		public void AnEnemyFallingToItsOwnWoundDropsItsOwnLootNotItsTargets()
+		{
+			DGWGameRule_Adventure rule = StartAdventure(5);
+			// The stage's drops as the start gives them: the slime (slot 0) gold, the goblin (slot 1) a recipe.
+			rule.RewardManager.Init(new Dictionary<int, Dictionary<int, ArrayList>>
+			{
+				{ 0, new Dictionary<int, ArrayList> { { 0, new ArrayList { 1, 24f } }, { 1, new ArrayList { 7, 301f } } } },
+			}, null, rule.SelectedDungeonKey);
+			DGWCharacter goblin = rule.LeftTeam.Deck[1];
+
+			// The goblin dies by its own damage over time as it strikes Bran, the hero in slot 0.
+			DGWAffectData affect = new DGWAffectData();
+			affect.Shooter = goblin;
+			affect.Victim = Hero(rule, 1001);
+			affect.ShooterDeath = DGWAffectData.DeathMethod.WithDOT;
+			rule.OnUnitDeath(affect);
+
+			DGWGameRewardManager.Item drop = Assert.Single(affect.DropList);
+			Assert.Equal(BaseData.PvEDungeon.EREWARD.EQUIP_RECIPE, drop.Type);
 		}
 	}
 }
