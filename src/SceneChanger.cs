@@ -13,6 +13,7 @@ namespace MELNERIO
 	public static class SceneChanger
 	{
 		private const float LOGO_TIME = 1f;
+		private const float LOADING_TIME = 1f;
 
 		private static ViewNo _nextView = ViewNo.kNone;
 
@@ -24,6 +25,10 @@ namespace MELNERIO
 		public static void ChangeScene(SceneList scene, ViewNo view)
 		{
 			_nextView = view;
+			// The loading screen covers the scene being left and stays a moment over the next one.
+			GameObject loading = ResourceLoader.CreatePrefab("Prefab/LoadingPopup", null);
+			UnityEngine.Object.DontDestroyOnLoad(loading);
+			UnityEngine.Object.Destroy(loading, LOADING_TIME);
 			SceneManager.LoadScene(scene.ToString());
 		}
 

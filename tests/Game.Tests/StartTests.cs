@@ -23,6 +23,13 @@ namespace Game.Tests
 			Commands.Run("wait 1");
 			Assert.Equal(SceneList.Login, SceneChanger.curScene);
 			Assert.NotNull(GameObject.Find("UI Root (2D)/UIParentTrans"));
+
+			// The loading screen came with the change: a hero of grade S or better, and a tip.
+			string loading = Commands.Run("tree LoadingPopup");
+			Assert.Matches("Name \"(Kaia|Nyra|Orin)\"", loading);
+			Assert.Contains("TipBox\n      Label \"[FFFFC8]", loading);
+			Commands.Run("wait 1");
+			Assert.StartsWith("error", Commands.Run("tree LoadingPopup"));
 		}
 	}
 }
