@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the achievements' rewards, by the client's achievement table.
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using MELNERIO;
 using Newtonsoft.Json.Linq;
@@ -17,11 +17,10 @@ namespace ServerStandIn
 		{
 			int id = (int)req.Params["BaseID"];
 			JToken mine = ((JArray)Owned(req)["Data"]["ACHIEVEMENTS"]).FirstOrDefault(a => (int)a["ID"] == id);
-			string[] row = TableRow("Achievement", id);
+			Dictionary<string, string> row = Tables.Rows("Achievement").FirstOrDefault(r => r["ID"] == id.ToString());
 			if (mine == null || row == null)
 				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
-			string[] header = TableRow("Achievement", null);
-			Func<string, string[]> column = name => row[Array.IndexOf(header, name)].Split('|');
+			Func<string, string[]> column = name => row[name].Split('|');
 			int level = (int?)mine["Lv"] ?? 0;
 			string[] goals = column("Goal");
 			if (level >= goals.Length || (long)mine["Point"] < long.Parse(goals[level]))
@@ -36,19 +35,6 @@ namespace ServerStandIn
 			JObject user = req.State.User;
 			user[goods[kind]] = (long)user[goods[kind]] + qty;
 			return new JObject { { "BaseID", id }, { deltas[kind], qty } };
-		}
-
-		/// <summary>
-		/// The cells of the row of the client's table (Resources/Table/name.txt) whose first cell is
-		/// id; its column names when id is null.
-		/// </summary>
-		private static string[] TableRow(string name, int? id)
-		{
-			string[] lines = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Table", name + ".txt"))
-				.Where(line => line.Length > 0 && line[0] != '#').ToArray();
-			if (id == null)
-				return lines[0].Split('\t');
-			return lines.Skip(1).Select(line => line.Split('\t')).FirstOrDefault(cells => cells[0] == id.ToString());
 		}
 	}
 }

@@ -79,7 +79,7 @@ namespace ServerStandIn
 		{
 			JObject player = Owned(req);
 			JObject list = TimeSale(player, (int)req.Params["ShopType"]);
-			Dictionary<string, string> price = Table("TimeSaleShop").First(r => r["ShopType"] == (string)list["Name"]);
+			Dictionary<string, string> price = Tables.Rows("TimeSaleShop").First(r => r["ShopType"] == (string)list["Name"]);
 			Pay(player, price["InstantResetCostType"], int.Parse(price["InstantResetCostValue"]), new JObject());
 			Renew(player, list);
 			return list;
@@ -212,7 +212,7 @@ namespace ServerStandIn
 			if (kind == "RAND_CUBIC" || kind == "RAND_CUBIC2" || kind == "APPOINTED_CHARACTER")
 			{
 				JArray chars = (JArray)player["Login"]["Chars"];
-				List<string> pool = Table("Character").Select(r => r["ID"]).Where(id => int.Parse(id) < 5000).ToList();
+				List<string> pool = Tables.Rows("Character").Select(r => r["ID"]).Where(id => int.Parse(id) < 5000).ToList();
 				for (int i = 0; i < Math.Max(count, 1); i++)
 				{
 					ulong csn = chars.Select(c => (ulong)c["CSN"]).DefaultIfEmpty(0UL).Max() + 1;
@@ -257,12 +257,12 @@ namespace ServerStandIn
 		{
 			if (item["IsPackage"] != "true")
 				return new List<Dictionary<string, string>> { item };
-			return Table("ShopPackage").First(r => r["ShopID"] == item["ShopID"])["ShopInfoID"].Split('|').Select(id => ShopItem(int.Parse(id))).ToList();
+			return Tables.Rows("ShopPackage").First(r => r["ShopID"] == item["ShopID"])["ShopInfoID"].Split('|').Select(id => ShopItem(int.Parse(id))).ToList();
 		}
 
 		private static Dictionary<string, string> ShopItem(int shopID)
 		{
-			Dictionary<string, string> item = Table("Shop").FirstOrDefault(r => r["ShopID"] == shopID.ToString());
+			Dictionary<string, string> item = Tables.Rows("Shop").FirstOrDefault(r => r["ShopID"] == shopID.ToString());
 			if (item == null)
 				throw new GameError((int)MELNERIOError.CODE.ITEM_NOT_ON_SALE);
 			return item;
@@ -312,14 +312,6 @@ namespace ServerStandIn
 		private static bool IsTimeSaleGoods(JObject player, string shopID)
 		{
 			return player["TimeSaleShops"]?.Any(s => s["Goods"].Any(g => (string)g == shopID)) ?? false;
-		}
-
-		/// <summary>
-		/// A client table (Resources/Table/name.txt): one row a line by its header's column names.
-		/// </summary>
-		private static List<Dictionary<string, string>> Table(string name)
-		{
-			return Tables.Rows(name);
 		}
 	}
 }
