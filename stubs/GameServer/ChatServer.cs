@@ -24,6 +24,8 @@ namespace ServerStandIn
 	public class ChatServer
 	{
 		private const int HistoryLength = 20;
+		/// <summary>The client's ChattingManager.SystemMsg.OBJECT_TYPE and LOCATION_TYPE of what is announced.</summary>
+		public const int Hero = 0, Equipment = 1, CubicUse = 0, EquipCreate = 4;
 		private static readonly TimeSpan ReceiptWait = TimeSpan.FromSeconds(2);
 
 		private class Client
@@ -138,6 +140,17 @@ namespace ServerStandIn
 		public void Send(string name, JToken data)
 		{
 			SendWhere(c => true, name, data, null).Wait();
+		}
+
+		/// <summary>
+		/// A "system" line {USN, Nick, ObjectType, LocationType, Grade, ID}, as the client's
+		/// ChattingManager.SystemMsg reads it: the player user got the hero or equipment id there;
+		/// grade is its grade, or for a cubic the cubic's id.
+		/// </summary>
+		public void SendSystem(JObject user, int objectType, int location, int grade, int id)
+		{
+			JObject line = new JObject { { "USN", user["MemberNo"] }, { "Nick", user["Nick"] }, { "ObjectType", objectType }, { "LocationType", location }, { "Grade", grade }, { "ID", id } };
+			Send("system", line.ToString(Formatting.None));
 		}
 
 		/// <summary>A "guild" line {Nick, Msg} to the clients that joined the guild gsn.</summary>

@@ -178,7 +178,8 @@ namespace ServerStandIn
 		/// <summary>
 		/// {CubicID, Count (1 when left out)}: that many cubics of the kind spent, a hero drawn for
 		/// each among the heroes whose grade shows as many stars (HeroGrade) as the cubic's id
-		/// announces (CubicEnergy); the answer is {CubicID, Cnt (what is left), Chars: [heroes]}.
+		/// announces (CubicEnergy), and announced on the chat; the answer is {CubicID, Cnt (what is
+		/// left), Chars: [heroes]}.
 		/// </summary>
 		private static JToken CubicUse(GameRequest req)
 		{
@@ -206,6 +207,7 @@ namespace ServerStandIn
 				};
 				Chars(player).Add(hero);
 				drawn.Add(hero);
+				req.State.Chat.SendSystem(req.State.User, ChatServer.Hero, ChatServer.CubicUse, cubicID, (int)hero["ID"]);
 			}
 			return new JObject { { "CubicID", cubicID }, { "Cnt", cubic["Cnt"] }, { "Chars", drawn } };
 		}

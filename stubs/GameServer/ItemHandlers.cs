@@ -164,7 +164,7 @@ namespace ServerStandIn
 		/// <summary>
 		/// {EquipID, ISN}: new equipment from its recipe: the crafting materials, and the base
 		/// equipment (ISN, of the recipe's id and reinforced to +10) where the recipe has one;
-		/// refused when one is missing.
+		/// refused when one is missing. What is made is announced on the chat.
 		/// </summary>
 		private static JToken CraftEquipment(GameRequest req)
 		{
@@ -199,6 +199,7 @@ namespace ServerStandIn
 			}
 			JObject made = new JObject { { "ISN", isn }, { "Type", EQUIPMENT }, { "ID", equipID }, { "Cnt", 1 }, { "ReinforceLv", 0 }, { "EnchantID", -1 }, { "OwnerCSN", 0 } };
 			Inven(req).Add(made);
+			req.State.Chat.SendSystem(req.State.User, ChatServer.Equipment, ChatServer.EquipCreate, Array.IndexOf(Grades, row["Grade"]), equipID);
 			return Managed(0, spent, removed, null, new JArray(made));
 		}
 

@@ -61,7 +61,7 @@ public class UILabel : UIWidget
 		foreach (string line in lines)
 		{
 			float w = 0f;
-			foreach (char c in line) w += c < 0x80 ? mFontSize * 0.5f : mFontSize;
+			foreach (char c in line) w += CharWidth(c);
 			bool wrap = mOverflow != Overflow.ResizeFreely && mWidth > 0 && w > mWidth;
 			rows += wrap ? Mathf.CeilToInt(w / mWidth) : 1;
 			widest = Mathf.Max(widest, wrap ? mWidth : w);
@@ -77,11 +77,41 @@ public class UILabel : UIWidget
 		if (action != null) action();
 	}
 
-	/// <summary>The url of the [url=...] link under the point; nothing is laid out, so the label's first link.</summary>
+	float CharWidth(char c) { return c < 0x80 ? mFontSize * 0.5f : mFontSize; }
+
+	/// <summary>
+	/// The url of the [url=...] link under the point. The text is laid out on one line from the
+	/// label's origin, each character as wide as printedSize counts it.
+	/// </summary>
 	public string GetUrlAtPosition(Vector3 worldPos)
 	{
-		Match m = Url.Match(mText);
-		return m.Success ? m.Groups[1].Value : null;
+		float x = transform.InverseTransformPoint(worldPos).x, right = 0f;
+		string url = null;
+		for (int i = 0; i < mText.Length; i++)
+		{
+			Match tag = BBCode.Match(mText, i);
+			if (tag.Success && tag.Index == i)
+			{
+				Match link = Url.Match(tag.Value);
+				url = link.Success ? link.Groups[1].Value : tag.Value == "[/url]" ? null : url;
+				i += tag.Length - 1;
+				continue;
+			}
+			right += CharWidth(mText[i]);
+			if (x >= 0f && x < right) return url;
+		}
+		return null;
+	}
+
+	/// <summary>For the host: the point over the middle of the first character of that printed text (markup left out), laid out as GetUrlAtPosition reads it; null when the label does not show it.</summary>
+	public Vector3? PointOver(string printed)
+	{
+		string shown = BBCode.Replace(mText, "");
+		int at = string.IsNullOrEmpty(printed) ? -1 : shown.IndexOf(printed, StringComparison.Ordinal);
+		if (at < 0) return null;
+		float x = CharWidth(shown[at]) * 0.5f;
+		for (int i = 0; i < at; i++) x += CharWidth(shown[i]);
+		return transform.TransformPoint(new Vector3(x, 0f, 0f));
 	}
 }
 

@@ -89,7 +89,10 @@ namespace Player
 			return "ok";
 		}
 
-		/// <summary>Press, release and click as NGUI's UICamera sends them to the object under the pointer.</summary>
+		/// <summary>
+		/// Press, release and click as NGUI's UICamera sends them to the object under the pointer;
+		/// the pointer is on the object's origin, or with a text on that text of its label.
+		/// </summary>
 		static string Click(string arg)
 		{
 			string error;
@@ -97,6 +100,9 @@ namespace Player
 			if (go == null) return error;
 			Collider col = go.GetComponent<Collider>();
 			if (col != null && !col.enabled) return "error: disabled " + PathOf(go);
+			Vector3? point = arg.Length == 0 ? go.transform.position : go.GetComponentsInChildren<UILabel>().Select(l => l.PointOver(Unquote(arg))).FirstOrDefault(p => p != null);
+			if (point == null) return "error: no text " + arg + " on " + PathOf(go);
+			UICamera.lastHit = new RaycastHit { point = point.Value };
 			UICamera.currentTouchID = -1;
 			UICamera.currentTouch = new UICamera.MouseOrTouch { current = go, pressed = go };
 			UICamera.hoveredObject = go;
@@ -123,9 +129,8 @@ namespace Player
 			if (go == null) return error;
 			UIInput input = go.GetComponent<UIInput>();
 			if (input == null) return "error: no UIInput on " + PathOf(go);
-			string text = arg.Length >= 2 && arg[0] == '"' && arg[arg.Length - 1] == '"' ? arg.Substring(1, arg.Length - 2) : arg;
 			UICamera.selectedObject = go;
-			input.value = text;
+			input.value = Unquote(arg);
 			input.Submit();
 			UICamera.Notify(go, "OnSubmit", null);
 			return "ok";
@@ -183,6 +188,7 @@ namespace Player
 			return "";
 		}
 
+		static string Unquote(string s) { return s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s; }
 		static string Name(string s) { return string.IsNullOrEmpty(s) ? "" : " " + s; }
 		static string Quote(string s) { return "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n") + "\""; }
 

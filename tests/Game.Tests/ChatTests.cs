@@ -176,6 +176,43 @@ namespace Game.Tests
 			Assert.Contains("Label " + line, Commands.Run("tree ChattingBox"));
 		}
 
+		/// <summary>The chat popup opened after the player's own action (the player's commands) got something.</summary>
+		private static string ChatAfter(params string[] commands)
+		{
+			SignInTests.SignInAsGuest();
+			foreach (string command in commands)
+			{
+				Commands.Run(command);
+				Commands.Run("wait 1");
+			}
+			Commands.Run("click ChattingBox");
+			Commands.Run("wait 0.5");
+			return Commands.Run("tree " + Popup + "List");
+		}
+
+		[Fact]
+		public void AHeroDrawnInTheCubicRoomIsAnnouncedInThePopupNotTheBoxAndItsLinkOpensItsBookPage()
+		{
+			string list = ChatAfter("click 06_Screens/CubicUseView", "click CubicUseView/01_CubicUseList/Grid/1_Bronze/3_SummonOne",
+				"click Character_Get/Get/Btn/BtnClose");
+
+			Assert.Contains("label \"[url=NickLink]Aria[/url] got [FFFFFF][url=HeroLink]Rook[/url][-] (1 stars) from Bronze Cubic.\"", list);
+			Assert.DoesNotContain("Rook", Commands.Run("tree ChattingBox"));
+			Commands.Run("click " + Popup + "List/Chat#2 Rook");
+			Assert.Contains("01_Name \"Rook\"", Commands.Run("tree CharacterBookInfo"));
+		}
+
+		[Fact]
+		public void EquipmentCraftedAtTheForgeIsAnnouncedAndItsLinkOpensItsPopup()
+		{
+			string list = ChatAfter("click 06_Screens/InventoryView", "click Bottom/BtnBlackSmith", "click 01_List/Grid/10201",
+				"click PopupBlackSmithEquipment/BtnCraft", "click MessagePopup/02_OK", "key Escape", "key Escape");
+
+			Assert.Contains("label \"[url=NickLink]Aria[/url] crafted [4CE64C][url=ItemLink]Iron Helm[/url][-] (2 stars).\"", list);
+			Commands.Run("click " + Popup + "List/Chat#2 \"Iron Helm\"");
+			Assert.Contains("Name \"Iron Helm\"", Commands.Run("tree EquipmentPopup"));
+		}
+
 		[Fact]
 		public void ANickInChatOpensTheUserInfoAndItsFriendRequestReachesTheServer()
 		{
@@ -184,7 +221,7 @@ namespace Game.Tests
 			Emit(other, "chat", "Borin", "hi Aria");
 
 			// The second line (the first is the server's greeting) and its nick link.
-			Commands.Run("click " + Popup + "List/Chat#2");
+			Commands.Run("click " + Popup + "List/Chat#2 Borin");
 			Commands.Run("wait 0.5");
 			Assert.Contains("Nick \"Borin\"", Commands.Run("tree ChatUserInfoPopup"));
 
