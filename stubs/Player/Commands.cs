@@ -1,4 +1,4 @@
-// Stand-in for Unity's player (the engine is not rebuilt): starts the build's first scene and runs the player's commands (tree, click, type, key, wait, quit) against the running game.
+// Stand-in for Unity's player (the engine is not rebuilt): starts the build's first scene and runs the player's commands (tree, click, type, key, wait, background, quit) against the running game.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -55,6 +55,7 @@ namespace Player
 					case "type": return Settle(Type(rest));
 					case "key": return Settle(Key(rest));
 					case "wait": return Wait(rest);
+					case "background": return Settle(Background());
 					case "quit": quitCommand = true; return null;
 					default: return "error: unknown command " + cmd;
 				}
@@ -78,6 +79,18 @@ namespace Player
 			if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0f) return "error: bad seconds " + arg;
 			EngineHost.Run(seconds, FrameTime);
 			return "ok";
+		}
+
+		/// <summary>The device sends the app to the background and brings it back: what the game logged while it was away (the reminders it scheduled), then ok.</summary>
+		static string Background()
+		{
+			StringBuilder logged = new StringBuilder();
+			Action<string> keep = line => logged.Append(line).Append('\n');
+			EngineHost.Log += keep;
+			try { EngineHost.Pause(true); }
+			finally { EngineHost.Log -= keep; }
+			EngineHost.Pause(false);
+			return logged.Append("ok").ToString();
 		}
 
 		static string Key(string arg)

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using MELNERIO;
 using Player;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -39,17 +37,13 @@ namespace Game.Tests
 			ServerTime.Initialize(new DateTime(2026, 1, 1, 0, 30, 0, DateTimeKind.Utc));
 			MonoSingleton<PopUpNewsData>.Instance.AddNewsAt(PopUpNewsData.Type.Gift, "LATER", "icon", "Later", "detail", "desc", "OK", "Cancel",
 				ServerTime.Now.AddHours(1), ServerTime.Now.AddDays(1));
-			List<string> log = new List<string>();
-			EngineHost.Log += log.Add;
-			EngineHost.Pause(true);
-			EngineHost.Log -= log.Add;
+
+			string logged = Commands.Run("background");
 
 			// The arena's 2 missing tickets at an hour each, and 5 minutes more; the news in an hour.
-			Assert.Contains(log, line => line.Contains("reminder 100000010 in 7500000 ms"));
-			Assert.Contains(log, line => line.Contains("ms: Later"));
-			int pushID = MonoSingleton<PopUpNewsData>.Instance.GetNewsList()["LATER"].pushID;
-			Assert.NotEqual(0, pushID);
-			EngineHost.Pause(false);
+			Assert.Contains("reminder 100000010 in 7500000 ms", logged);
+			Assert.Contains("ms: Later", logged);
+			Assert.NotEqual(0, MonoSingleton<PopUpNewsData>.Instance.GetNewsList()["LATER"].pushID);
 		}
 	}
 }
