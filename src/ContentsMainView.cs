@@ -50,13 +50,6 @@ namespace MELNERIO
 
 		private void OpenScreen(ViewNo viewNo)
 		{
-			// A screen whose prefab layout (with its view class) is not in the build yet stays closed.
-			GameObject prefab = Resources.Load<GameObject>("View/" + viewNo.ToString().Substring(1));
-			if (prefab == null || prefab.GetComponent<ContentsViewBase>() == null)
-			{
-				Debug.Log("ContentsMainView: the screen " + viewNo + " is not in this build yet");
-				return;
-			}
 			// The time-sale shop opens on its shop type's list.
 			if (viewNo == ViewNo.kRandomShopView)
 			{
