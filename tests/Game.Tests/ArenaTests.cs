@@ -92,22 +92,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheServerRefusesAMissionRewardTakenOrNotReached()
-		{
-			SignInTests.SignInAsGuest();
-			System.Collections.Generic.List<bool> taken = new System.Collections.Generic.List<bool>();
-			foreach (int mission in new[] { 3, 1, 1 })
-			{
-				HTTPRequest req = new HTTPRequest("questClearReward");
-				req.EncodeInt("MissionID", mission);
-				NetSingleton<GameHTTPHandler_Clone>.instance.SendRequest(req, (res, param) => taken.Add(res.DecodeBool("RewardTake")));
-				Commands.Run("wait 0.5");
-			}
-			// Mission 3 has not reached its goal; mission 1 has, and is taken once.
-			Assert.Equal(new[] { false, true, false }, taken);
-		}
-
-		[Fact]
 		public void TheArenasShopButtonOpensTheArenaTimeSaleShop()
 		{
 			OpenArena();

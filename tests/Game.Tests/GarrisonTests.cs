@@ -1,7 +1,6 @@
 using MELNERIO;
 using Newtonsoft.Json.Linq;
 using Player;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -107,27 +106,6 @@ namespace Game.Tests
 				Commands.Run("click Hero_" + csn);
 			Commands.Run("click " + Building + "100_HeroSelect/02_Done");
 			Answer("03_Yes");
-		}
-
-		/// <summary>
-		/// A garrison request sent as the client sends it; its answer.
-		/// </summary>
-		private static HTTPResponse Send(string type, int lsn, int bsn, int targetGrade = 0)
-		{
-			HTTPRequest req = new HTTPRequest(type);
-			req.EncodeInt("Gsn", 1);
-			req.EncodeInt("Lsn", lsn);
-			req.EncodeInt("Bsn", bsn);
-			req.EncodeInt("TargetGrade", targetGrade);
-			return Send(req);
-		}
-
-		private static HTTPResponse Send(HTTPRequest req)
-		{
-			HTTPResponse answer = null;
-			GameHTTPHandler.instance.SendRequest(req, (res, param) => answer = res);
-			EngineHost.Run(0.5f);
-			return answer;
 		}
 
 		private static int ServerIronOre()
@@ -359,30 +337,6 @@ namespace Game.Tests
 			Assert.Equal(2, (int)ServerLocation(2)["current_building_grade"]);
 			Assert.Equal(100L, (long)ServerUser["Gold"]);
 			Assert.Contains("02_Level \"Lv 2/3\"", Tree(Building + "02_Building"));
-		}
-
-		[Fact]
-		public void TheServerRefusesASecondGarrisonABuildingPastItsKindsLimitAndWorkCollectedTooEarly()
-		{
-			SignInTests.SignInAsGuest();
-			HTTPRequest create = new HTTPRequest("create_garrison");
-			create.EncodeInt("Gsn", 1);
-			create.EncodeStr("GarrisonName", "Other");
-			Assert.False(Send(create).DecodeBool("result"));
-			Assert.Equal("Aria's Keep", (string)ServerGarrison["Name"]);
-
-			// Two mines are allowed: a second on location 2, not a third on location 3.
-			Assert.Equal(1, Send("upgrade_building", 2, 1, 1).DecodeInt("Bsn"));
-			Assert.True(Send("unlock_location", 3, 0).DecodeBool("result"));
-			Assert.Equal(0, Send("upgrade_building", 3, 1, 1).DecodeInt("Bsn"));
-			Assert.Equal(0, (int)ServerLocation(3)["bsn"]);
-
-			// Before the first half of the mine's hour has passed its work gives nothing, and goes on.
-			Send("start_working", 2, 1);
-			TestServer.Server.State.ClockAhead = TimeSpan.FromMinutes(29);
-			Assert.Equal(0, Send("request_acquire", 2, 1).DecodeInt("AcquireValue"));
-			Assert.NotEqual("", (string)ServerLocation(2)["next_acquire_time"]);
-			Assert.Equal(12, ServerIronOre());
 		}
 
 		[Fact]

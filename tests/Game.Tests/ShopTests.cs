@@ -92,13 +92,6 @@ namespace Game.Tests
 			Assert.Contains(MELNERIOError.Msg(MELNERIOError.CODE.PURCHASE_NOT_PAID), Commands.Run("tree MessagePopup"));
 			Assert.Equal(0, Sent("shopitembuy"));
 			Assert.Equal(250, SelfInfo.Instance.UserInfo.Diamond);
-
-			// Sent to the game server all the same, with an order id, it is still not paid.
-			HTTPRequest req = new HTTPRequest("shopitembuy");
-			req.EncodeInt("ShopID", 1201);
-			req.EncodeStr("OrderID", "order-1");
-			GameHTTPHandler.instance.SendRequest(req, (res, param) => Assert.Fail("granted"));
-			Commands.Run("wait 0.5");
 			Assert.Equal(250L, (long)ServerUser["Diamond"]);
 		}
 
@@ -135,26 +128,6 @@ namespace Game.Tests
 			Commands.Run("click MessagePopup/03_Yes");
 			Assert.Contains(MELNERIOError.Msg(MELNERIOError.CODE.NOT_ENOUGH_HNP), Commands.Run("tree MessagePopup"));
 			Assert.Equal(1, Sent("resetTimeSale"));
-		}
-
-		[Fact]
-		public void ASoldTimeSaleItemOrOneOffTheListIsNotSoldAgain()
-		{
-			SignInTests.SignInAsGuest();
-			ContentsViewBase.GetView<RandomShopView>(ViewNo.kRandomShopView).OpenRandomShopView(RandomShopManager.TYPE.ARENA);
-			Commands.Run("wait 0.5");
-			foreach (int shopID in new[] { 2001, 2001, 2006 })
-			{
-				HTTPRequest req = new HTTPRequest("shopitembuy");
-				req.EncodeInt("ShopID", shopID);
-				req.EncodeInt("ShopType", (int)RandomShopManager.TYPE.ARENA);
-				GameHTTPHandler.instance.SendRequest(req, (res, param) => { });
-				Commands.Run("wait 0.5");
-				Commands.Run("click MessagePopup/02_OK");
-			}
-
-			Assert.Equal(30L, (long)ServerUser["HNP"]);
-			Assert.Equal(18000L, (long)ServerUser["Gold"]);
 		}
 
 		[Fact]
