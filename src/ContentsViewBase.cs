@@ -43,13 +43,19 @@ namespace MELNERIO
 				return view;
 			}
 			// Made shown, so that OnInitialize finds its parts as Unity finds them (on active
-			// objects only), and hidden after it.
-			GameObject go = Util.CreatePrefabOnUI("View/" + viewNo.ToString().Substring(1), true);
+			// objects only), and hidden after it. The view itself is off meanwhile: as in Unity,
+			// where a view is set up before it is shown, its OnEnable runs first when it opens.
+			string path = "View/" + viewNo.ToString().Substring(1);
+			ContentsViewBase prefabView = Resources.Load<ContentsViewBase>(path);
+			prefabView.enabled = false;
+			GameObject go = Util.CreatePrefabOnUI(path, true);
+			prefabView.enabled = true;
 			view = go.GetComponent<ContentsViewBase>();
 			view.ViewNo = viewNo;
 			view.parts = UI.GetUIChildList<GameObject>(go);
 			view.OnInitialize();
 			go.SetActive(false);
+			view.enabled = true;
 			_views[viewNo] = view;
 			return view;
 		}

@@ -22,14 +22,21 @@ namespace Game.Tests
 			Assert.Equal("ok", Commands.Run("click " + path));
 		}
 
-		/// <summary>Signed in, the dungeon list opened from the main screen and the row of its dungeon (null: the first) picked.</summary>
+		/// <summary>
+		/// Signed in, the dungeon list opened from the main screen and the row of its dungeon (null:
+		/// the first) picked: the screen is made and shown with no exception.
+		/// </summary>
 		private static void OpenReady(string listView, string row = null)
 		{
 			SignInTests.SignInAsGuest();
 			Click("06_Screens/" + listView);
 			Commands.Run("wait 0.5");
+			List<string> log = new List<string>();
+			EngineHost.Log += log.Add;
 			Click(listView + "/01_List/Grid/" + (row ?? GameObject.Find("UIParentTrans/" + listView + "/01_List/Grid").transform.GetChild(0).name));
 			Commands.Run("wait 1");
+			EngineHost.Log -= log.Add;
+			Assert.DoesNotContain(log, line => line.StartsWith("[Exception]"));
 		}
 
 		private static string Tree(string path)
