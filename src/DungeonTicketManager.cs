@@ -168,7 +168,7 @@ namespace MELNERIO
 			int seconds = (int)(ServerTime.Now - lastUpdateTime).TotalSeconds;
 			// Example: regenTime 600 with 1205 seconds elapsed gives floor(1204/600) = 2 tickets.
 			// At exactly 600 seconds this gives 0, so a ticket only counts one second later.
-			regenTicket = (int)Mathf.Floor((seconds - 1) / (float)regenTime) * regenValue;    // 현재 초에서 입장권업이 아직 안 끝났을 수도 있으므로 -1 해줌
+			regenTicket = (int)Mathf.Floor(Mathf.Max(seconds - 1, 0) / (float)regenTime) * regenValue;    // 현재 초에서 입장권업이 아직 안 끝났을 수도 있으므로 -1 해줌
 
 			if(regenTicket > 0)
 			{

@@ -401,10 +401,20 @@ namespace MELNERIO
 			ReadBattleStart(res);
 		}
 
+		/// <summary>
+		/// A start whose screen does not count the ticket itself (honor, equipment, guild): the
+		/// tickets as the answer's [3] holds them after it (FREE_TICKETS).
+		/// </summary>
+		private void ApplyStartCostAndTickets(HTTPResponse res)
+		{
+			ApplyStartCost(res);
+			MonoSingleton<DungeonTicketManager>.Instance.SetAllDungeonTicketData(new HTTPResponse(res.GetData(3)));
+		}
+
 		public void StartPvE(HTTPResponse res) { ApplyStartCost(res); }
-		public void StartHonorDungeon(HTTPResponse res) { ApplyStartCost(res); }
-		public void StartEquipDungeon(HTTPResponse res) { ApplyStartCost(res); }
-		public void StartGuildBattleDungeon(HTTPResponse res) { ApplyStartCost(res); }
+		public void StartHonorDungeon(HTTPResponse res) { ApplyStartCostAndTickets(res); }
+		public void StartEquipDungeon(HTTPResponse res) { ApplyStartCostAndTickets(res); }
+		public void StartGuildBattleDungeon(HTTPResponse res) { ApplyStartCostAndTickets(res); }
 		public void StartPvP(HTTPResponse res) { ApplyStartCost(res); }
 
 		/// <summary>

@@ -15,7 +15,8 @@ namespace ServerStandIn
 	/// CharPieces, IsATTUpItemUsed, IsDEFUpItemUsed, IsFriendTurnItemUsed, FriendUSN, RandomItem,
 	/// HeroList}. Its answer: [goods changes {AddedAP, DeltaGold, DeltaDiamond}, Drops {round: {slot:
 	/// [EREWARD, value]}} (gold's amount, or an item's id), CharPieces ["round_slot"] (the monster's
-	/// hero piece)]. GrantStage gives what a won battle of the stage brings.
+	/// hero piece), the tickets (FREE_TICKETS) after it]. GrantStage gives what a won battle of the
+	/// stage brings.
 	/// </summary>
 	public static partial class GameHandlers
 	{
@@ -94,7 +95,7 @@ namespace ServerStandIn
 				{ "RandomItem", heldItem }, { "HeroList", p["HeroList"] },
 			};
 			player.Remove("BattleItem");
-			return new JArray(new JObject { { "AddedAP", -ap }, { "DeltaGold", -gold }, { "DeltaDiamond", -diamonds } }, drops, pieces);
+			return new JArray(new JObject { { "AddedAP", -ap }, { "DeltaGold", -gold }, { "DeltaDiamond", -diamonds } }, drops, pieces, player["Data"]["FREE_TICKETS"]);
 		}
 
 		/// <summary>
@@ -350,7 +351,7 @@ namespace ServerStandIn
 			else
 			{
 				int seconds = (int)(now - updated).TotalSeconds;
-				regen = (int)Math.Floor((seconds - 1) / (double)time);
+				regen = (int)Math.Floor(Math.Max(seconds - 1, 0) / (double)time);
 				newUpdated = regen > 0 ? now.AddSeconds(-(seconds % time)) : updated;
 			}
 			if (amount < max && Math.Min(amount + regen, max) != amount)

@@ -73,19 +73,27 @@ namespace Game.Tests
 			Assert.NotEmpty(Player["Battle"]["Drops"]["2"]);
 		}
 
-		[Theory]
-		[InlineData("DailyDungeon", "missiondailydungeonstart", PanelBattle.GameMode.Daily, "Daily")]
-		[InlineData("InfiniteDungeonView", "missionhadesdungeonstart", PanelBattle.GameMode.Hades, "Hades")]
-		[InlineData("HonorDungeonView", "startPvEHonor", PanelBattle.GameMode.Honor, "Honor")]
-		public void AChallengeDungeonPickedFromItsListIsEnteredForATicket(string listView, string request, PanelBattle.GameMode mode, string ticket)
+		/// <summary>The tickets of a kind (FREE_TICKETS' name, its key in DungeonTicketManager) are one fewer than full on the server and as the client counts them.</summary>
+		private static void AssertOneTicketSpent(string ticket, int key)
 		{
-			OpenReady(listView);
-			Assert.Contains("ApFree\n    Icon [UISprite " + MonoSingleton<FixedUI>.Instance.GetTicketIconName(SelfInfo.Instance.SelDungeonKey.ActID) + "]", Tree("BattleReadyView/32_BattleEnter"));
-
-			AssertEntered(request, mode);
 			JToken tickets = Player["Data"]["FREE_TICKETS"][ticket];
 			// The tickets grew back to the full count since the seed's time, and one was spent.
 			Assert.Equal((int)tickets["maxTicket"] - 1, (int)tickets["ticketAmount"]);
+			Assert.Equal((int)tickets["maxTicket"] - 1, MonoSingleton<DungeonTicketManager>.Instance.GetTicketCount(key));
+		}
+
+		[Theory]
+		[InlineData("DailyDungeon", "missiondailydungeonstart", PanelBattle.GameMode.Daily, "Daily", 200)]
+		[InlineData("InfiniteDungeonView", "missionhadesdungeonstart", PanelBattle.GameMode.Hades, "Hades", 100)]
+		[InlineData("HonorDungeonView", "startPvEHonor", PanelBattle.GameMode.Honor, "Honor", 400)]
+		public void AChallengeDungeonPickedFromItsListIsEnteredForATicket(string listView, string request, PanelBattle.GameMode mode, string ticket, int key)
+		{
+			OpenReady(listView);
+			Assert.Contains("ApFree\n    Icon [UISprite " + MonoSingleton<FixedUI>.Instance.GetTicketIconName(SelfInfo.Instance.SelDungeonKey.ActID) + "]", Tree("BattleReadyView/32_BattleEnter"));
+			Assert.Contains("05_AP \"" + (int)Player["Data"]["FREE_TICKETS"][ticket]["maxTicket"] + "/", Tree("FixedUI/05_AP"));
+
+			AssertEntered(request, mode);
+			AssertOneTicketSpent(ticket, key);
 		}
 
 		[Fact]
@@ -103,7 +111,7 @@ namespace Game.Tests
 
 			AssertEntered("startPvEEquip", PanelBattle.GameMode.Equip);
 			Assert.Equal("501_0_0", (string)Player["Battle"]["Key"]);
-			Assert.Equal(2, (int)Player["Data"]["FREE_TICKETS"]["Equip"]["ticketAmount"]);
+			AssertOneTicketSpent("Equip", 500);
 		}
 
 		[Fact]
