@@ -96,22 +96,51 @@ namespace Game.Tests
 			AssertOneTicketSpent(ticket, key);
 		}
 
+		/// <summary>Signed in, the equipment dungeon opened (the first visit plays its tutorial, which ends going back).</summary>
+		private static void OpenEquipDungeon()
+		{
+			SignInTests.SignInAsGuest();
+			Click("06_Screens/EquipDungeonView");
+			Click("06_Screens/EquipDungeonView");
+		}
+
+		/// <summary>A tab or point clicked shows its stage's text; its enter opens the stage's battle-ready screen, entered.</summary>
+		private static void EnterEquipStage(string click, string stageDesc, string title)
+		{
+			Click(click);
+			Assert.Contains("\"" + stageDesc + "\"", Tree("EquipDungeonView/08_StageDesc"));
+			Click("EquipDungeonView/07_BattleEnter");
+			Commands.Run("wait 1");
+			Assert.Contains("\"" + title + "\"", Tree("BattleReadyView/03_DungeonTitle"));
+			AssertEntered("startPvEEquip", PanelBattle.GameMode.Equip);
+		}
+
 		[Fact]
 		public void AnEquipmentDungeonPartsStageIsEnteredForAProtectorStone()
 		{
-			SignInTests.SignInAsGuest();
-			// The first visit plays the equipment dungeon's tutorial, which ends going back.
-			Click("06_Screens/EquipDungeonView");
-			Click("06_Screens/EquipDungeonView");
-			Click("EquipDungeonView/02_ArmorTab");
-			Assert.Contains("\"Slimes block the way.\"", Tree("EquipDungeonView/08_StageDesc"));
-			Click("EquipDungeonView/07_BattleEnter");
-			Commands.Run("wait 1");
-			Assert.Contains("\"Armor Vault 1\"", Tree("BattleReadyView/03_DungeonTitle"));
-
-			AssertEntered("startPvEEquip", PanelBattle.GameMode.Equip);
+			OpenEquipDungeon();
+			EnterEquipStage("EquipDungeonView/02_ArmorTab", "Slimes block the way.", "Armor Vault 1");
 			Assert.Equal("501_0_0", (string)Player["Battle"]["Key"]);
 			AssertOneTicketSpent("Equip", 500);
+		}
+
+		[Fact]
+		public void AnEquipmentDungeonPointPastTheFirstShowsItsStageAndIsEnteredOnceOpen()
+		{
+			OpenEquipDungeon();
+			// The weapon part's first stage was cleared: its second is open, on the server and as sign-in read it.
+			Player["Data"]["EQUIP_NEXT"][0]["NextKey"]["DungeonID"] = 1;
+			SelfInfo.Instance.ChallengeInfo.EquipDungeonInfo.SetEquipDungeonNextKey(0, new BaseData.PvEDungeon.Key(500, 1, BaseData.PvEDungeon.EDIFFICULTY.EASY));
+			Click("EquipDungeonView/01_WeaponTab");
+
+			Click("00_Weapon/PointList/Point2/01_Round");
+			Assert.Contains("\"Goblins guard the forge, floor 3.\"", Tree("EquipDungeonView/08_StageDesc"));
+			Click("EquipDungeonView/07_BattleEnter");
+			Assert.Contains("This stage is not open yet.", Tree("UIParentTrans/MessagePopup"));
+			Click("MessagePopup/02_OK");
+
+			EnterEquipStage("00_Weapon/PointList/Point1/01_Round", "Goblins guard the forge, floor 2.", "Weapon Forge 2");
+			Assert.Equal("500_1_0", (string)Player["Battle"]["Key"]);
 		}
 
 		[Fact]
