@@ -190,7 +190,11 @@ namespace MELNERIO
 				return GameFriendsDic.TryGetValue(usn, out friend) ? friend : null;
 			}
 
-			/// <summary>Asks for the decks of the friends (those not known yet unless all is set).</summary>
+			/// <summary>
+			/// The battle-ready screen's helper button: asks for the decks of the friends (those not
+			/// known yet unless all is set), then turns the friend's deck on for the next battle and
+			/// has the screen pick the friend who helps.
+			/// </summary>
 			public void GetBriefUserInfo(bool all)
 			{
 				HTTPRequest req = new HTTPRequest("briefuserinfoget");
@@ -201,6 +205,8 @@ namespace MELNERIO
 			private void OnBriefUserInfoGetResponse(HTTPResponse res, params object[] param)
 			{
 				SelfInfo.Instance.SetBriefUserInfo(res);
+				UsedDeck = true;
+				Notify("SetFriendHelperBtn", null);
 			}
 
 			/// <summary>Asks a user to be friends; the answer's [1] is the user {Nick, Lv, FaceCharID, LoginTime, MemberNo}.</summary>

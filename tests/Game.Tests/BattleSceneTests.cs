@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using JsonFx.Json;
 using MELNERIO;
 using Newtonsoft.Json.Linq;
 using Player;
@@ -292,15 +291,20 @@ namespace Game.Tests
 		[Fact]
 		public void TheFriendsDeckFightsItsTurnsThenThePlayersDeckComesBackWithTheTurnsItHad()
 		{
+			// The friend screen seen, the battle-ready screen's helper button turns a friend's deck
+			// on: Cyra's (Rook and Vex), whose face the button shows.
 			SignInTests.SignInAsGuest();
-			// Borin (2002) lends his deck: Kaia at level 9.
-			SelfInfo.FriendList friends = SelfInfo.Instance.FriendListInfo;
-			friends.TogetherUsn = 2002;
-			friends.GameFriendsDic[2002] = new OtherUserInfo.Friend { Nick = "Borin", Lv = 9, FaceCharID = 1002 };
-			OtherUserInfo.BriefInfo deck = new OtherUserInfo.BriefInfo();
-			deck.OnBriefInfoGetResponse(new HTTPResponse(JsonReader.Deserialize("[[[{\"CSN\": 900, \"ID\": 1002, \"Lv\": 9, \"EXP\": 0, \"GeniiID\": 100, \"ReinforceLv\": 0}, {}, {}, {}, {}, {}]]]")), 0, false);
-			friends.BrifeInfoDic[2002] = deck;
-			EnterFromList("AdventureMapView", "0_0_0", false);
+			Commands.Run("click 06_Screens/FriendView");
+			Commands.Run("wait 0.5");
+			Commands.Run("key Escape");
+			Commands.Run("click 06_Screens/AdventureMapView");
+			Commands.Run("wait 0.5");
+			Commands.Run("click AdventureMapView/01_List/Grid/0_0_0");
+			Commands.Run("wait 1");
+			Commands.Run("click BattleReadyView/34_OpenFriendHero");
+			Commands.Run("wait 1");
+			Assert.Contains("Character [UITexture hero_rook]", Commands.Run("tree BattleReadyView/34_OpenFriendHero"));
+			EnterFromReadyScreen();
 			SetFullAuto();
 			DGWGameRule_Adventure rule = (DGWGameRule_Adventure)DGWGameRule.Instance;
 
@@ -321,6 +325,9 @@ namespace Game.Tests
 			Assert.Same(rule.PlayerTeam, rule.RightTeam);
 			Assert.Equal(playersTurns, rule.RemainingTurns);
 			Assert.True(rule.FriendHandler.UsedFriendDeck);
+			PlayToResult();
+			Assert.Equal(3003UL, (ulong)EndRequest("pvestart")["FriendUSN"]);
+			Assert.True((bool)EndRequest("pveend")["UseFriendDeck"]);
 		}
 
 		[Fact]
