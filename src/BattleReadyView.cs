@@ -1648,6 +1648,10 @@ namespace MELNERIO
 
             HTTPRequest req = new HTTPRequest("battleitembuy");
             req.EncodeBool("IsSpecial", false);
+            // The stage, whose battle-item events the server prices the item by, as the screen does.
+            req.EncodeInt("ActID", _dungeonKey.ActID);
+            req.EncodeInt("DungeonID", _dungeonKey.DungeonID);
+            req.EncodeInt("Difficulty", (int)_dungeonKey.Difficulty);
             GameHTTPHandler_Clone.instance.SendRequest(req, OnBattleItemBuyResponse);
         }
 

@@ -21,7 +21,6 @@ namespace ServerStandIn
 	public static partial class GameHandlers
 	{
 		private const int BoostGold = 5000;
-		private const int RandomItemGold = 5000;
 		/// <summary>BaseData.PvEDungeon.EREWARD's gold.</summary>
 		private const int RewardGold = 1;
 		/// <summary>EREWARD of each Item.ETYPE (1 equipment, 2 enchant scroll, 3 enchant stone, 4 recipe).</summary>
@@ -276,7 +275,7 @@ namespace ServerStandIn
 		/// <summary>
 		/// A boost's gold at the stage: BoostGold less the operators' battle-item events (AdminEvents
 		/// "8") whose Stage covers it (-1: any) and whose BattleItem is the boost's (1 attack, 2
-		/// defence) or 0 (all), as the client's AdminEvent reckons the price it shows.
+		/// defence, 3 the random item) or 0 (all), as the client's AdminEvent reckons the price it shows.
 		/// </summary>
 		private static int BoostCost(JObject player, string key, int item)
 		{
@@ -291,17 +290,22 @@ namespace ServerStandIn
 			return cost;
 		}
 
-		/// <summary>The random battle item (IsSpecial false): one of the BattleItem table for its gold. {DeltaGold, IsSpecial, ItemID}.</summary>
+		/// <summary>
+		/// The random battle item (IsSpecial false) for the stage (ActID, DungeonID, Difficulty): one
+		/// of the BattleItem table for its gold, less the stage's battle-item events as a boost's.
+		/// {DeltaGold, IsSpecial, ItemID}.
+		/// </summary>
 		private static JToken BattleItemBuy(GameRequest req)
 		{
 			JObject player = Owned(req);
 			JObject user = req.State.User;
-			Require((long)user["Gold"] >= RandomItemGold, MELNERIOError.CODE.NOT_ENOUGH_GOLD);
+			int cost = BoostCost(player, req.Params["ActID"] + "_" + req.Params["DungeonID"] + "_" + req.Params["Difficulty"], 3);
+			Require((long)user["Gold"] >= cost, MELNERIOError.CODE.NOT_ENOUGH_GOLD);
 			List<Dictionary<string, string>> items = Tables.Rows("BattleItem");
 			int id = Tables.Int(items[Dice.Next(items.Count)], "ID");
-			user["Gold"] = (long)user["Gold"] - RandomItemGold;
+			user["Gold"] = (long)user["Gold"] - cost;
 			player["BattleItem"] = id;
-			return new JObject { { "DeltaGold", -RandomItemGold }, { "IsSpecial", false }, { "ItemID", id } };
+			return new JObject { { "DeltaGold", -cost }, { "IsSpecial", false }, { "ItemID", id } };
 		}
 
 		/// <summary>The decks of the friends asked for (InfoUSNs) that player["Friends"] holds: one entry each, [deck slots, {USN}].</summary>

@@ -181,7 +181,7 @@ namespace Game.Tests
 
 			Click("BattleReadyView/21_AttackUp");
 
-			// The seeded battle-item event takes 1,000 off the 5,000 of a boost in this act.
+			// The seeded battle-item event takes 1,000 off the 5,000 of a boost (and of the random item) in this act.
 			Assert.Contains("01_Gold \"11,000\"", Tree("UIParentTrans/FixedUI"));
 			Assert.Contains("On [UISprite boost_on]", Tree("BattleReadyView/21_AttackUp"));
 			AssertEntered("pvestart", PanelBattle.GameMode.Adventure);
@@ -209,14 +209,15 @@ namespace Game.Tests
 		public void TheRandomBattleItemIsBoughtForGoldAndShown()
 		{
 			OpenReady("AdventureMapView", "0_0_0");
+			Assert.Contains("Cost\n    Text \"4,000\"", Tree("BattleReadyView/25_RandomItem"));
 
 			Click("BattleReadyView/25_RandomItem");
 			Commands.Run("wait 1");
 
 			int itemID = (int)Player["BattleItem"];
 			Assert.Equal(itemID, SelfInfo.Instance.BattleItems.GetID(SelfInfo.BattleItemList.TYPE.RAND_ID));
-			Assert.Equal(10000, (long)TestServer.Server.State.User["Gold"]);
-			Assert.Equal(10000, SelfInfo.Instance.UserInfo.Gold);
+			Assert.Equal(11000, (long)TestServer.Server.State.User["Gold"]);
+			Assert.Equal(11000, SelfInfo.Instance.UserInfo.Gold);
 			Assert.Contains("Text \"" + Singleton<BaseData>.Instance.GetBattleItem(itemID).GetName + "\"", Tree("BattleReadyView/24_RandomItemView"));
 		}
 
