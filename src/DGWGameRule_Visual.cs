@@ -63,6 +63,8 @@ namespace MELNERIO
 		private DGWVisualChar _pickedTarget;
 		private DGWNewSkill _pickedSkill;
 		private readonly List<DGWGameRewardManager.Item> _drops = new List<DGWGameRewardManager.Item>();
+		/// <summary>The player's hero pieces (by hero id) as the result was sent.</summary>
+		private Dictionary<int, int> _prevPieces;
 		/// <summary>The fighters whose fall the action being shown has shown.</summary>
 		private readonly HashSet<DGWCharacter> _fallsShown = new HashSet<DGWCharacter>();
 
@@ -589,6 +591,7 @@ namespace MELNERIO
 			_resultInfoBase.PrevUserEXP = user.EXP;
 			_resultInfoBase.PrevGold = user.Gold;
 			_resultInfoBase.PrevGameWin = _resultInfoBase.IsWin;
+			_prevPieces = new Dictionary<int, int>(SelfInfo.Instance.NumberPieceOfHeroDic);
 			_resultInfoBase.PrevCharInven = new Dictionary<ulong, SelfInfo.Character>();
 			foreach (DGWCharacter hero in _gameRule.PlayerTeam.Deck)
 			{
@@ -621,12 +624,38 @@ namespace MELNERIO
 		{
 			GameObject window = MonoSingleton<UIManager>.Instance.OpenBattleResult(_resultInfoBase.IsWin || _battleResultShowWinPrefab);
 			_panelBattleResult = window.GetComponent<DGWPanelBattleResult>();
-			_panelBattleResult.InitializeBattle(_resultInfoBase, _drops);
+			_panelBattleResult.InitializeBattle(_resultInfoBase, GetRewards());
 			_panelBattleResult.onOkClickedDelegate = OnGameResultWindow_OkClicked;
 			if (SelfInfo.Instance.UserInfo.Lv > _resultInfoBase.PrevUserLevel)
 			{
 				CongratPopUp.Instance.InsertPopup(CongratPopUp.INFO_TYPE.LevelUp, "Level Up");
 			}
+		}
+
+		/// <summary>
+		/// What the battle brought: the gold the answer gave (the monsters' gold), what the battle
+		/// dropped, and the hero pieces the answer gave that it did not drop (the honor and
+		/// equipment dungeons tell theirs at the end).
+		/// </summary>
+		private List<DGWGameRewardManager.Item> GetRewards()
+		{
+			List<DGWGameRewardManager.Item> rewards = new List<DGWGameRewardManager.Item>();
+			long gold = SelfInfo.Instance.UserInfo.Gold - _resultInfoBase.PrevGold;
+			if (gold > 0)
+			{
+				rewards.Add(new DGWGameRewardManager.Item { Type = BaseData.PvEDungeon.EREWARD.GOLD, Amount = gold });
+			}
+			rewards.AddRange(_drops);
+			foreach (KeyValuePair<int, int> pieces in SelfInfo.Instance.NumberPieceOfHeroDic)
+			{
+				int prev;
+				_prevPieces.TryGetValue(pieces.Key, out prev);
+				if (pieces.Value > prev && !_drops.Exists(d => d.Type == BaseData.PvEDungeon.EREWARD.CHARACTER_PIECE && d.Kind == pieces.Key))
+				{
+					rewards.Add(new DGWGameRewardManager.Item { Type = BaseData.PvEDungeon.EREWARD.CHARACTER_PIECE, Kind = pieces.Key, Amount = pieces.Value - prev });
+				}
+			}
+			return rewards;
 		}
 
 		protected void DontShowNextOrPrevDungeonBtn()

@@ -436,24 +436,31 @@ namespace MELNERIO
 			}
 			ReadDungeonClears(res.DecodeArr(4));
 			AddItems(res.DecodeArr(5));
-			foreach (HTTPResponse piece in res.DecodeArr(6))
-				NumberPieceOfHeroDic[piece.DecodeInt("ID")] = GetNumberPieceOfHero(piece.DecodeInt("ID")) + piece.DecodeInt("Cnt");
+			AddPieces(res.DecodeArr(6));
 			if (res.DecodeArrCnt() > 7)
 				Achievements.UpdatePoint(res.DecodeArr(7));
 			if (!byMasterOrb)
 				UpdateNewItemCount();
 		}
 
-		/// <summary>[account, heroes, next stage {ActID, DungeonID, Difficulty}].</summary>
+		/// <summary>Hero pieces gained ({ID, Cnt}).</summary>
+		private void AddPieces(HTTPResponse[] pieces)
+		{
+			foreach (HTTPResponse piece in pieces)
+				NumberPieceOfHeroDic[piece.DecodeInt("ID")] = GetNumberPieceOfHero(piece.DecodeInt("ID")) + piece.DecodeInt("Cnt");
+		}
+
+		/// <summary>[account, heroes, next stage {ActID, DungeonID, Difficulty}, hero pieces gained].</summary>
 		public void EndHonorDungeon(HTTPResponse res)
 		{
 			ReadAccount(new HTTPResponse(res.GetData(0)));
 			ReadHeroesAfterBattle(res.DecodeArr(1));
 			if (!res.IsEmpty(2))
 				ChallengeInfo.HonorDungeonInfo.SetNextDungeon(res.DecodeInt(2, "ActID"), res.DecodeInt(2, "DungeonID"), res.DecodeInt(2, "Difficulty"));
+			AddPieces(res.DecodeArr(3));
 		}
 
-		/// <summary>[account, heroes, items gained, equip dungeon state {Part, IsClear, NextKey}].</summary>
+		/// <summary>[account, heroes, items gained, equip dungeon state {Part, IsClear, NextKey}, hero pieces gained].</summary>
 		public void EndEquipDungeon(HTTPResponse res)
 		{
 			ReadAccount(new HTTPResponse(res.GetData(0)));
@@ -461,6 +468,7 @@ namespace MELNERIO
 			AddItems(res.DecodeArr(2));
 			if (!res.IsEmpty(3))
 				ReadEquipDungeonInfo(new HTTPResponse(res.GetData(3)));
+			AddPieces(res.DecodeArr(4));
 		}
 
 		/// <summary>{Rank, Score, percent}: the guild's battle score.</summary>

@@ -7,9 +7,9 @@ namespace ServerStandIn
 {
 	/// <summary>
 	/// A battle's end: the battle its start kept in player["Battle"] (see BattleReadyHandlers) ends
-	/// with it. A won dungeon battle brings what GrantStage gives (the drops' gold and items, the
-	/// hero pieces, EXP, a clear), and moves the honor and equipment dungeons on to their next
-	/// stage; a lost one brings nothing.
+	/// with it. A won dungeon battle brings what GrantStage gives (the monsters' gold, the drops'
+	/// items, the hero pieces, EXP, a clear), and moves the honor and equipment dungeons on to their
+	/// next stage; a lost one brings nothing.
 	/// </summary>
 	public static partial class GameHandlers
 	{
@@ -25,7 +25,7 @@ namespace ServerStandIn
 			return GrantEnded(req, EndBattle(req));
 		}
 
-		/// <summary>[account, heroes, the next honor stage {ActID, DungeonID, Difficulty}].</summary>
+		/// <summary>[account, heroes, the next honor stage {ActID, DungeonID, Difficulty}, hero pieces {ID, Cnt}].</summary>
 		private static JToken HonorEnd(GameRequest req)
 		{
 			JObject battle = EndBattle(req);
@@ -33,10 +33,10 @@ namespace ServerStandIn
 			JObject data = (JObject)req.State.Player["Data"];
 			if (Won(req))
 				data["HONOR_NEXT"] = NextStage("HonorDungeon", (string)battle["Key"]);
-			return new JArray(granted[0], granted[1], data["HONOR_NEXT"]);
+			return new JArray(granted[0], granted[1], data["HONOR_NEXT"], granted[6]);
 		}
 
-		/// <summary>[account, heroes, items gained, the equipment dungeon's state {Part, IsClear, NextKey}].</summary>
+		/// <summary>[account, heroes, items gained, the equipment dungeon's state {Part, IsClear, NextKey}, hero pieces {ID, Cnt}].</summary>
 		private static JToken EquipEnd(GameRequest req)
 		{
 			JObject battle = EndBattle(req);
@@ -50,7 +50,7 @@ namespace ServerStandIn
 			state["IsClear"] = Won(req);
 			if (Won(req))
 				state["NextKey"] = NextStage("EquipDungeon", (string)battle["Key"]);
-			return new JArray(granted[0], granted[1], granted[5], state);
+			return new JArray(granted[0], granted[1], granted[5], state, granted[6]);
 		}
 
 		/// <summary>{Rank, Score, percent}: the guild's battle score, raised by the damage dealt (Score).</summary>

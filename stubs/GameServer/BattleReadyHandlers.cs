@@ -12,17 +12,15 @@ namespace ServerStandIn
 	/// startPvEEquip, startSandbagBoss) pays the entry (AP, tickets or diamonds) and the boosts asked
 	/// for, refusing what the player can't afford, decides what each monster drops and keeps the
 	/// battle for its end in player["Battle"]: {Mode, Key "Act_Dungeon_Difficulty", Drops,
-	/// CharPieces, IsATTUpItemUsed, IsDEFUpItemUsed, IsFriendTurnItemUsed, FriendUSN, RandomItem,
-	/// HeroList}. Its answer: [goods changes {AddedAP, DeltaGold, DeltaDiamond}, Drops {round: {slot:
-	/// [EREWARD, value]}} (gold's amount, or an item's id), CharPieces ["round_slot"] (the monster's
-	/// hero piece), the tickets (FREE_TICKETS) after it]. GrantStage gives what a won battle of the
-	/// stage brings.
+	/// CharPieces, Gold, IsATTUpItemUsed, IsDEFUpItemUsed, IsFriendTurnItemUsed, FriendUSN,
+	/// RandomItem, HeroList}. Its answer: [goods changes {AddedAP, DeltaGold, DeltaDiamond}, Drops
+	/// {round: {slot: [EREWARD, item id]}}, CharPieces ["round_slot"] (the monster's hero piece, in
+	/// the modes whose battle places it), the tickets (FREE_TICKETS) after it]. GrantStage gives what
+	/// a won battle of the stage brings.
 	/// </summary>
 	public static partial class GameHandlers
 	{
 		private const int BoostGold = 5000;
-		/// <summary>BaseData.PvEDungeon.EREWARD's gold.</summary>
-		private const int RewardGold = 1;
 		/// <summary>EREWARD of each Item.ETYPE (1 equipment, 2 enchant scroll, 3 enchant stone, 4 recipe).</summary>
 		private static readonly Dictionary<int, int> ItemRewards = new Dictionary<int, int> { { 1, 6 }, { 2, 9 }, { 3, 8 }, { 4, 7 } };
 		private static readonly Random Dice = new Random();
@@ -84,29 +82,33 @@ namespace ServerStandIn
 			if (ticket != null)
 				SpendTickets(player, ticket, tickets);
 
-			JArray pieces;
-			JObject drops = RollDrops(key, rounds, out pieces);
-			player["Battle"] = new JObject
+			JObject battle = RollDrops(key, rounds);
+			battle.Merge(new JObject
 			{
-				{ "Mode", mode }, { "Key", key }, { "Drops", drops }, { "CharPieces", pieces },
+				{ "Mode", mode }, { "Key", key },
 				{ "IsATTUpItemUsed", p["IsATTUpItemUsed"] }, { "IsDEFUpItemUsed", p["IsDEFUpItemUsed"] },
 				{ "IsFriendTurnItemUsed", p["IsFriendTurnItemUsed"] }, { "FriendUSN", p["FriendUSN"] },
 				{ "RandomItem", heldItem }, { "HeroList", p["HeroList"] },
-			};
+			});
+			player["Battle"] = battle;
 			player.Remove("BattleItem");
-			return new JArray(new JObject { { "AddedAP", -ap }, { "DeltaGold", -gold }, { "DeltaDiamond", -diamonds } }, drops, pieces, player["Data"]["FREE_TICKETS"]);
+			// The client places a monster's hero piece in adventure, daily and hades rounds only; the
+			// honor and equipment dungeons' pieces are told with the battle's end.
+			JToken pieces = mode == "Adventure" || mode == "Daily" || mode == "Hades" ? battle["CharPieces"] : new JArray();
+			return new JArray(new JObject { { "AddedAP", -ap }, { "DeltaGold", -gold }, { "DeltaDiamond", -diamonds } }, battle["Drops"], pieces, player["Data"]["FREE_TICKETS"]);
 		}
 
 		/// <summary>
-		/// One drop a monster: the boss of the last round (or its first monster) an item of the
-		/// stage's rewards when it has some, the others their gold ((GoldPerMonster[0] +
-		/// GoldPerMonster[1] * level) * the round's multiplier); a monster leaves its hero piece one
-		/// time in ten.
+		/// What the stage's monsters bring, as the client's battle counts it: each its gold
+		/// ((GoldPerMonster[0] + GoldPerMonster[1] * level) * the round's multiplier); the boss of
+		/// the last round (or its first monster) drops an item of the stage's rewards when it has
+		/// some; a monster leaves its hero piece one time in ten. {Drops, CharPieces, Gold}.
 		/// </summary>
-		private static JObject RollDrops(string key, List<Dictionary<string, string>> rounds, out JArray pieces)
+		private static JObject RollDrops(string key, List<Dictionary<string, string>> rounds)
 		{
 			JObject drops = new JObject();
-			pieces = new JArray();
+			JArray pieces = new JArray();
+			long gold = 0;
 			List<int[]> items = StageItems(key);
 			for (int r = 0; r < rounds.Count; r++)
 			{
@@ -119,22 +121,18 @@ namespace ServerStandIn
 				{
 					if (ids[slot] == -1)
 						continue;
+					gold += (long)Math.Round((Tables.Constant("GoldPerMonster", 0) + Tables.Constant("GoldPerMonster", 1) * levels[slot]) * double.Parse(rounds[r]["GoldRewardMultiplier"], System.Globalization.CultureInfo.InvariantCulture));
 					if (slot == itemSlot && items.Count > 0)
 					{
 						int[] item = items[Dice.Next(items.Count)];
 						mobs[slot.ToString()] = new JArray(item[0], (double)item[1]);
-					}
-					else
-					{
-						double gold = (Tables.Constant("GoldPerMonster", 0) + Tables.Constant("GoldPerMonster", 1) * levels[slot]) * double.Parse(rounds[r]["GoldRewardMultiplier"], System.Globalization.CultureInfo.InvariantCulture);
-						mobs[slot.ToString()] = new JArray(RewardGold, Math.Round(gold));
 					}
 					if (Dice.Next(10) == 0)
 						pieces.Add(rounds[r]["Round"] + "_" + slot);
 				}
 				drops[rounds[r]["Round"]] = mobs;
 			}
-			return drops;
+			return new JObject { { "Drops", drops }, { "CharPieces", pieces }, { "Gold", gold } };
 		}
 
 		/// <summary>[EREWARD, item id] of what a stage may give: an adventure stage's item lists, an equipment dungeon's rewards.</summary>
@@ -157,9 +155,9 @@ namespace ServerStandIn
 		}
 
 		/// <summary>
-		/// What won battles of a stage bring (each battle as player["Battle"] keeps it): the drops'
-		/// gold and items, the hero pieces, EXP (the monsters' levels) to the player and the chosen
-		/// deck's heroes, a clear each. The answer as SelfInfo.EndPvE reads it: [account, heroes
+		/// What won battles of a stage bring (each battle as player["Battle"] keeps it): the monsters'
+		/// gold, the drops' items, the hero pieces, EXP (the monsters' levels) to the player and the
+		/// chosen deck's heroes, a clear each. The answer as SelfInfo.EndPvE reads it: [account, heroes
 		/// {CSN, Lv, EXP}, cubic energy, heroes gained, [the stage's clears], items gained, hero pieces
 		/// {ID, Cnt}].
 		/// </summary>
@@ -174,14 +172,9 @@ namespace ServerStandIn
 			{
 				runs++;
 				exp += rounds.Sum(r => Tables.Numbers(r, "CharacterID").Zip(Tables.Numbers(r, "CharacterLv"), (id, lv) => id == -1 ? 0 : (long)lv).Sum());
+				gold += (long)battle["Gold"];
 				foreach (JProperty mob in battle["Drops"].Children<JProperty>().SelectMany(round => round.Value.Children<JProperty>()))
-				{
-					int type = (int)mob.Value[0];
-					if (type == RewardGold)
-						gold += (long)(double)mob.Value[1];
-					else
-						items.Add(GainItem(player, ItemRewards.First(t => t.Value == type).Key, (int)(double)mob.Value[1]));
-				}
+					items.Add(GainItem(player, ItemRewards.First(t => t.Value == (int)mob.Value[0]).Key, (int)(double)mob.Value[1]));
 				foreach (string piece in battle["CharPieces"].Values<string>())
 				{
 					string[] at = piece.Split('_');
@@ -264,11 +257,7 @@ namespace ServerStandIn
 			List<Dictionary<string, string>> rounds = Tables.StageRows("PvERound", key);
 			List<JObject> battles = new List<JObject>();
 			for (int i = 0; i < runs; i++)
-			{
-				JArray pieces;
-				JObject drops = RollDrops(key, rounds, out pieces);
-				battles.Add(new JObject { { "Drops", drops }, { "CharPieces", pieces } });
-			}
+				battles.Add(RollDrops(key, rounds));
 			return new JObject { { "PvEInfo", GrantStage(player, key, rounds, battles) }, { "OrbInfo", orbs } };
 		}
 

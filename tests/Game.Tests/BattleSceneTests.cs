@@ -89,13 +89,15 @@ namespace Game.Tests
 			Assert.Contains("03_Gold \"" + gold + "\"", Commands.Run("tree"));
 		}
 
-		/// <summary>The reward lines the window shows for the drops the start decided: their gold, and each item.</summary>
-		private static List<string> RewardLines(JToken drops)
+		/// <summary>The items the start decided the monsters drop (each its EREWARD).</summary>
+		private static List<int> DroppedItems(JToken battle)
 		{
-			IEnumerable<JToken> all = drops.Children<JProperty>().SelectMany(round => round.Value.Children<JProperty>()).Select(mob => mob.Value);
-			List<string> lines = new List<string> { "Gold x" + all.Where(d => (int)d[0] == 1).Sum(d => (double)d[1]) };
-			lines.AddRange(all.Where(d => (int)d[0] != 1).Select(d => BaseData.PvEDungeon.RewardName[(int)d[0]] + " x1"));
-			return lines;
+			return battle["Drops"].Children<JProperty>().SelectMany(round => round.Value.Children<JProperty>()).Select(mob => (int)mob.Value[0]).ToList();
+		}
+
+		private static string Line(string tree, string part)
+		{
+			return tree.Split('\n').First(line => line.Contains(part));
 		}
 
 		[Fact]
@@ -103,14 +105,19 @@ namespace Game.Tests
 		{
 			EnterFromList("AdventureMapView", "0_0_0");
 			SetFullAuto();
-			JToken drops = TestServer.Server.State.Player["Battle"]["Drops"].DeepClone();
+			JToken battle = TestServer.Server.State.Player["Battle"].DeepClone();
 
 			string tree = PlayToResult();
 			long gold = SelfInfo.Instance.UserInfo.Gold;
 			Assert.Contains("07_Title \"Victory\"", tree);
 			Assert.Contains("03_Gold \"15,000 > " + Util.GetNumberStr(gold) + "\"", tree);
-			string rewards = tree.Split('\n').First(line => line.Contains("05_Rewards"));
-			Assert.All(RewardLines(drops), line => Assert.Contains(line, rewards));
+			// The window lists the gold and items the server gave, and the battle's counters counted them.
+			string rewards = Line(tree, "05_Rewards");
+			Assert.Contains("\"Gold x" + (gold - 15000), rewards);
+			Assert.All(DroppedItems(battle), item => Assert.Contains(BaseData.PvEDungeon.RewardName[item] + " x", rewards));
+			string counters = Commands.Run("tree InGameUI");
+			Assert.Contains("Gold\n    Label \"Gold\"\n    Value \"" + (gold - 15000) + "\"", counters);
+			Assert.Contains("Items\n    Label \"Items\"\n    Value \"" + (DroppedItems(battle).Count + battle["CharPieces"].Count()) + "\"", counters);
 			Assert.True(gold > 15000);
 			Assert.Equal((long)TestServer.Server.State.User["Gold"], gold);
 			Assert.Equal(4, SelfInfo.Instance.GetPvEDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY).ClrCnt);
@@ -184,6 +191,9 @@ namespace Game.Tests
 				EnterFromList(listView);
 			}
 			SetFullAuto();
+			// The server grants a hero piece of round 0's second monster, which its end answer tells.
+			TestServer.Server.State.Player["Battle"]["CharPieces"] = new JArray("0_1");
+			int pieces = SelfInfo.Instance.NumberPieceOfHeroDic.Values.Sum();
 
 			string tree = PlayToResult();
 			long gold = SelfInfo.Instance.UserInfo.Gold;
@@ -191,6 +201,9 @@ namespace Game.Tests
 			Assert.Contains("07_Title \"Victory\"", tree);
 			Assert.Contains("02_Exp \"340 > " + Util.GetNumberStr(exp) + "\"", tree);
 			Assert.Contains("03_Gold \"15,000 > " + Util.GetNumberStr(gold) + "\"", tree);
+			Assert.Contains("05_Rewards \"Gold x" + (gold - 15000), tree);
+			Assert.Contains("Hero Piece x1", Line(tree, "05_Rewards"));
+			Assert.Equal(pieces + 1, SelfInfo.Instance.NumberPieceOfHeroDic.Values.Sum());
 			Assert.True(exp > 340);
 			Assert.Equal((long)TestServer.Server.State.User["Gold"], gold);
 			Assert.True((bool)EndRequest(endRequest)["IsWin"]);
