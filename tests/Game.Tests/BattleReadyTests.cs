@@ -22,14 +22,21 @@ namespace Game.Tests
 			Assert.Equal("ok", Commands.Run("click " + path));
 		}
 
-		/// <summary>Signed in, the dungeon list opened from the main screen and the row of its dungeon (null: the first) picked.</summary>
+		/// <summary>
+		/// Signed in, the dungeon list opened from the main screen and the row of its dungeon (null:
+		/// the first) picked: the screen is made and shown with no exception.
+		/// </summary>
 		private static void OpenReady(string listView, string row = null)
 		{
 			SignInTests.SignInAsGuest();
 			Click("06_Screens/" + listView);
 			Commands.Run("wait 0.5");
+			List<string> log = new List<string>();
+			EngineHost.Log += log.Add;
 			Click(listView + "/01_List/Grid/" + (row ?? GameObject.Find("UIParentTrans/" + listView + "/01_List/Grid").transform.GetChild(0).name));
 			Commands.Run("wait 1");
+			EngineHost.Log -= log.Add;
+			Assert.DoesNotContain(log, line => line.StartsWith("[Exception]"));
 		}
 
 		private static string Tree(string path)
@@ -66,37 +73,74 @@ namespace Game.Tests
 			Assert.NotEmpty(Player["Battle"]["Drops"]["2"]);
 		}
 
-		[Theory]
-		[InlineData("DailyDungeon", "missiondailydungeonstart", PanelBattle.GameMode.Daily, "Daily")]
-		[InlineData("InfiniteDungeonView", "missionhadesdungeonstart", PanelBattle.GameMode.Hades, "Hades")]
-		[InlineData("HonorDungeonView", "startPvEHonor", PanelBattle.GameMode.Honor, "Honor")]
-		public void AChallengeDungeonPickedFromItsListIsEnteredForATicket(string listView, string request, PanelBattle.GameMode mode, string ticket)
+		/// <summary>The tickets of a kind (FREE_TICKETS' name, its key in DungeonTicketManager) are one fewer than full on the server and as the client counts them.</summary>
+		private static void AssertOneTicketSpent(string ticket, int key)
 		{
-			OpenReady(listView);
-			Assert.Contains("ApFree\n    Icon [UISprite " + MonoSingleton<FixedUI>.Instance.GetTicketIconName(SelfInfo.Instance.SelDungeonKey.ActID) + "]", Tree("BattleReadyView/32_BattleEnter"));
-
-			AssertEntered(request, mode);
 			JToken tickets = Player["Data"]["FREE_TICKETS"][ticket];
 			// The tickets grew back to the full count since the seed's time, and one was spent.
 			Assert.Equal((int)tickets["maxTicket"] - 1, (int)tickets["ticketAmount"]);
+			Assert.Equal((int)tickets["maxTicket"] - 1, MonoSingleton<DungeonTicketManager>.Instance.GetTicketCount(key));
+		}
+
+		[Theory]
+		[InlineData("DailyDungeon", "missiondailydungeonstart", PanelBattle.GameMode.Daily, "Daily", 200)]
+		[InlineData("InfiniteDungeonView", "missionhadesdungeonstart", PanelBattle.GameMode.Hades, "Hades", 100)]
+		[InlineData("HonorDungeonView", "startPvEHonor", PanelBattle.GameMode.Honor, "Honor", 400)]
+		public void AChallengeDungeonPickedFromItsListIsEnteredForATicket(string listView, string request, PanelBattle.GameMode mode, string ticket, int key)
+		{
+			OpenReady(listView);
+			Assert.Contains("ApFree\n    Icon [UISprite " + MonoSingleton<FixedUI>.Instance.GetTicketIconName(SelfInfo.Instance.SelDungeonKey.ActID) + "]", Tree("BattleReadyView/32_BattleEnter"));
+			Assert.Contains("05_AP \"" + (int)Player["Data"]["FREE_TICKETS"][ticket]["maxTicket"] + "/", Tree("FixedUI/05_AP"));
+
+			AssertEntered(request, mode);
+			AssertOneTicketSpent(ticket, key);
+		}
+
+		/// <summary>Signed in, the equipment dungeon opened (the first visit plays its tutorial, which ends going back).</summary>
+		private static void OpenEquipDungeon()
+		{
+			SignInTests.SignInAsGuest();
+			Click("06_Screens/EquipDungeonView");
+			Click("06_Screens/EquipDungeonView");
+		}
+
+		/// <summary>A tab or point clicked shows its stage's text; its enter opens the stage's battle-ready screen, entered.</summary>
+		private static void EnterEquipStage(string click, string stageDesc, string title)
+		{
+			Click(click);
+			Assert.Contains("\"" + stageDesc + "\"", Tree("EquipDungeonView/08_StageDesc"));
+			Click("EquipDungeonView/07_BattleEnter");
+			Commands.Run("wait 1");
+			Assert.Contains("\"" + title + "\"", Tree("BattleReadyView/03_DungeonTitle"));
+			AssertEntered("startPvEEquip", PanelBattle.GameMode.Equip);
 		}
 
 		[Fact]
 		public void AnEquipmentDungeonPartsStageIsEnteredForAProtectorStone()
 		{
-			SignInTests.SignInAsGuest();
-			// The first visit plays the equipment dungeon's tutorial, which ends going back.
-			Click("06_Screens/EquipDungeonView");
-			Click("06_Screens/EquipDungeonView");
-			Click("EquipDungeonView/02_ArmorTab");
-			Assert.Contains("\"Slimes block the way.\"", Tree("EquipDungeonView/08_StageDesc"));
-			Click("EquipDungeonView/07_BattleEnter");
-			Commands.Run("wait 1");
-			Assert.Contains("\"Armor Vault 1\"", Tree("BattleReadyView/03_DungeonTitle"));
-
-			AssertEntered("startPvEEquip", PanelBattle.GameMode.Equip);
+			OpenEquipDungeon();
+			EnterEquipStage("EquipDungeonView/02_ArmorTab", "Slimes block the way.", "Armor Vault 1");
 			Assert.Equal("501_0_0", (string)Player["Battle"]["Key"]);
-			Assert.Equal(2, (int)Player["Data"]["FREE_TICKETS"]["Equip"]["ticketAmount"]);
+			AssertOneTicketSpent("Equip", 500);
+		}
+
+		[Fact]
+		public void AnEquipmentDungeonPointPastTheFirstShowsItsStageAndIsEnteredOnceOpen()
+		{
+			OpenEquipDungeon();
+			// The weapon part's first stage was cleared: its second is open, on the server and as sign-in read it.
+			Player["Data"]["EQUIP_NEXT"][0]["NextKey"]["DungeonID"] = 1;
+			SelfInfo.Instance.ChallengeInfo.EquipDungeonInfo.SetEquipDungeonNextKey(0, new BaseData.PvEDungeon.Key(500, 1, BaseData.PvEDungeon.EDIFFICULTY.EASY));
+			Click("EquipDungeonView/01_WeaponTab");
+
+			Click("00_Weapon/PointList/Point2/01_Round");
+			Assert.Contains("\"Goblins guard the forge, floor 3.\"", Tree("EquipDungeonView/08_StageDesc"));
+			Click("EquipDungeonView/07_BattleEnter");
+			Assert.Contains("This stage is not open yet.", Tree("UIParentTrans/MessagePopup"));
+			Click("MessagePopup/02_OK");
+
+			EnterEquipStage("00_Weapon/PointList/Point1/01_Round", "Goblins guard the forge, floor 2.", "Weapon Forge 2");
+			Assert.Equal("500_1_0", (string)Player["Battle"]["Key"]);
 		}
 
 		[Fact]
@@ -137,7 +181,7 @@ namespace Game.Tests
 
 			Click("BattleReadyView/21_AttackUp");
 
-			// The seeded battle-item event takes 1,000 off the 5,000 of a boost in this act.
+			// The seeded battle-item event takes 1,000 off the 5,000 of a boost (and of the random item) in this act.
 			Assert.Contains("01_Gold \"11,000\"", Tree("UIParentTrans/FixedUI"));
 			Assert.Contains("On [UISprite boost_on]", Tree("BattleReadyView/21_AttackUp"));
 			AssertEntered("pvestart", PanelBattle.GameMode.Adventure);
@@ -165,14 +209,15 @@ namespace Game.Tests
 		public void TheRandomBattleItemIsBoughtForGoldAndShown()
 		{
 			OpenReady("AdventureMapView", "0_0_0");
+			Assert.Contains("Cost\n    Text \"4,000\"", Tree("BattleReadyView/25_RandomItem"));
 
 			Click("BattleReadyView/25_RandomItem");
 			Commands.Run("wait 1");
 
 			int itemID = (int)Player["BattleItem"];
 			Assert.Equal(itemID, SelfInfo.Instance.BattleItems.GetID(SelfInfo.BattleItemList.TYPE.RAND_ID));
-			Assert.Equal(10000, (long)TestServer.Server.State.User["Gold"]);
-			Assert.Equal(10000, SelfInfo.Instance.UserInfo.Gold);
+			Assert.Equal(11000, (long)TestServer.Server.State.User["Gold"]);
+			Assert.Equal(11000, SelfInfo.Instance.UserInfo.Gold);
 			Assert.Contains("Text \"" + Singleton<BaseData>.Instance.GetBattleItem(itemID).GetName + "\"", Tree("BattleReadyView/24_RandomItemView"));
 		}
 
