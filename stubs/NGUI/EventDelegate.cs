@@ -1,4 +1,4 @@
-// Stand-in for NGUI's EventDelegate (the library is not shipped): a callback, or a method found by name on a target with its parameters, kept in lists and executed.
+// Stand-in for NGUI's EventDelegate (the library is not shipped): a method found by name on a target with its parameters (a callback on a MonoBehaviour is kept so too, and a copy keeps it), or a plain callback, kept in lists and executed.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -41,15 +41,20 @@ public class EventDelegate
 	}
 
 	const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-	MonoBehaviour mTarget;
-	string mMethodName;
-	Callback mCallback;
-	MethodInfo mMethod;
-	Parameter[] mParameters;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
+	[NonSerialized] Callback mCallback;
+	[NonSerialized] MethodInfo mMethod;
+	[SerializeField] Parameter[] mParameters;
 	public bool oneShot;
 
 	public EventDelegate() { }
-	public EventDelegate(Callback call) { mCallback = call; }
+	public EventDelegate(Callback call)
+	{
+		mCallback = call;
+		mTarget = call != null ? call.Target as MonoBehaviour : null;
+		if (mTarget != null) mMethodName = call.Method.Name;
+	}
 	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
 
 	public MonoBehaviour target { get { return mTarget; } }
@@ -68,8 +73,9 @@ public class EventDelegate
 			mMethod = t.GetMethod(mMethodName, Flags | BindingFlags.DeclaredOnly);
 		if (mMethod == null) { Debug.LogError("Could not find method '" + mMethodName + "' on " + mTarget.GetType()); return; }
 		ParameterInfo[] info = mMethod.GetParameters();
-		mParameters = new Parameter[info.Length];
-		for (int i = 0; i < info.Length; i++) mParameters[i] = new Parameter { expectedType = info[i].ParameterType };
+		// A copy keeps the parameters it was given; their expected types are not carried over.
+		if (mParameters == null || mParameters.Length != info.Length) mParameters = new Parameter[info.Length];
+		for (int i = 0; i < info.Length; i++) (mParameters[i] = mParameters[i] ?? new Parameter()).expectedType = info[i].ParameterType;
 	}
 
 	/// <summary>False when there is nothing to call, or the named method's target was destroyed.</summary>
@@ -98,14 +104,14 @@ public class EventDelegate
 
 	public override bool Equals(object o)
 	{
-		if (o is Callback) return mCallback != null && mCallback.Equals(o);
-		EventDelegate d = o as EventDelegate;
+		Callback call = o as Callback;
+		EventDelegate d = call != null ? new EventDelegate(call) : o as EventDelegate;
 		if (d == null) return false;
-		if (mCallback != null || d.mCallback != null) return mCallback != null && mCallback.Equals(d.mCallback);
+		if (mMethodName == null || d.mMethodName == null) return mCallback != null && mCallback.Equals(d.mCallback);
 		return mTarget == d.mTarget && mMethodName == d.mMethodName;
 	}
 
-	public override int GetHashCode() { return mCallback != null ? mCallback.GetHashCode() : (mMethodName ?? "").GetHashCode(); }
+	public override int GetHashCode() { return mMethodName == null && mCallback != null ? mCallback.GetHashCode() : (mMethodName ?? "").GetHashCode(); }
 
 	public static void Execute(List<EventDelegate> list)
 	{

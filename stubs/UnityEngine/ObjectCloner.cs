@@ -1,4 +1,4 @@
-// Stand-in for Unity's Instantiate (the engine is not rebuilt): deep copy of a hierarchy with its components and field values, references inside re-pointed at the copies.
+// Stand-in for Unity's Instantiate (the engine is not rebuilt): deep copy of a hierarchy with its components and the field values Unity carries over, references inside re-pointed at the copies.
 #pragma warning disable SYSLIB0050 // [Serializable]/[NonSerialized] are read as Unity reads them
 using System;
 using System.Collections;
@@ -64,18 +64,34 @@ namespace UnityEngine
             return go;
         }
 
-        // Every instance field from the type down to (not including) the engine's own bookkeeping classes.
+        // The fields Unity carries over, from the type down to (not including) the engine's own bookkeeping classes: all of
+        // an engine component's state; of a script or a plain class, the public and [SerializeField] fields (not readonly
+        // or [NonSerialized]) of a type Unity serializes.
         static FieldInfo[] FieldsOf(Type type)
         {
             lock (s_Fields)
             {
                 if (s_Fields.TryGetValue(type, out var f)) return f;
+                bool engine = typeof(Component).IsAssignableFrom(type) && !typeof(MonoBehaviour).IsAssignableFrom(type);
                 var list = new List<FieldInfo>();
                 for (var t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Transform); t = t.BaseType)
                     foreach (var fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if ((fi.Attributes & FieldAttributes.NotSerialized) == 0) list.Add(fi);
+                        if (!fi.IsNotSerialized && (engine || (fi.IsPublic || fi.IsDefined(typeof(SerializeField), false)) && !fi.IsInitOnly && Serialized(fi.FieldType)))
+                            list.Add(fi);
                 return s_Fields[type] = list.ToArray();
             }
+        }
+
+        // Primitives, enums, strings, engine objects and values, [Serializable] classes and structs of the program's own, and
+        // arrays and lists of them.
+        static bool Serialized(Type type)
+        {
+            if (type.IsArray) return type.GetArrayRank() == 1 && Serialized(type.GetElementType());
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(type.GetGenericArguments()[0]);
+            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
+            if (type.IsValueType && type.Namespace == "UnityEngine") return true;
+            return (type.Attributes & TypeAttributes.Serializable) != 0 && !type.IsAbstract && !typeof(Delegate).IsAssignableFrom(type)
+                && (type.Namespace == null || !type.Namespace.StartsWith("System"));
         }
 
         void CopyFields(object src, object dst, Type type)
@@ -134,12 +150,7 @@ namespace UnityEngine
                 try { copy = Activator.CreateInstance(type, true); }
                 catch (Exception) { copy = RuntimeHelpers.GetUninitializedObject(type); }
                 m_Map[v] = copy;
-                for (var t = type; t != null && t != typeof(object); t = t.BaseType)
-                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if ((f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
-                        if (TryCloneValue(f.GetValue(v), out var fv)) f.SetValue(copy, fv);
-                    }
+                CopyFields(v, copy, type);
                 result = copy;
                 return true;
             }

@@ -195,5 +195,21 @@ namespace Game.Tests
 			Assert.Equal(16000, SelfInfo.Instance.UserInfo.Gold);
 			Assert.Equal(1, Sent("rewardcoupon"));
 		}
+
+		[Fact]
+		public void EachTimeSaleRowBuysItsOwnItem()
+		{
+			SignInTests.SignInAsGuest();
+			Commands.Run("click 06_Screens/RandomShopView");
+			Commands.Run("wait 0.5");
+
+			Commands.Run("click " + FirstTimeSaleRow + "#2/07_Buy");
+			Assert.Contains("01_Name \"Diamond Pouch\"", Commands.Run("tree ShopMessagePopup"));
+			Commands.Run("click ShopMessagePopup/06_Yes");
+			Commands.Run("wait 0.5");
+			Assert.Equal(270, SelfInfo.Instance.UserInfo.Diamond);
+			Assert.Contains("06_SoldOut", Commands.Run("tree " + FirstTimeSaleRow + "#2"));
+			Assert.DoesNotContain("06_SoldOut", Commands.Run("tree " + FirstTimeSaleRow));
+		}
 	}
 }
