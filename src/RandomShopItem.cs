@@ -298,6 +298,16 @@ namespace MELNERIO
             NetSingleton<GameHTTPHandler_Clone>.instance.SendRequest(req, OnShopItemBuyResponse, _shopItemData);
         }
 
+        /// <summary>
+        /// A real-money item, sent here by name from BuyClick's popup: bought through the billing
+        /// server as the shop's real-money items are, only once its order is paid.
+        /// </summary>
+        void OnYesClickForIAP(string saleID)
+        {
+            int shopType = (int)ContentsViewBase.GetView<RandomShopView>(ViewNo.kRandomShopView).OpenShopType;
+            Singleton<ShopData>.Instance.Purchase(_shopItemData, saleID, shopType, OnShopItemBuyResponse);
+        }
+
 		void OnShopItemBuyResponse(HTTPResponse res, params object[] param)
 		{
             Singleton<ShopData>.Instance.OnShopItemBuyResponse(res, param);

@@ -123,5 +123,40 @@ namespace MELNERIO
 			}
 			Util.UpdateMainBar();
 		}
+
+		/// <summary>
+		/// A real-money item: the store's order (saleID) goes to the billing server, whose answer
+		/// says whether it was paid. Unpaid, the player is told and nothing is bought; paid, the
+		/// item is bought with the order's id.
+		/// </summary>
+		public void Purchase(ShopItemData item, string saleID, int shopType, HTTPHandlerBase.CallbackOnComplete onBought)
+		{
+			HTTPRequest req = new HTTPRequest("purchase");
+			req.EncodeInt("ShopID", item.ShopID);
+			req.EncodeStr("SaleID", saleID);
+			NetSingleton<BillingHTTPHandler_Clone>.instance.SendRequest(req, (res, param) =>
+			{
+				if (!res.DecodeBool("Paid"))
+				{
+					MessagePopup.OK(MELNERIOError.Msg(MELNERIOError.CODE.PURCHASE_NOT_PAID), "확인");
+					return;
+				}
+				SendBuy(item, res.DecodeStr("OrderID"), shopType, onBought);
+			});
+		}
+
+		/// <summary>
+		/// Buys the item (shopitembuy) in the shop of that type; orderID is a paid store order's,
+		/// empty for goods. onBought gets the answer with the item.
+		/// </summary>
+		public void SendBuy(ShopItemData item, string orderID, int shopType, HTTPHandlerBase.CallbackOnComplete onBought)
+		{
+			HTTPRequest req = new HTTPRequest("shopitembuy");
+			req.EncodeInt("ShopID", item.ShopID);
+			req.EncodeStr("OrderID", orderID);
+			req.EncodeBool("repeatPurchase", false);
+			req.EncodeInt("ShopType", shopType);
+			NetSingleton<GameHTTPHandler_Clone>.instance.SendRequest(req, onBought, item);
+		}
 	}
 }

@@ -67,39 +67,12 @@ namespace MELNERIO
 
 		private void OnYesClick()
 		{
-			SendBuy(string.Empty);
+			Singleton<ShopData>.Instance.SendBuy(_shopItemData, string.Empty, (int)ShopData.ShopItemData.TYPE.SHOP_NORMAL, OnShopItemBuyResponse);
 		}
 
-		/// <summary>
-		/// The store's order for the item (SaleID) goes to the billing server; its answer says
-		/// whether it was paid.
-		/// </summary>
 		private void OnYesClickForIAP(string saleID)
 		{
-			HTTPRequest req = new HTTPRequest("purchase");
-			req.EncodeInt("ShopID", _shopItemData.ShopID);
-			req.EncodeStr("SaleID", saleID);
-			NetSingleton<BillingHTTPHandler_Clone>.instance.SendRequest(req, OnPurchaseResponse);
-		}
-
-		private void OnPurchaseResponse(HTTPResponse res, params object[] param)
-		{
-			if (!res.DecodeBool("Paid"))
-			{
-				MessagePopup.OK(MELNERIOError.Msg(MELNERIOError.CODE.PURCHASE_NOT_PAID), "확인");
-				return;
-			}
-			SendBuy(res.DecodeStr("OrderID"));
-		}
-
-		private void SendBuy(string orderID)
-		{
-			HTTPRequest req = new HTTPRequest("shopitembuy");
-			req.EncodeInt("ShopID", _shopItemData.ShopID);
-			req.EncodeStr("OrderID", orderID);
-			req.EncodeBool("repeatPurchase", false);
-			req.EncodeInt("ShopType", (int)ShopData.ShopItemData.TYPE.SHOP_NORMAL);
-			NetSingleton<GameHTTPHandler_Clone>.instance.SendRequest(req, OnShopItemBuyResponse, _shopItemData);
+			Singleton<ShopData>.Instance.Purchase(_shopItemData, saleID, (int)ShopData.ShopItemData.TYPE.SHOP_NORMAL, OnShopItemBuyResponse);
 		}
 
 		private void OnShopItemBuyResponse(HTTPResponse res, params object[] param)

@@ -197,7 +197,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EachTimeSaleRowBuysItsOwnItem()
+		public void EachTimeSaleRowBuysItsOwnItemAndTheRealMoneyOneIsRefusedAsUnpaid()
 		{
 			SignInTests.SignInAsGuest();
 			Commands.Run("click 06_Screens/RandomShopView");
@@ -210,6 +210,13 @@ namespace Game.Tests
 			Assert.Equal(270, SelfInfo.Instance.UserInfo.Diamond);
 			Assert.Contains("06_SoldOut", Commands.Run("tree " + FirstTimeSaleRow + "#2"));
 			Assert.DoesNotContain("06_SoldOut", Commands.Run("tree " + FirstTimeSaleRow));
+
+			Commands.Run("click " + FirstTimeSaleRow + "#4/07_Buy");
+			Commands.Run("click ShopMessagePopup/06_Yes");
+			Commands.Run("wait 0.5");
+			Assert.Contains(MELNERIOError.Msg(MELNERIOError.CODE.PURCHASE_NOT_PAID), Commands.Run("tree MessagePopup"));
+			Assert.Equal(1, Sent("shopitembuy"));
+			Assert.Equal(270L, (long)ServerUser["Diamond"]);
 		}
 	}
 }
