@@ -346,7 +346,7 @@ namespace Game.Tests
 			Commands.Run("click " + Building + "05_Upgrade");
 			Assert.Contains("03_CostValue \"5,000\"", Tree("GarrisonBuildingUpgradePopup"));
 			Commands.Run("click GarrisonBuildingUpgradePopup/07_OK");
-			Assert.Contains("\"Spend goods to continue?\"", Tree("MessagePopup"));
+			Assert.Contains("\"Not enough goods. Go to the shop?\"", Tree("MessagePopup"));
 			Assert.Equal(2, Sent("upgrade_building"));
 			Answer("04_No");
 

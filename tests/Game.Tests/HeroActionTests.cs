@@ -145,7 +145,7 @@ namespace Game.Tests
 			Commands.Run("wait 1");
 
 			Assert.DoesNotContain(TestServer.Server.State.Requests, r => r.Type == "charTranscendence");
-			Assert.Contains("Spend goods to continue?", Commands.Run("tree MessagePopup"));
+			Assert.Contains("Not enough goods. Go to the shop?", Commands.Run("tree MessagePopup"));
 			Assert.NotNull(SelfInfo.Instance.GetCharFromCharInven(8));
 
 			// A hero below its max level has nothing to pick.

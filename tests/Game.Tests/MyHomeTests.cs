@@ -101,7 +101,7 @@ namespace Game.Tests
 			Commands.Run("wait 1");
 
 			Assert.DoesNotContain(TestServer.Server.State.Requests, r => r.Type == "unlock_master");
-			Assert.Contains("Spend goods to continue?", Commands.Run("tree MessagePopup"));
+			Assert.Contains("Not enough goods. Go to the shop?", Commands.Run("tree MessagePopup"));
 			Assert.Null(SelfInfo.Instance.GetMasterDataByMasterId(200));
 		}
 
