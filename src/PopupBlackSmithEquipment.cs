@@ -28,10 +28,11 @@ namespace MELNERIO
 
 			_isReady = true;
 			Transform slots = transform.Find("Recipe");
+			Transform newSlots = Resources.Load<GameObject>("RenewalPrefab/PopupBlackSmithEquipment").transform.Find("Recipe");
 			for (int i = 0; i < slots.childCount; i++)
 			{
 				bool isBase = i == baseEquip.CreateRecipeEquipIndex;
-				GameObject slot = slots.GetChild(i).gameObject;
+				GameObject slot = Renew(slots.GetChild(i), newSlots.GetChild(i));
 				slot.SetActive(i < baseEquip.EquipRecipeID.Length && (isBase || baseEquip.EquipRecipeID[i] != -1));
 				if (!slot.activeSelf)
 				{
@@ -44,6 +45,20 @@ namespace MELNERIO
 				_isReady &= recipeItem.IsReadyToUsing;
 			}
 			slots.GetComponent<UIGrid>().Reposition();
+		}
+
+		/// <summary>
+		/// A new slot, as the prefab has it, in the old one's place: a slot keeps what an earlier
+		/// recipe showed on it (its Buy button hidden, its readiness).
+		/// </summary>
+		private static GameObject Renew(Transform old, Transform prefabSlot)
+		{
+			GameObject slot = Instantiate(prefabSlot.gameObject, old.parent);
+			slot.name = old.name;
+			slot.transform.SetSiblingIndex(old.GetSiblingIndex());
+			old.SetParent(null);
+			Destroy(old.gameObject);
+			return slot;
 		}
 
 		public void SetRecipeEquipISNToZero()

@@ -70,6 +70,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARecipesSlotsStartAnewAfterAnotherRecipes()
+		{
+			OpenForge();
+			Commands.Run("click 01_List/Grid/10201");
+			Assert.DoesNotContain("BtnDia", Commands.Run("tree " + Forge + "/PopupBlackSmithEquipment/Recipe/Slot0"));
+
+			Commands.Run("click 01_List/Grid/10101");
+			string slot = Commands.Run("tree " + Forge + "/PopupBlackSmithEquipment/Recipe/Slot0");
+			Assert.Contains("Quantity \"[FF0000]0[-]/3\"", slot);
+			Assert.Contains("BtnDia", slot);
+			Commands.Run("click PopupBlackSmithEquipment/BtnCraft");
+			Assert.Contains("Not enough materials to reinforce this equipment.", Commands.Run("tree MessagePopup"));
+			Assert.DoesNotContain(TestServer.Server.State.Requests, r => r.Type == "craftEquipment");
+		}
+
+		[Fact]
 		public void FindingAMaterialNoDungeonDropsLeadsToTheShop()
 		{
 			OpenForge();
