@@ -235,23 +235,25 @@ namespace Game.Tests
 			Assert.False(Asked("getRanking"));
 		}
 		[Fact]
-		public void TheArenasNetworkCallsTellTheSeasonsEndAndGiveLastSeasonsRewardOnce()
+		public void LastSeasonsRewardIsTakenFromItsPopupIntoTheMailboxAndItsPopupDoesNotComeBack()
 		{
 			SignInTests.SignInAsGuest();
-			System.DateTime? next = null;
-			System.Collections.Generic.List<int> listed = new System.Collections.Generic.List<int>();
-			NetworkManager.Instance.RequestNextPvPArena(at => next = at);
-			Commands.Run("wait 0.5");
-			NetworkManager.Instance.RequestArenaRewardList(rewards => listed.Add(rewards.Count));
-			Commands.Run("wait 0.5");
-			NetworkManager.Instance.RequestArenaRewardGet(() => listed.Add(-1));
-			Commands.Run("wait 0.5");
-			NetworkManager.Instance.RequestArenaRewardList(rewards => listed.Add(rewards.Count));
-			Commands.Run("wait 0.5");
+			int gifts = Player["Gifts"].Count();
+			Click("06_Screens/ArenaView", 1);
+			Click("RankingRewardPopup/06_OK", 0.5);
 
-			Assert.Equal(new System.DateTime(2030, 1, 1), next.Value.ToUniversalTime());
-			Assert.Equal(new[] { 1, -1, 0 }, listed);
+			Assert.Equal(gifts + 1, Player["Gifts"].Count());
 			Assert.Equal(9002, (int)Player["Gifts"].Last["ShopID"]);
+
+			// The next session: the reward is not offered again.
+			UnityEngine.EngineHost.Reset();
+			Commands.Boot();
+			Commands.Run("wait 1");
+			Click("LoginMenu/GuestLogin", 1);
+			Click("06_Screens/ArenaView", 1);
+			Assert.StartsWith("error: no object", Tree("UIParentTrans/RankingRewardPopup"));
+			Assert.Contains("02_Rank \"3\"", Tree("UIParentTrans/ArenaView"));
+			Assert.Equal(gifts + 1, Player["Gifts"].Count());
 		}
 	}
 }
