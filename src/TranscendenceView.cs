@@ -74,6 +74,8 @@ namespace MELNERIO
             GameObject itemObject = null;
             itemObject = ResourceLoader.CreatePrefab("RenewalPrefab/HeroItemForInven", _targetHeroSlotParent.transform);
             _targetHeroItem = itemObject.GetComponent<HeroItemForInven>();
+            // The chosen hero, clicked, offers every hero again, so that another can be chosen.
+            EventDelegate.Add(itemObject.GetComponent<UIButton>().onClick, OfferHeroes);
             for (int i = 0; i < STUFF_HERO_ITEM_COUNT; i++)
             {
                 itemObject = ResourceLoader.CreatePrefab("RenewalPrefab/HeroItemForInven", _stuffHeroesGrid.transform);
@@ -95,14 +97,38 @@ namespace MELNERIO
                 // and the material list are rebuilt against the current inventory.
                 SetTargetHero(_targetHeroItem.heroData);
             }
-            else
+            OfferHeroesUnlessTargetCanTranscend();
+        }
+
+        /// <summary>
+        /// The hero inventory offers every hero to choose the one to transcend.
+        /// </summary>
+        private void OfferHeroes()
+        {
+            _heroInventoryView.Attach(_heroInventoryParent);
+            _heroInventoryView.SelectedHeroesClear();
+            _heroInventoryView.SetSelectEventDelegate(new EventDelegate(ChooseTargetHero));
+            _heroInventoryView.SetItemList(SelfInfo.Instance.CharCSNList.ConvertAll(SelfInfo.Instance.GetCharFromCharInven));
+            _heroInventoryView.SetHeroCountText(false, SelfInfo.Instance.CharInven.Count, SelfInfo.Instance.UserInfo.HeroInventoryCount);
+        }
+
+        /// <summary>
+        /// Every hero stays offered while none is chosen or the chosen one cannot transcend now; one
+        /// that can has its copies offered as materials instead.
+        /// </summary>
+        private void OfferHeroesUnlessTargetCanTranscend()
+        {
+            if (!SelfInfo.Instance.CharCSNList.Contains(_targetHeroCsn) || _heroTranscendenceTableData == null || !TargetHeroPossibleTranscendence())
             {
-                // No hero is chosen yet, so the hero inventory picks the one to transcend.
-                _heroInventoryView.Attach(_heroInventoryParent);
-                _heroInventoryView.SetSelectEventDelegate(new EventDelegate(() => SetTargetHero(HeroItemForInven.current.heroData)));
-                _heroInventoryView.SetItemList(SelfInfo.Instance.CharCSNList.ConvertAll(SelfInfo.Instance.GetCharFromCharInven));
-                _heroInventoryView.SetHeroCountText(false, SelfInfo.Instance.CharInven.Count, SelfInfo.Instance.UserInfo.HeroInventoryCount);
+                OfferHeroes();
             }
+        }
+
+        private void ChooseTargetHero()
+        {
+            ResetStuffList();
+            SetTargetHero(HeroItemForInven.current.heroData);
+            OfferHeroesUnlessTargetCanTranscend();
         }
 
         public override void CloseView()

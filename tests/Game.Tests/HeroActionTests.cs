@@ -148,13 +148,18 @@ namespace Game.Tests
 			Assert.Contains("Not enough goods. Go to the shop?", Commands.Run("tree MessagePopup"));
 			Assert.NotNull(SelfInfo.Instance.GetCharFromCharInven(8));
 
-			// A hero below its max level has nothing to pick.
+			// A hero below its max level cannot transcend, nor can a C-grade hero; another hero can
+			// still be chosen.
 			Commands.Run("click MessagePopup/04_No");
 			SelfInfo.Instance.GetCharFromCharInven(7).Lv = 29;
 			Commands.Run("click BackButton");
 			Commands.Run("click 06_Screens/Transcendence");
 			Assert.Contains("31_Info \"The hero must reach its max level first.\"", Commands.Run("tree Transcendence"));
-			Assert.DoesNotContain("Hero_8", Commands.Run("tree Transcendence"));
+			Commands.Run("click " + TranscendenceHeroes + "Hero_3");
+			string screen = Commands.Run("tree Transcendence");
+			Assert.Contains("hero_rook", Commands.Run("tree Transcendence/01_TargetHero"));
+			Assert.Contains("31_Info \"This hero cannot transcend any further.\"", screen);
+			Assert.Contains("Hero_7", screen);
 		}
 	}
 }
