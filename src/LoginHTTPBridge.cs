@@ -455,6 +455,19 @@ namespace MELNERIO
             NetSingleton<GameHTTPHandler_Clone>.instance.SendRequest(req, new HTTPHandlerBase.CallbackOnComplete(OnPJCharGet));
         }
         
+        /// <summary>
+        /// Makes the signed-in account's player with the nick (a player without a character yet);
+        /// the answer is pjcharget's, and the game goes on as after it.
+        /// </summary>
+        public void SendPJCharAdd(string nick)
+        {
+            HTTPRequest req = new HTTPRequest("pjcharadd");
+            req.EncodeStr("LoginTicket", GetLoginTicket());
+            req.EncodeStr("Nick", nick);
+
+            NetSingleton<GameHTTPHandler_Clone>.instance.SendRequest(req, new HTTPHandlerBase.CallbackOnComplete(OnPJCharGet));
+        }
+        
         private void OnLogoutFromWebView(string result)
         {
             CloseWebView();

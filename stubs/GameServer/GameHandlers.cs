@@ -17,6 +17,7 @@ namespace ServerStandIn
 		public static readonly Dictionary<string, Func<GameRequest, JToken>> All = new Dictionary<string, Func<GameRequest, JToken>>
 		{
 			{ "pjcharget", PjCharGet },
+			{ "pjcharadd", PjCharAdd },
 			{ "sceneswitch", SceneSwitch },
 			{ "pvestart", PvEStart },
 			{ "missiondailydungeonstart", DailyDungeonStart },
@@ -98,7 +99,7 @@ namespace ServerStandIn
 		/// <summary>
 		/// Requests answered without a session (they start one).
 		/// </summary>
-		public static readonly HashSet<string> SignIn = new HashSet<string> { "pjcharget" };
+		public static readonly HashSet<string> SignIn = new HashSet<string> { "pjcharget", "pjcharadd" };
 
 		/// <summary>
 		/// The client's REQUEST_KEY.NEWS, the mailbox's scene switch.
@@ -122,6 +123,25 @@ namespace ServerStandIn
 			if (req.State.Player["BlockInfo"] != null)
 				return new JObject { { "BlockInfo", req.State.Player["BlockInfo"] } };
 			return new JArray(req.State.User, req.State.Player["Login"] ?? new JObject(), new JArray(new JObject { { "Host", req.Url.Host }, { "Port", req.Url.Port } }));
+		}
+
+		/// <summary>
+		/// Makes the player of a device that has none, named by the Nick sent: a new account as the
+		/// seed's NewPlayer starts (its User, Login and Data; no garrison), which the device then
+		/// owns. The answer is pjcharget's.
+		/// </summary>
+		private static JToken PjCharAdd(GameRequest req)
+		{
+			string udid;
+			if (!req.State.Tickets.TryGetValue((string)req.Params["LoginTicket"] ?? string.Empty, out udid) || udid == req.State.PlayerUdid)
+				throw new GameError((int)MELNERIOError.CODE.UNHANDLED);
+
+			foreach (JProperty section in req.State.NewPlayer.DeepClone().Children<JProperty>())
+				req.State.Player[section.Name] = section.Value;
+			req.State.User["Nick"] = (string)req.Params["Nick"];
+			req.State.Player.Remove("Garrison");
+			req.State.PlayerUdid = udid;
+			return PjCharGet(req);
 		}
 
 		/// <summary>

@@ -36,6 +36,10 @@ namespace ServerStandIn
 		/// </summary>
 		public string PlayerUdid;
 		public JArray Coupons;
+		/// <summary>
+		/// The sections a new account starts with (pjcharadd).
+		/// </summary>
+		public JObject NewPlayer;
 		public readonly ChatServer Chat = new ChatServer();
 		public readonly Dictionary<string, string> Tickets = new Dictionary<string, string>();
 		public readonly Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
@@ -48,6 +52,7 @@ namespace ServerStandIn
 			Player = (JObject)seed["Player"];
 			PlayerUdid = (string)seed["PlayerUdid"];
 			Coupons = (JArray)seed["Coupons"] ?? new JArray();
+			NewPlayer = (JObject)seed["NewPlayer"];
 		}
 
 		public JObject User

@@ -41,8 +41,11 @@ namespace Game.Tests
 			Assert.True(TestServer.Server.State.Requests[0].Gzip);
 		}
 
-		[Fact]
-		public void ADeviceWithNoPlayerPlaysTheOpeningBattleThenIsAskedForAName()
+		/// <summary>
+		/// A device with no player signed in (the seeded one is another device's), and the opening
+		/// battle played to its end: back on the sign-in scene, asked for a name.
+		/// </summary>
+		public static DGWGameRule_Cinematic PlayTheOpeningAsANewPlayer()
 		{
 			SignInAsGuest("another-device");
 
@@ -56,10 +59,49 @@ namespace Game.Tests
 				Commands.Run("wait 10");
 			}
 
+			return cinematic;
+		}
+
+		/// <summary>A new player's run to the lobby: the opening, then the name (typed, OK).</summary>
+		public static void StartAsANewPlayer(string nick)
+		{
+			PlayTheOpeningAsANewPlayer();
+			Commands.Run("type PopupGetUserName/03_Name " + nick);
+			Commands.Run("click PopupGetUserName/04_OK");
+			Commands.Run("wait 1");
+		}
+
+		[Fact]
+		public void ADeviceWithNoPlayerPlaysTheOpeningBattleThenNamesItsNewPlayer()
+		{
+			DGWGameRule_Cinematic cinematic = PlayTheOpeningAsANewPlayer();
+
 			// Both enemy teams were fought; then back to the sign-in scene, asked for a name.
 			Assert.Same(cinematic.antagonistTeam[1], cinematic.LeftTeam);
 			Assert.Equal(SceneList.Login, SceneChanger.curScene);
-			Assert.Contains("PopupGetUserName", Commands.Run("tree"));
+			Assert.Contains("03_Name [UIInput \"\"]", Commands.Run("tree PopupGetUserName"));
+
+			// An empty name is refused by the prompt itself.
+			Commands.Run("click PopupGetUserName/04_OK");
+			Assert.Contains("\"Enter a name.\"", Commands.Run("tree MessagePopup"));
+			Assert.DoesNotContain(TestServer.Server.State.Requests, r => r.Type == "pjcharadd");
+			Commands.Run("click MessagePopup/02_OK");
+
+			Commands.Run("type PopupGetUserName/03_Name Tamsin");
+			Commands.Run("click PopupGetUserName/04_OK");
+			Commands.Run("wait 1");
+
+			// The server made the account, now this device's: level 1, the seed's starting deck,
+			// no garrison, no stage cleared; the lobby shows it.
+			string tree = Commands.Run("tree");
+			Assert.Equal(SceneList.Lobby, SceneChanger.curScene);
+			Assert.Contains("01_Nick \"Tamsin\"", tree);
+			Assert.Contains("02_Level \"Lv.1\"", tree);
+			Assert.Equal(TestServer.Server.State.PlayerUdid, TestServer.Server.State.Sessions.Values.Last().Udid);
+			Assert.Equal("Tamsin", (string)TestServer.Server.State.User["Nick"]);
+			Assert.Equal(new ulong[] { 1, 2, 3, 4, 5, 0 }, SelfInfo.Instance.GetNormalSelCharDeck().CharInvenCSNs);
+			Assert.Null(TestServer.Server.State.Player["Garrison"]);
+			Assert.Empty(TestServer.Server.State.Player["Login"]["PvEDungeons"]);
 		}
 	}
 }
