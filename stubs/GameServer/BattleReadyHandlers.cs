@@ -225,7 +225,7 @@ namespace ServerStandIn
 			JToken stack = inven.FirstOrDefault(i => (int)i["Type"] == type && (int)i["ID"] == id);
 			if (type == 1)
 			{
-				gained["ISN"] = inven.Max(i => (ulong)i["ISN"]) + 1;
+				gained["ISN"] = inven.Select(i => (ulong)i["ISN"]).DefaultIfEmpty(0UL).Max() + 1;
 				inven.Add(gained.DeepClone());
 			}
 			else if (stack != null)
