@@ -64,6 +64,8 @@ namespace MELNERIO
 		protected void OnDestroy()
 		{
 			_instance = null;
+			// A popup gone with its scene (before its tap) no longer holds back the next one.
+			IsPopupActive = false;
 		}
 
 		public enum INFO_TYPE

@@ -5,11 +5,11 @@ namespace MELNERIO
 	public partial class TutorialProcessInfo
 	{
 		/// <summary>
-		/// Whether a speech is playing and waits for the player; this build's speeches end at once.
+		/// Whether a speech is playing and waits for the player's taps.
 		/// </summary>
 		public bool isPlayTutorial
 		{
-			get { return false; }
+			get { return _isSpeaking; }
 		}
 
 		/// <summary>

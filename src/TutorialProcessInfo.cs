@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace MELNERIO
 {
@@ -57,13 +58,29 @@ namespace MELNERIO
 			kUseAutoSkill,
 		}
 
+		/// <summary>
+		/// One line of a speech, as Table/TutorialSpeech holds them in order: who says it (the
+		/// name, the picture, on the left or the right) and what.
+		/// </summary>
+		public class SpeechLine
+		{
+			public SpeechFlag Speech;
+			public string Name;
+			public string Texture;
+			public bool IsLeft;
+			public string Text;
+		}
+
 		private HashSet<TutorialFlag> _clearedTutorials = new HashSet<TutorialFlag>();
 		private HashSet<SpeechFlag> _playedSpeeches = new HashSet<SpeechFlag>();
+		private List<SpeechLine> _speechLines;
+		private bool _isSpeaking;
 
 		public bool IsClearTutorial(TutorialFlag flag)
 		{
-			// The dungeon-clear tutorial ends with the first stage's first clear.
-			if (flag == TutorialFlag.kDungeonClear && Util.DidClearDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY))
+			// The dungeon-clear tutorial ends with the first stage's first clear; in a battle, as it
+			// stood at the battle's start (PanelBattle), so that the first win's result speech plays.
+			if (flag == TutorialFlag.kDungeonClear && PanelBattle.Instance == null && Util.DidClearDungeon(0, 0, BaseData.PvEDungeon.EDIFFICULTY.EASY))
 				return true;
 			if (IsGarrisonTutorialClear(flag))
 				return true;
@@ -80,9 +97,10 @@ namespace MELNERIO
 		}
 
 		/// <summary>
-		/// Plays the speech, then runs onEnd. This build's data has no speech lines, so the speech
-		/// ends as soon as the player could tap it away: at once, or once the answer the game waits
-		/// for has come (the event blocker holds taps until then).
+		/// Plays the speech: its lines (Table/TutorialSpeech) in the speech box, one a tap. When the
+		/// player has tapped through the last, the object that asked for it hears OnTutorialEnd, and
+		/// onEnd runs: at once, or once the answer the game waits for has come (the event blocker
+		/// holds taps until then).
 		/// </summary>
 		public void StartTutorial(SpeechFlag speech, EventDelegate onEnd)
 		{
@@ -92,6 +110,24 @@ namespace MELNERIO
 			if (System.Enum.TryParse(speech.ToString(), out flag))
 			{
 				DGWPlayerPrefs.SetInt("Tutorial_" + flag, 1);
+			}
+			if (_speechLines == null)
+			{
+				_speechLines = BaseData.ReadTable<SpeechLine>("TutorialSpeech");
+			}
+			List<SpeechLine> lines = _speechLines.FindAll(line => line.Speech == speech);
+			_isSpeaking = true;
+			SpeechPanel.Instance.SetSpeech(SpeechPanel.Type.Normal, lines.ConvertAll(line => line.Text).ToArray(), () => EndSpeech(onEnd),
+				lines.ConvertAll(line => line.Texture).ToArray(), lines.ConvertAll(line => line.Name).ToArray(),
+				lines.ConvertAll(line => line.IsLeft).ToArray(), lines.ConvertAll(line => 1f).ToArray(), lines.ConvertAll(line => false).ToArray());
+		}
+
+		private void EndSpeech(EventDelegate onEnd)
+		{
+			_isSpeaking = false;
+			if (onEnd.target != null)
+			{
+				onEnd.target.SendMessage("OnTutorialEnd", SendMessageOptions.DontRequireReceiver);
 			}
 			if (IsEventBlocked())
 			{

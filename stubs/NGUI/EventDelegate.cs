@@ -52,7 +52,7 @@ public class EventDelegate
 	public EventDelegate(Callback call) { mCallback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { mTarget = target; mMethodName = methodName; }
 
-	public MonoBehaviour target { get { return mTarget; } }
+	public MonoBehaviour target { get { return mTarget ?? (mCallback != null ? mCallback.Target as MonoBehaviour : null); } }
 	public string methodName { get { return mCallback != null ? mCallback.Method.Name : mMethodName; } }
 
 	/// <summary>The method's parameters, one for each argument of the named method.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for Unity's prefab files (the engine is not rebuilt): reads the project's text layout (.prefab) into a prefab asset GameObject.
-// Format (one object a line, 2 spaces or a tab a level):  Name [inactive] [tag=T] [layer=N]  Component  Component(field=value; other=@path)
+// Format (one object a line, 2 spaces or a tab a level):  Name [inactive] [tag=T] [layer=N]  Component  Component(field=value; other=@path; list=[(field=value), ...])
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace UnityEngine
 
         sealed class Pending
         {
-            public Component Target;
+            public object Target;
             public string Args;
             public int Line;
         }
@@ -79,7 +79,7 @@ namespace UnityEngine
                     }
                 }
                 if (root == null) return null;
-                foreach (var p in pending) ApplyArgs(p, root, assetPath);
+                foreach (var p in pending) ApplyArgs(p.Target, p.Args, root, assetPath + ".prefab line " + p.Line + ": ");
                 return root;
             }
             finally { EngineCore.assetMode--; }
@@ -199,26 +199,25 @@ namespace UnityEngine
         }
 
         // ----- values -----
-        static void ApplyArgs(Pending p, GameObject root, string asset)
+        static void ApplyArgs(object target, string args, GameObject root, string where)
         {
-            foreach (var part in SplitTop(p.Args, ';'))
+            foreach (var part in SplitTop(args, ';'))
             {
                 var a = part.Trim();
                 if (a.Length == 0) continue;
                 int eq = a.IndexOf('=');
-                string where = asset + ".prefab line " + p.Line + ": ";
                 if (eq <= 0) { Debug.LogWarning(where + "expected name=value, got '" + a + "'"); continue; }
                 string name = a.Substring(0, eq).Trim(), raw = a.Substring(eq + 1).Trim();
-                var member = FindMember(p.Target.GetType(), name);
-                if (member == null) { Debug.LogWarning(where + p.Target.GetType().Name + " has no field or property '" + name + "'"); continue; }
+                var member = FindMember(target.GetType(), name);
+                if (member == null) { Debug.LogWarning(where + target.GetType().Name + " has no field or property '" + name + "'"); continue; }
                 Type mt = member is FieldInfo f ? f.FieldType : ((PropertyInfo)member).PropertyType;
                 object value;
                 try { value = Convert(raw, mt, root, where); }
                 catch (Exception e) { Debug.LogWarning(where + "bad value '" + raw + "' for " + name + ": " + e.Message); continue; }
                 try
                 {
-                    if (member is FieldInfo fi) fi.SetValue(p.Target, value);
-                    else ((PropertyInfo)member).SetValue(p.Target, value);
+                    if (member is FieldInfo fi) fi.SetValue(target, value);
+                    else ((PropertyInfo)member).SetValue(target, value);
                 }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             }
@@ -258,6 +257,13 @@ namespace UnityEngine
                 var list = (IList)Activator.CreateInstance(t);
                 foreach (var v in values) list.Add(v);
                 return list;
+            }
+            // A plain class's value (a UnityTrigger's clip): (field=value; ...), as a component's.
+            if (raw.StartsWith("(") && raw.EndsWith(")") && t.IsClass && !typeof(Object).IsAssignableFrom(t) && t != typeof(string))
+            {
+                var obj = Activator.CreateInstance(t);
+                ApplyArgs(obj, raw.Substring(1, raw.Length - 2), root, where);
+                return obj;
             }
             string s = Unquote(raw);
             var inv = CultureInfo.InvariantCulture;

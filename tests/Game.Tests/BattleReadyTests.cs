@@ -85,8 +85,9 @@ namespace Game.Tests
 		public void AnEquipmentDungeonPartsStageIsEnteredForAProtectorStone()
 		{
 			SignInTests.SignInAsGuest();
-			// The first visit plays the equipment dungeon's tutorial, which ends going back.
+			// The first visit plays the equipment dungeon's tutorial, five speeches, which ends going back.
 			Click("06_Screens/EquipDungeonView");
+			TutorialTests.TapThrough(5);
 			Click("06_Screens/EquipDungeonView");
 			Click("EquipDungeonView/02_ArmorTab");
 			Assert.Contains("\"Slimes block the way.\"", Tree("EquipDungeonView/08_StageDesc"));

@@ -136,16 +136,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APlayerWithoutAGarrisonNamesItAndItsTutorialUnlocksBuildsAndStartsWork()
+		public void ANewPlayersFirstGarrisonIsNamedAndItsTutorialUnlocksBuildsAndStartsWork()
 		{
-			TestServer.BootClient();
-			TestServer.Server.State.PlayerUdid = null;
-			TestServer.Server.State.Player.Remove("Garrison");
-			ServerUser.Remove("GarrisonName");
-			Commands.Run("wait 1");
-			Commands.Run("click UIParentTrans/LoginMenu/GuestLogin");
-			Commands.Run("wait 1");
+			SignInTests.StartAsANewPlayer("Tamsin");
 			OpenGarrison();
+			Assert.Contains("\"This is your garrison, where heroes work to gather goods. First, give it a name.\"", Tree("SpeechPanel"));
+			TutorialTests.TapThrough(1);
 
 			// An empty name is refused by the popup itself.
 			Assert.Contains("03_Name [UIInput \"\"]", Tree("GarrisonNameInputPopup"));
@@ -156,12 +152,14 @@ namespace Game.Tests
 
 			Commands.Run("type GarrisonNameInputPopup/03_Name Dawnhold");
 			Commands.Run("click GarrisonNameInputPopup/04_OK");
-			Commands.Run("wait 2");
+			Commands.Run("wait 1");
 
 			Assert.Equal("Dawnhold", (string)ServerGarrison["Name"]);
 			Assert.Equal("Dawnhold", (string)ServerUser["GarrisonName"]);
-			// The tutorial unlocked the free location, built its building there, started its work
-			// and went back to the main screen.
+			// The tutorial's nine speeches, tapped through, unlocked the free location, built its
+			// building there, started its work and went back to the main screen.
+			Assert.Contains("\"A building needs an open location. Let us unlock the first one.\"", Tree("SpeechPanel"));
+			TutorialTests.TapThrough(9);
 			Assert.Equal(100, (int)ServerLocation(1)["bsn"]);
 			Assert.NotEqual("", (string)ServerLocation(1)["next_acquire_time"]);
 			Assert.Equal(ViewNo.kContentsMainView, ContentsViewBase.CurrentView.ViewNo);

@@ -13,8 +13,10 @@ namespace Game.Tests
 		public void TheGuideBookOpensOnItsFirstTipAfterItsTutorialAndKeepsTheChosenTip()
 		{
 			SignInTests.SignInAsGuest();
-			// The first time, the book's tutorial plays, and its end closes the book.
+			// The first time, the book's tutorial speech plays, and its end closes the book.
 			Commands.Run("click 06_Screens/GuideBook");
+			Assert.Contains("\"The guide book holds a tip for every part of the game. Open it whenever you need.\"", Commands.Run("tree SpeechPanel"));
+			TutorialTests.TapThrough(1);
 			Assert.Contains("inactive", Commands.Run("tree GuideBookPopup"));
 			Assert.True(TutorialProcessInfo.Instance.IsClearTutorial(TutorialProcessInfo.TutorialFlag.kGuideBookComplete));
 
@@ -35,7 +37,8 @@ namespace Game.Tests
 		public void AGuideBookPagesHelpButtonShowsItsHelpPicture()
 		{
 			SignInTests.SignInAsGuest();
-			TutorialProcessInfo.Instance.StartTutorial(TutorialProcessInfo.SpeechFlag.kGuideBookComplete, new EventDelegate(() => { }));
+			Commands.Run("click 06_Screens/GuideBook");
+			TutorialTests.TapThrough(1);
 			Commands.Run("click 06_Screens/GuideBook");
 			Commands.Run("click GuideBookPopup/02_HeroTab");
 			Commands.Run("click 09_HeroPage/Rebirth");
