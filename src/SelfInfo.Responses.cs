@@ -424,7 +424,11 @@ namespace MELNERIO
 				AddCharacter(newChar);
 				SetNewCharCSN(newChar.CSN);
 			}
+			int wins = GetAdventureClearCount();
 			ReadDungeonClears(res.DecodeArr(4));
+			// The fifth won adventure dungeon: the next battle's start teaches the friend's help (the FriendCall story).
+			if (wins < FRIEND_HELP_WIN_COUNT && GetAdventureClearCount() >= FRIEND_HELP_WIN_COUNT)
+				DGWGameRule_FriendVisual.shouldShowFriendHelpingScene = true;
 			AddItems(res.DecodeArr(5));
 			foreach (HTTPResponse piece in res.DecodeArr(6))
 				NumberPieceOfHeroDic[piece.DecodeInt("ID")] = GetNumberPieceOfHero(piece.DecodeInt("ID")) + piece.DecodeInt("Cnt");

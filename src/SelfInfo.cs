@@ -66,6 +66,8 @@ namespace MELNERIO
 		private readonly Dictionary<int, BaseData.PvEDungeon.Key> _lastFocusEquipDungeon = new Dictionary<int, BaseData.PvEDungeon.Key>();
 		private Item.EPART _lastFocusEquipPart = Item.EPART.WEAPON;
 
+		/// <summary>The won adventure dungeons after which the friend's help is taught.</summary>
+		private const int FRIEND_HELP_WIN_COUNT = 5;
 		private const string BATTLE_SPEED_KEY = "BattleSpeed";
 		private const string ADVENTURE_BATTLE_MODE_KEY = "AdventureBattleMode";
 		private const string EQUIP_BATTLE_MODE_KEY = "EquipBattleMode";
@@ -298,6 +300,18 @@ namespace MELNERIO
 		{
 			DungeonRecord record = GetPvEDungeon(actID, dungeonID, difficulty);
 			return record != null && record.ClrCnt > 0;
+		}
+
+		/// <summary>The adventure stages' clears all told: the adventure dungeons won.</summary>
+		private int GetAdventureClearCount()
+		{
+			int count = 0;
+			foreach (KeyValuePair<BaseData.PvEDungeon.Key, DungeonRecord> dungeon in _pveDungeons)
+			{
+				if (BaseData.Act.IsAdventure(dungeon.Key.ActID))
+					count += dungeon.Value.ClrCnt;
+			}
+			return count;
 		}
 
 		private void AddDungeonClear(BaseData.PvEDungeon.Key key, int count)

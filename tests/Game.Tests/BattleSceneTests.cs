@@ -56,7 +56,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The battle mode button clicked until the battle plays itself (the modes that start in manual).</summary>
-		private static void SetFullAuto()
+		internal static void SetFullAuto()
 		{
 			for (int click = 0; click < 3 && DGWGameRule_Visual.Instance.BattleMode != PanelBattle.BattleMode.FullAuto; click++)
 			{
@@ -65,7 +65,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Game time runs until the result window shows (at most limit seconds); the UI tree then.</summary>
-		private static string PlayToResult(int limit = 900)
+		internal static string PlayToResult(int limit = 900)
 		{
 			string tree = string.Empty;
 			for (int second = 0; second < limit && !tree.Contains("07_Title"); second += 10)

@@ -11,10 +11,13 @@ namespace Game.Tests
 	/// </summary>
 	public class StoryTests
 	{
-		/// <summary>Signed in, the adventure stage key entered from the adventure map and the battle-ready screen.</summary>
-		private static void EnterAdventure(string key)
+		/// <summary>Signed in (unless already), the adventure stage key entered from the adventure map and the battle-ready screen.</summary>
+		private static void EnterAdventure(string key, bool signIn = true)
 		{
-			SignInTests.SignInAsGuest();
+			if (signIn)
+			{
+				SignInTests.SignInAsGuest();
+			}
 			Commands.Run("click 06_Screens/AdventureMapView");
 			Commands.Run("wait 0.5");
 			Commands.Run("click AdventureMapView/01_List/Grid/" + key);
@@ -45,10 +48,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AfterFiveDungeonsWonTheFriendsHelpIsTaughtInItsOwnBattle()
+		public void TheFifthWonDungeonHasTheNextBattleTeachTheFriendsHelpInItsOwnBattle()
 		{
-			DGWGameRule_FriendVisual.shouldShowFriendHelpingScene = true;
-			EnterAdventure("0_0_0");
+			// The seeded player has won the first stage three times: the fourth win, then the fifth.
+			SignInTests.SignInAsGuest();
+			for (int win = 4; win <= 5; win++)
+			{
+				Assert.False(DGWGameRule_FriendVisual.shouldShowFriendHelpingScene);
+				EnterAdventure("0_0_0", false);
+				BattleSceneTests.SetFullAuto();
+				Assert.Contains("07_Title \"Victory\"", BattleSceneTests.PlayToResult());
+				Commands.Run("click 06_OK");
+				Commands.Run("wait 1");
+			}
+			Assert.True(DGWGameRule_FriendVisual.shouldShowFriendHelpingScene);
+
+			EnterAdventure("0_0_0", false);
 			Assert.Contains("03_Speech \"Friends can lend you their heroes. Let me show you how.\"", Commands.Run("tree SpeechPanel"));
 
 			Commands.Run("click SpeechPanel/04_Next");
