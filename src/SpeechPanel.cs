@@ -4,9 +4,9 @@ using UnityEngine;
 namespace MELNERIO
 {
 	/// <summary>
-	/// The speech box of the stories (UIPrefab/SpeechPanel, made in the scene on first use): one
-	/// line at a time with its speaker's name and picture (left or right, its size, flipped), the
-	/// next line on the next button; after the last it goes and the speech's end runs.
+	/// The speech box of the stories and the tutorials (UIPrefab/SpeechPanel, made in the scene on
+	/// first use): one line at a time with its speaker's name and picture (left or right, its size,
+	/// flipped), the next line on the next button; after the last it goes and the speech's end runs.
 	/// </summary>
 	public class SpeechPanel : MonoBehaviour
 	{
