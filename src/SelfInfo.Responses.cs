@@ -434,7 +434,11 @@ namespace MELNERIO
 				AddCharacter(newChar);
 				SetNewCharCSN(newChar.CSN);
 			}
+			int wins = GetAdventureClearCount();
 			ReadDungeonClears(res.DecodeArr(4));
+			// The fifth won adventure dungeon: the next battle's start teaches the friend's help (the FriendCall story).
+			if (wins < FRIEND_HELP_WIN_COUNT && GetAdventureClearCount() >= FRIEND_HELP_WIN_COUNT)
+				DGWGameRule_FriendVisual.shouldShowFriendHelpingScene = true;
 			AddItems(res.DecodeArr(5));
 			AddPieces(res.DecodeArr(6));
 			if (res.DecodeArrCnt() > 7)

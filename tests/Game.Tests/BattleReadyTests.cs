@@ -96,11 +96,12 @@ namespace Game.Tests
 			AssertOneTicketSpent(ticket, key);
 		}
 
-		/// <summary>Signed in, the equipment dungeon opened (the first visit plays its tutorial, which ends going back).</summary>
+		/// <summary>Signed in, the equipment dungeon opened (the first visit plays its tutorial, five speeches, which ends going back).</summary>
 		private static void OpenEquipDungeon()
 		{
 			SignInTests.SignInAsGuest();
 			Click("06_Screens/EquipDungeonView");
+			TutorialTests.TapThrough(5);
 			Click("06_Screens/EquipDungeonView");
 		}
 

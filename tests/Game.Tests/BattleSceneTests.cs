@@ -55,7 +55,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The battle mode button clicked until the battle plays itself (the modes that start in manual).</summary>
-		private static void SetFullAuto()
+		internal static void SetFullAuto()
 		{
 			for (int click = 0; click < 3 && DGWGameRule_Visual.Instance.BattleMode != PanelBattle.BattleMode.FullAuto; click++)
 			{
@@ -64,7 +64,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Game time runs until the result window shows (at most limit seconds); the UI tree then.</summary>
-		private static string PlayToResult(int limit = 900)
+		internal static string PlayToResult(int limit = 900)
 		{
 			string tree = string.Empty;
 			for (int second = 0; second < limit && !tree.Contains("07_Title"); second += 10)
@@ -178,9 +178,10 @@ namespace Game.Tests
 		{
 			if (listView == "EquipDungeonView")
 			{
-				// The first visit plays the equipment dungeon's tutorial, which ends going back.
+				// The first visit plays the equipment dungeon's tutorial, five speeches, which ends going back.
 				SignInTests.SignInAsGuest();
 				Commands.Run("click 06_Screens/EquipDungeonView");
+				TutorialTests.TapThrough(5);
 				Commands.Run("click 06_Screens/EquipDungeonView");
 				Commands.Run("click EquipDungeonView/07_BattleEnter");
 				Commands.Run("wait 1");
