@@ -246,6 +246,13 @@ namespace MELNERIO
 
 			yield return RunCoroutine(SelectSequence());
 
+			// A called friend deck takes this turn's place; the turns go on once it has come in.
+			if (_isChangeToFriend)
+			{
+				yield return RunCoroutine(UseFriend());
+				yield break;
+			}
+
 			isWaitingForTurnFinished = true;
 			_gameRule.ResumeTime();
 			SimulateTurn();

@@ -19,7 +19,6 @@ namespace ServerStandIn
 		private const string NoAcquireTime = "0000-00-00T00:00:00Z";
 		private const int ENCHANT_STONE = 3;
 		private const int IronOre = 70000, IronOreID = 20, Whetstone = 80000, WhetstoneID = 510;
-		private static readonly string[] HeroGrades = { "C", "B", "A", "S", "SS", "L", "LPLUS", "SSPLUS" };
 		private static readonly Dictionary<int, string> GarrisonGoodsFields = new Dictionary<int, string> { { 2, "Diamond" }, { 3, "HNP" }, { 4, "Gold" } };
 
 		/// <summary>
@@ -270,7 +269,7 @@ namespace ServerStandIn
 		private static int HeroGrade(JArray chars, ulong csn)
 		{
 			string id = (string)chars.First(c => (ulong)c["CSN"] == csn)["ID"];
-			return Array.IndexOf(HeroGrades, Tables.Rows("Character").First(r => r["ID"] == id)["Grade"]);
+			return Array.IndexOf(Grades, Tables.Rows("Character").First(r => r["ID"] == id)["Grade"]);
 		}
 
 		/// <summary>

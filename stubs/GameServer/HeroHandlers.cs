@@ -65,7 +65,7 @@ namespace ServerStandIn
 			return new JObject { { "SaleType", saleType }, { "Cost", cost }, { "MasterData", masterData } };
 		}
 	
-		/// <summary>The grades as the tables number them (HeroTranscendence's Grade).</summary>
+		/// <summary>The grades as the tables number them (Character's, Equipment's and HeroTranscendence's Grade).</summary>
 		private static readonly string[] Grades = { "C", "B", "A", "S", "SS", "L", "LPLUS", "SSPLUS" };
 
 		private static JArray Chars(JObject player)

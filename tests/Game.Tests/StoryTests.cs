@@ -71,6 +71,27 @@ namespace Game.Tests
 			Assert.Equal(PanelBattle.GameMode.FriendHelpingTeaching, PanelBattle.initialGameMode);
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<DGWGameRule_FriendVisual>());
 			Assert.False(DGWGameRule_FriendVisual.shouldShowFriendHelpingScene);
+
+			// The lesson's battle: the player's deck against the guard deck's monsters, by itself.
+			string ui = Commands.Run("tree InGameUI");
+			Assert.Contains("Name \"Bran\"", ui);
+			Assert.Contains("Name \"Ogre Chief\"", ui);
+			Assert.Contains("Label \"FullAuto\"", ui);
+			Assert.Contains("Thumbnail [UITexture npc_varol_s]", ui);
+
+			// The friend's heroes come in, in the player's place.
+			Commands.Run("click InGameUI/Friend");
+			Commands.Run("wait 15");
+			ui = Commands.Run("tree InGameUI/Bars");
+			Assert.Contains("Name \"Lume\"", ui);
+			Assert.DoesNotContain("Name \"Bran\"", ui);
+
+			// Won or lost, the lesson ends in the lobby.
+			for (int second = 0; second < 900 && SceneChanger.curScene != SceneList.Lobby; second += 10)
+			{
+				Commands.Run("wait 10");
+			}
+			Assert.Equal(SceneList.Lobby, SceneChanger.curScene);
 		}
 	}
 }
