@@ -68,18 +68,7 @@ namespace MELNERIO
 			_friendTeamVisual.Init(FriendDeckTeam, _gameRuleVisual);
 			FriendDeckTeam.ClearPresettedSkillDelegate = new OnPreselectSkillClear(_gameRuleVisual.OnPreselectSkillClear);
 
-			// A face ID of -1 selects a fixed NPC thumbnail and label instead of a character
-			// lookup.
-			if( FriendFaceCharacterID == -1 )
-			{
-				_gameRuleVisual.InGameUI.friendBtnThumbnail.mainTexture = Util.GetThumbnailTexture("npc_varol_s");
-				_gameRuleVisual.InGameUI.friendBtnBtnNameLabel.text = _Lang.Str(545);
-			}
-			else
-			{
-				BaseData.Character characterValue = Singleton<BaseData>.Instance.GetCharacter( FriendFaceCharacterID );
-				_gameRuleVisual.InGameUI.SetFriendBtnInitialInfo( characterValue.ImageName, characterValue.GradeStar, _Lang.Str(533));
-			}
+			_gameRuleVisual.InGameUI.SetFriendBtnFace( FriendFaceCharacterID );
 
 			// Position 10 parks the friend team away from the active rounds until it is called in.
 			PosCalculator.Instance.SetAllyPos( _friendTeamVisual, 10 );

@@ -67,10 +67,8 @@ namespace MELNERIO
 	    //Game Start
 	    private void CreatePlayerTeamVisual()
 		{
-			protagonistTeamVisual = new DGWVisualTeam();
-			protagonistTeamVisual.Init(ProtagonistTeam, this);
+			protagonistTeamVisual = CreateAllyTeamVisual(ProtagonistTeam, 0);
 			_playerTeamVisual = protagonistTeamVisual;
-			ProtagonistTeam.ClearPresettedSkillDelegate = OnPreselectSkillClear;
 			_ingameUi.SetCharacterVisual(protagonistTeamVisual.Deck, true);
 		}
 		

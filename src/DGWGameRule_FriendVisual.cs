@@ -47,38 +47,13 @@ namespace MELNERIO
 			CreateEnemyTeamVisual(GameRule.monsterDeckTeam, 0);
 			monsterTeamVisual = _enemyTeamVisualList[0];
 
-			// Parked at slot 10, as an adventure's friend team waits, until the button calls it.
-			friendTeamVisual = CreateAllyTeamVisual(GameRule.friendDeckTeam, 10);
-			foreach (DGWVisualChar hero in friendTeamVisual.Deck)
-			{
-				if (hero != null)
-				{
-					hero.SetTotalActive(false);
-				}
-			}
+			// Hidden until the button calls it.
+			friendTeamVisual = CreateAllyTeamVisual(GameRule.friendDeckTeam, -1);
 			_ingameUi.SetFriendBtnVisual(true);
-			if (GameRule.friendFaceCharID == -1)
-			{
-				_ingameUi.friendBtnThumbnail.mainTexture = Util.GetThumbnailTexture("npc_varol_s");
-				_ingameUi.friendBtnBtnNameLabel.text = _Lang.Str(545);
-			}
-			else
-			{
-				BaseData.Character face = Singleton<BaseData>.Instance.GetCharacter(GameRule.friendFaceCharID);
-				_ingameUi.SetFriendBtnInitialInfo(face.ImageName, face.GradeStar, _Lang.Str(533));
-			}
+			_ingameUi.SetFriendBtnFace(GameRule.friendFaceCharID);
 
 			GameRule.RemainingTurns = ROUND_TURN;
 			RunCoroutine(GameTurnSequence());
-		}
-
-		private DGWVisualTeam CreateAllyTeamVisual(MELNERIOTeam team, int roundPos)
-		{
-			DGWVisualTeam teamVisual = new DGWVisualTeam();
-			teamVisual.Init(team, this);
-			team.ClearPresettedSkillDelegate = OnPreselectSkillClear;
-			PosCalculator.Instance.SetAllyPos(teamVisual, roundPos);
-			return teamVisual;
 		}
 
 		/// <summary>The friend team is called: the next turn brings it in (UseFriend).</summary>

@@ -163,18 +163,27 @@ namespace MELNERIO
 		/// </summary>
 		protected void CreatePlayerTeamVisual(int roundPos)
 		{
-			_playerTeamVisual = new DGWVisualTeam();
-			_playerTeamVisual.Init(_gameRule.PlayerTeam, this);
-			_gameRule.PlayerTeam.ClearPresettedSkillDelegate = OnPreselectSkillClear;
-			PosCalculator.Instance.SetAllyPos(_playerTeamVisual, Mathf.Max(roundPos, 0));
-			foreach (DGWVisualChar hero in _playerTeamVisual.Deck)
+			_playerTeamVisual = CreateAllyTeamVisual(_gameRule.PlayerTeam, roundPos);
+			_ingameUi.SetCharacterVisual(_playerTeamVisual.Deck, true);
+		}
+
+		/// <summary>
+		/// A team on the player's side shown; at stage slot roundPos, or (-1) hidden until it warps in.
+		/// </summary>
+		protected DGWVisualTeam CreateAllyTeamVisual(MELNERIOTeam team, int roundPos)
+		{
+			DGWVisualTeam teamVisual = new DGWVisualTeam();
+			teamVisual.Init(team, this);
+			team.ClearPresettedSkillDelegate = OnPreselectSkillClear;
+			PosCalculator.Instance.SetAllyPos(teamVisual, Mathf.Max(roundPos, 0));
+			foreach (DGWVisualChar hero in teamVisual.Deck)
 			{
 				if (hero != null)
 				{
 					hero.SetTotalActive(roundPos >= 0);
 				}
 			}
-			_ingameUi.SetCharacterVisual(_playerTeamVisual.Deck, true);
+			return teamVisual;
 		}
 
 		/// <summary>An enemy team shown at stage slot roundPos.</summary>

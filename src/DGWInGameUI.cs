@@ -216,6 +216,22 @@ namespace MELNERIO
 			friendBtnObject.SetActive(isShown);
 		}
 
+		/// <summary>
+		/// The friend button's face: the friend's face hero, or, for a face ID of -1, a fixed NPC
+		/// thumbnail and label instead of a character lookup.
+		/// </summary>
+		public void SetFriendBtnFace(int faceCharID)
+		{
+			if (faceCharID == -1)
+			{
+				friendBtnThumbnail.mainTexture = Util.GetThumbnailTexture("npc_varol_s");
+				friendBtnBtnNameLabel.text = _Lang.Str(545);
+				return;
+			}
+			BaseData.Character face = Singleton<BaseData>.Instance.GetCharacter(faceCharID);
+			SetFriendBtnInitialInfo(face.ImageName, face.GradeStar, _Lang.Str(533));
+		}
+
 		/// <summary>The friend's face hero (its thumbnail) and the button's text.</summary>
 		public void SetFriendBtnInitialInfo(string imageName, int gradeStar, string btnName)
 		{
