@@ -100,7 +100,7 @@ namespace MELNERIO {
 		/// </summary>
 		public void LoadEventName() {
 			// Each entry's position is the Type value it labels in GetAllEvents, running from 0 to
-			// 18. The strings are stored as they are now, so a later language change needs another
+			// 19. The strings are stored as they are now, so a later language change needs another
 			// call.
 			string[] event_nameary = {
 				_Lang.Str(1019), //"★이벤트안내★",
@@ -113,6 +113,7 @@ namespace MELNERIO {
 				"*" + _Lang.Str(700) + "*",            // 일일 미션 보상 증가 이벤트
 				"*" + _Lang.Str(845) + "*",            // 배틀 아이템 사용 비용 증가 이벤트
 				"*" + _Lang.Str(882) + "*",         // 아이템 구매 가격 변경 이벤트
+                string.Empty,                       // 10: no Type uses this value
                 "*" + _Lang.Str(926) + "*",         // PvP 명예 포인트 획득량 증가
                 "*" + _Lang.Str(955) + "*",         // 유저레벨 업 KeyItem 수량 조정
                 "*" + _Lang.Str(785) + "*",         // 영웅 조각 획득량 증가 이벤트
