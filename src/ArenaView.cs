@@ -293,7 +293,7 @@ namespace MELNERIO
         /// </summary>
         public override void OpenView()
         {
-            if (_currentRankingInfoTableData == null)
+            if (_currentRankingInfoTableData == null || _currentRanking == null)
             {
                 OpenArenaViewWithUpdateRanking();
                 return;
