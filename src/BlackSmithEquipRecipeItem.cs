@@ -396,7 +396,7 @@ namespace MELNERIO
 				// recipeItem is set only on the material path, hence the !isEquip guard before the
 				// cast. The branch order is: daily recipe, base equipment, not found in any
 				// dungeon, dungeon not open, already enough, then offer the dungeon.
-				if (!this.isEquip && (this.recipeItem as EquipRecipe).Type == 1)
+				if (!this.isEquip && this.recipeItem is EquipRecipe && (this.recipeItem as EquipRecipe).Type == 1)
 				{
 					MessagePopup.YesNoMaterial(
 						this.itemKey.Type,
@@ -471,7 +471,7 @@ namespace MELNERIO
 			string difficulty = string.Empty;
 			// Daily recipes get a fixed header with no act or difficulty. Only material slots
 			// reach this cast.
-			if ((this.recipeItem as EquipRecipe).Type == 1)
+			if (this.recipeItem is EquipRecipe && (this.recipeItem as EquipRecipe).Type == 1)
 			{
 				return Util.StringFormat("[2E7BFA]", _Lang.Str(619), "- ", _Lang.Str(617), "[-]\n");
 			}
