@@ -35,8 +35,7 @@ namespace MELNERIO
 			Transform gradeTrans = mainTrans.FindChild("Grade");								// 캐릭터 등급 (1~3성급)
 
 			// A null entry or ID -1 is an empty slot, so the card parts are hidden and the button
-			// disabled. isSlotEmpty and OnCharClickFinished read selfChar.ID and expect a non-null
-			// entry.
+			// disabled. isSlotEmpty and OnCharClickFinished treat both cases as empty as well.
 			if (selfChar == null || selfChar.ID == -1)
 			{
 				NGUITools.SetActive(checkbox.gameObject, false);
@@ -98,7 +97,7 @@ namespace MELNERIO
 		{
 			// Empty slots ignore the selection. The clicked index checks this card and unchecks
 			// every other one.
-			if (this.selfChar.ID == -1)
+			if (this.selfChar == null || this.selfChar.ID == -1)
 			{
 				return;
 			}
@@ -114,7 +113,7 @@ namespace MELNERIO
 
 		public bool isSlotEmpty()
 		{
-			return this.selfChar.ID == -1;
+			return this.selfChar == null || this.selfChar.ID == -1;
 		}
 
 		public Character.EATTACK_TYPE3 GetProperty()
