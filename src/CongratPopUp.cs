@@ -29,6 +29,8 @@ namespace MELNERIO
 
 		public Action ActionEnd;
 
+		private bool isExiting = false;
+
 		private static CongratPopUp _instance = null;
 		/// <summary>
 		/// Static so requests queued while no instance exists are still shown later.
@@ -161,6 +163,10 @@ namespace MELNERIO
 
 		public void OnClick()
 		{
+			if( isExiting )
+				return;
+
+			isExiting = true;
 			StartCoroutine( ExitSequence() );
 		}
 
@@ -175,6 +181,7 @@ namespace MELNERIO
 			if( contentQueue.Count > 0 )
 			{
 				NextPopup();
+				isExiting = false;
 			}
 			else
 			{
