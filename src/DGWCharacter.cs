@@ -479,9 +479,9 @@ namespace MELNERIO
 				DGWData.Action = DGWAffectData.Type.TurnFinishedHealing;
 				DGWData.Victim = this;
 				
-				int newHP = _currentHP + AllHealCalc;
-				// The single-argument SetHP does not clamp, so healing here can take HP above
-				// MaxHP.
+				int newHP = Mathf.Min(_currentHP + AllHealCalc, MaxHP);
+				// The single-argument SetHP does not clamp, so the healed value is capped at
+				// MaxHP here.
 				SetHP(newHP);
 				
 				DGWData.HealValue = AllHealCalc;
