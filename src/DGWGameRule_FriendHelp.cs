@@ -84,6 +84,7 @@ namespace MELNERIO
 			}
 
 			int lev = maxLv + 20; // 넉넉하게
+			monsterTeamLev = lev;
 			for( int i = 0; i < 6; i++ ) 
 			{
 				SelfInfo.Character character =Singleton<BaseData>.Instance.GetGuardDeck( MONSTER_DECK ).Character[i];

@@ -78,6 +78,10 @@ namespace Game.Tests
 			Assert.Contains("Name \"Ogre Chief\"", ui);
 			Assert.Contains("Label \"FullAuto\"", ui);
 			Assert.Contains("Thumbnail [UITexture npc_varol_s]", ui);
+			// The friend's heroes stand 170 levels above the monsters.
+			DGWGameRule_FriendHelp rule = (DGWGameRule_FriendHelp)DGWGameRule.Instance;
+			int monsterLv = rule.monsterDeckTeam.Deck.First(c => c != null).SelfInfoCharacter.Lv;
+			Assert.All(rule.friendDeckTeam.Deck.Where(c => c != null), c => Assert.Equal(monsterLv + 170, c.SelfInfoCharacter.Lv));
 
 			// The friend's heroes come in, in the player's place.
 			Commands.Run("click InGameUI/Friend");
