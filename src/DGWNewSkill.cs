@@ -502,7 +502,7 @@ namespace MELNERIO
             #region targetPortion
             if(infoList[0].ActionType == "None")
             {
-                DotInfo dotinfo = new DotInfo();
+                DotInfo dotinfo = null;
                 BuffData[] buffdatalist = null;
                 List<BaseData.skill_effect_table> nonetargetbuffdebuffdotlist = new List<BaseData.skill_effect_table>();
                 // Only the first target's resistance decides whether the extra DOT or buff rows
@@ -516,6 +516,7 @@ namespace MELNERIO
                         if (infoList[1].ActionType == "Dot")
                         {
                             // Only row 1 feeds the DOT; any later rows are not read on this path.
+                            dotinfo = new DotInfo();
                             dotinfo.TurnCount = infoList[1].TotalDuration;
                             dotinfo.dotType = (DGWCharacter.DOTType)System.Enum.Parse(typeof(DGWCharacter.DOTType), infoList[1].SkillFunction);
                             dotinfo.dotMethod = DGWCharacter.DOTMethod.OnCharActiveTurn;
