@@ -68,6 +68,8 @@ namespace MELNERIO
             }
             // TypeValue is set from the func type before Initialize, so it is already in place
             // when Initialize runs.
+            if (newSkill == null)
+                return null;
             newSkill.TypeValue = funcType;
             newSkill.Initialize(skillData, owner, idx, skillID);
             return newSkill;
@@ -127,7 +129,7 @@ namespace MELNERIO
                     newSkill.TypeValue = DGWNewSkill.ActionType.NewActive;
                     break;
                 default:
-                    break;
+                    return null;
             }
             newSkill.Initialize(skillData, owner, idx, skillID);
             return newSkill;
