@@ -573,8 +573,9 @@ namespace MELNERIO
             Vector3 reachPos = hiterInfo.GetPivotPos(DGWVisualChar.Pivot.HIT_POS);
             
             // Starts a 1 s linear local move to the target and returns at once, without waiting
-            // for the flight to end. Nothing here destroys the projectile.
+            // for the flight to end. The projectile is destroyed when the flight ends.
             iTween.MoveTo(actionEffectObj, iTween.Hash("position", reachPos, "time", 1.0f, "ignoretimescale", false, "islocal", true, "easetype", iTween.EaseType.linear));      
+            GameObject.Destroy(actionEffectObj, 1.0f);
         }
 
         public IEnumerator HeroBobmActionScene(DGWVisualChar usehero, List<DGWSkillEffectController.EffectPack> actionEffectPack)
