@@ -48,12 +48,12 @@ namespace MELNERIO
 			TextAsset text = Util.GetSkillEffectController (effectName + ".xml");
 			if (text != null) {
 				yield return Util.RunCoroutine (SkillEffectInfo.EffectXmlLoad (text));
-				// The enumerator is shared across all passes of the outer loop and never reset, so
-				// each order slot resumes scanning where the previous slot stopped; a slot whose
-				// set was already passed finds no match.
+				// The enumerator is shared across all passes of the outer loop and reset at the
+				// start of each order slot, so every slot scans all sets from the beginning.
 				IDictionaryEnumerator iter = (IDictionaryEnumerator)SkillEffectInfo._hitEffectSetList.GetEnumerator ();
 				if (SkillEffectInfo._hitOrderType == DGWSkillEffectController.OrderType.Custom) {
 					for (int i = 0; i < SkillEffectInfo._hitEffectOrderList.Count; i++) {
+						iter.Reset ();
 						while (iter.MoveNext ()) {
 							int index = (int)iter.Key;
 							List<DGWSkillEffectController.EffectPack> value = (List<DGWSkillEffectController.EffectPack>)iter.Value;
