@@ -43,9 +43,9 @@ namespace MELNERIO
                     // set whose order value equals i is stored under i.
                     for (var i = 0; i < SkillEffectInfo._hitEffectOrderList.Count; i++)
                     {
-                        // The enumerator is not reset between slots, so the search for slot i
-                        // resumes after the set matched for the previous slot; a set ordered
-                        // before one already passed is never found, and that slot stays empty.
+                        // The enumerator is reset for each slot, so the search for slot i
+                        // covers every loaded set.
+                        orderIter.Reset();
                         while (orderIter.MoveNext())
                         {
                             var key = (int)orderIter.Key;
