@@ -34,8 +34,9 @@ namespace MELNERIO
 				if (SkillEffectInfo._hitOrderType == DGWSkillEffectController.OrderType.Custom) {
 					IDictionaryEnumerator iter = (IDictionaryEnumerator)SkillEffectInfo._hitEffectSetList.GetEnumerator ();
 					for (int i = 0; i < SkillEffectInfo._hitEffectOrderList.Count; i++) {
-						// The enumerator keeps its place across order slots, so a set that comes
-						// before its slot's turn is never matched.
+						// The enumerator starts over for each order slot, so every set is checked
+						// against every slot.
+						iter.Reset ();
 						while (iter.MoveNext ()) {
 							int key = (int)iter.Key;
 							List<DGWSkillEffectController.EffectPack> value = (List<DGWSkillEffectController.EffectPack>)iter.Value;
