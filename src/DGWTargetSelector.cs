@@ -58,7 +58,7 @@ public class DGWTargetSelector
 		}
 
 		// Speed bookkeeping after the pick. With living Speeds 10, 20 and 30, totalSpeed is 60:
-		// the caster loses 60 and the others gain their own Speed.
+		// the caster loses 60 and the others that can act gain their own Speed.
 		for( int teamIdx = 0; teamIdx < 2; ++teamIdx )
 		{			
 			for( int slotIdx = 0; slotIdx < 6; ++slotIdx )
@@ -75,9 +75,9 @@ public class DGWTargetSelector
 					chrInfo.AdjustCurrentSpeed( -totalSpeed );
 				}
 				else if( !chrInfo.BuffSystem.HasBuff( BuffData.Factor.Type.CantNormalAtk )
-					  || !chrInfo.BuffSystem.HasBuff( BuffData.Factor.Type.MorphIntoAnimal )
-					  || !chrInfo.BuffSystem.HasBuff( BuffData.Factor.Type.Stun )
-					  || !chrInfo.BuffSystem.HasBuff( BuffData.Factor.Type.Frozen ) )
+					  && !chrInfo.BuffSystem.HasBuff( BuffData.Factor.Type.MorphIntoAnimal )
+					  && !chrInfo.BuffSystem.HasBuff( BuffData.Factor.Type.Stun )
+					  && !chrInfo.BuffSystem.HasBuff( BuffData.Factor.Type.Frozen ) )
 				{
 					chrInfo.AdjustCurrentSpeed( chrInfo.Speed );
 				}

@@ -121,6 +121,14 @@ namespace Game.Tests
 
 			DGWTargetSelector.GetCaster(rule.Simulator, out team, out slot);
 			Assert.Equal(Hero(rule, 1003), rule.Simulator.GetCharByIdx(team, slot));
+
+			// A stunned fighter's gauge stands still while it cannot act.
+			DGWCharacter slime = rule.LeftTeam.Deck[0];
+			Buff(slime, "Name=Daze,FV=Stun:1");
+			int slimeSpeed = slime.CurrentSpeed;
+			DGWTargetSelector.GetCaster(rule.Simulator, out team, out slot);
+			Assert.NotEqual(slime, rule.Simulator.GetCharByIdx(team, slot));
+			Assert.Equal(slimeSpeed, slime.CurrentSpeed);
 		}
 
 		[Fact]
