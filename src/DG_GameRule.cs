@@ -804,6 +804,7 @@ namespace MELNERIO
             {
                 victimSacrifice = true;
                 victimBeSacrificedDamageFactor = victim.GetFactor(BuffData.Factor.Type.GivMyDmgToTanker, etcInfo);
+                victimCharacterForAlliance = affectData.tanker;
             }
 
             /// Is Perfect Guard
@@ -850,6 +851,7 @@ namespace MELNERIO
                 if (!isActiveSkillAction)
                     casterHP = ApplyDotDamage(affectData, caster, casterHP);
                 this.SetHP(caster, null, casterHP);
+                OnUnitDeath(affectData);
                 return;
             }
 

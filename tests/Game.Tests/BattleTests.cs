@@ -197,6 +197,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AHitOnAHeroWhoHandsItsWoundsToATankLandsOnTheTank()
+		{
+			DGWGameRule_Adventure rule = StartAdventure(3);
+			DGWCharacter sela = Hero(rule, 1004);
+			DGWCharacter bran = Hero(rule, 1001);
+			Buff(sela, "Name=Cover,FV=GivMyDmgToTanker:0.5");
+
+			DGWAffectData hit = Hit(rule, rule.LeftTeam.Deck[1], sela, 7);
+			Assert.Same(bran, hit.tanker);
+			Assert.True(hit.DamageValue > 0);
+			Assert.Equal(sela.MaxHP, sela.CurrentHP);
+			Assert.Equal(bran.MaxHP - hit.DamageValue, bran.CurrentHP);
+		}
+
+		[Fact]
 		public void ASkillAppliesItsEffectThenWaitsForItsCoolTime()
 		{
 			DGWGameRule_Adventure rule = StartAdventure(4);
@@ -339,6 +354,14 @@ namespace Game.Tests
 
 			DGWGameRewardManager.Item drop = Assert.Single(affect.DropList);
 			Assert.Equal(BaseData.PvEDungeon.EREWARD.EQUIP_RECIPE, drop.Type);
+
+			// The slime's wound kills it as Bran's perfect guard turns its strike away: it still drops its gold.
+			DGWCharacter slime = rule.LeftTeam.Deck[0];
+			slime.AddDOT(DGWCharacter.DOTType.Poison, DGWCharacter.DOTMethod.OnCharActiveTurn, slime.MaxHP, 3, "dot_poison");
+			Buff(Hero(rule, 1001), "Name=Wall,FV=PerfectGuard:1");
+			DGWAffectData guarded = Hit(rule, slime, Hero(rule, 1001), 5);
+			Assert.True(guarded.IsPerfectGuard && slime.IsDead);
+			Assert.Equal(BaseData.PvEDungeon.EREWARD.GOLD, Assert.Single(guarded.DropList).Type);
 		}
 	}
 }
