@@ -45,8 +45,9 @@ namespace MELNERIO
                     int lv = (int)kvp.Value.param[1];
 
                     // GetAchievement returns null for an ID not in the list, so a news item for an
-                    // unknown achievement throws here.
-                    if (lv < SelfInfo.Instance.Achievements.GetAchievement(id).Lv)
+                    // unknown achievement is left in place.
+                    UserAchievementData data = SelfInfo.Instance.Achievements.GetAchievement(id);
+                    if (data != null && lv < data.Lv)
                     {
                         removeNewsList.Add(kvp.Value);
                     }
