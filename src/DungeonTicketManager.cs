@@ -333,6 +333,10 @@ namespace MELNERIO
 			}
 
 			TicketData data = TicketRegen(dungeonTicketKey);
+			if(data == null)
+			{
+				return defaultTime;
+			}
 			System.DateTime updatedTime = data.TicketUpdatedTime;
 			BaseData.TicketType ticketData = Singleton<BaseData>.Instance.GetTicketType(data.TicketType);
 			int regenType = ticketData.RegenType;
