@@ -59,7 +59,7 @@ namespace MELNERIO
 		public static ulong equipISN;
 		/// <summary>
 		/// Overwritten only when ISN is non-zero. Otherwise it keeps the item from the previous
-		/// popup, and both the friend branch of the reinforce label and UpdateInfo read it.
+		/// popup, and UpdateInfo reads it.
 		/// </summary>
 		public static Item.Equipment selEquipment = null;
 
@@ -243,13 +243,14 @@ namespace MELNERIO
 			}
 			//Desc Label(인원정보도 마찬가지)
 			UILabel descLabel = equipView.FindChild("Desc").GetComponent<UILabel>();
+			NGUITools.SetActive(descLabel.gameObject, true);
 			UILabel equipReinforceLabel = equipImage.FindChild("ReinforceLv").GetComponent<UILabel>();
 			if (selPhase == EPHASE.SHOW || selPhase == EPHASE.OTHERS_SHOW)
 			{
 				descLabel.text = baseEquip.GetDesc;
 				descLabel.color = Util.GetGradeColor(baseEquip.GradeStar, false);
 				//Equip Reinforce, EquipmentPopup에서 FriendInfo가 null이 아니면, 상대의 아이템정보에서 가져옴
-				equipReinforceLabel.text = friendInfo != null ? (selEquipment.ReinforceLv > 0 ? "+" + selEquipment.ReinforceLv : string.Empty) : (equip != null ? (equip.ReinforceLv > 0 ? "+" + equip.ReinforceLv : string.Empty) : string.Empty);
+				equipReinforceLabel.text = equip != null ? (equip.ReinforceLv > 0 ? "+" + equip.ReinforceLv : string.Empty) : string.Empty;
 				// In view-only phases the description text is filled, but the label is then
 				// hidden.
 				NGUITools.SetActive(descLabel.gameObject, false);
