@@ -236,7 +236,7 @@ namespace MELNERIO
 
         private void ReConnect()
         {
-            SendOAuthRequest(_OAuthType, _isConnectingGuest);
+            SendOAuthRequest(_OAuthType, _isConnectingGuest, _loginCallBack);
         }
 
         private void ApplicationQuit()
