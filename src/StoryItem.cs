@@ -532,7 +532,7 @@ namespace MELNERIO
 					break;
 				case "ChangeScene":
 					ViewNo viewNoVal;
-					viewNoVal = (ViewNo)Enum.Parse(typeof(ViewNo), param["Scene"].ToUpper());
+					viewNoVal = (ViewNo)Enum.Parse(typeof(ViewNo), param["Scene"].ToUpper(), true);
 					Debug.Log("ChangingScene!=" + viewNoVal.ToString());
 					ContentsViewBase.GetView(viewNoVal).OpenView();
 					currStat = Status.Ended;
