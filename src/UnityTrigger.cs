@@ -658,7 +658,7 @@ public class UnityTrigger : MonoBehaviour {
 				Target.transform.LookAt(ClipObject.objectValue as Transform);
 				break;
 			case TransformFunction.DIRECTION:
-				Target.transform.position = ClipObject.vector3Value;
+				Target.transform.forward = ClipObject.vector3Value;
 				break;
 			}
 			break;
