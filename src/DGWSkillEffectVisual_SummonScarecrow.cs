@@ -39,8 +39,7 @@ namespace MELNERIO
 				IDictionaryEnumerator hitSetIter = (IDictionaryEnumerator)SkillEffectInfo._hitEffectSetList.GetEnumerator ();
 				if (SkillEffectInfo._hitOrderType == DGWSkillEffectController.OrderType.Custom) {
 					for (int i = 0; i < SkillEffectInfo._hitEffectOrderList.Count; i++) {
-						// The enumerator is not reset between order slots, so matching depends on
-						// sets appearing in the iteration order of their slots.
+						hitSetIter.Reset ();
 						while (hitSetIter.MoveNext ()) {
 							int key = (int)hitSetIter.Key;
 							List<DGWSkillEffectController.EffectPack> value = (List<DGWSkillEffectController.EffectPack>)hitSetIter.Value;

@@ -36,6 +36,7 @@ namespace MELNERIO
 				IDictionaryEnumerator effectInfoIter = (IDictionaryEnumerator)SkillEffectInfo._hitEffectSetList.GetEnumerator ();
 				if (SkillEffectInfo._hitOrderType == DGWSkillEffectController.OrderType.Custom) {
 					for (int i = 0; i < SkillEffectInfo._hitEffectOrderList.Count; i++) {
+						effectInfoIter.Reset ();
 						while (effectInfoIter.MoveNext ()) {
 							int key = (int)effectInfoIter.Key;
 							List<DGWSkillEffectController.EffectPack> value = (List<DGWSkillEffectController.EffectPack>)effectInfoIter.Value;
