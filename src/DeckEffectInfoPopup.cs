@@ -25,8 +25,8 @@ namespace MELNERIO
         public List<GameObject> DeckEffectObj;
 
         /// <summary>
-        /// Holds the list stored in MyTeamEffectInfoList itself, not a copy, so writes to it change
-        /// the stored list. An entry of -1 marks an empty effect slot.
+        /// A copy of the list stored in MyTeamEffectInfoList, so viewing leaves the stored list as it
+        /// is. An entry of -1 marks an empty effect slot.
         /// </summary>
         private List<int> TeamEffectKey;
 
@@ -114,14 +114,17 @@ namespace MELNERIO
         {
             infoState = InfoState.TeamEffect;
             DeckEffectObj = new List<GameObject>();
-            TeamEffectKey = SelfInfo.Instance.UserInfo.MyTeamEffectInfoList[_deckType][_deckIdx];
+            TeamEffectKey = new List<int>(SelfInfo.Instance.UserInfo.MyTeamEffectInfoList[_deckType][_deckIdx]);
 
-            // One item is created per key that is not -1, named by its key index. It stays hidden
-            // until TeamSetEffectInfo places it.
+            // One item is created per key that is not -1, named and listed by its key index (a -1
+            // slot lists none). It stays hidden until TeamSetEffectInfo places it.
             for (int i = 0; i < TeamEffectKey.Count; i++)
             {
                 if (TeamEffectKey[i] == -1)
+                {
+                    DeckEffectObj.Add(null);
                     continue;
+                }
 
                 GameObject insObject = ResourceLoader.CreatePrefab("Prefab/TeamEffectUIItem", _teamEffectParent);
                 insObject.name = "TeamEffectUIItem_" + i;
@@ -244,8 +247,8 @@ namespace MELNERIO
 
         /// <summary>
         /// Keys available for this deck that also appear in the team effect table are written into
-        /// TeamEffectKey at their own index. Each shown item is then moved to the x and y of its
-        /// "bg" + k anchor, keeping its own z.
+        /// TeamEffectKey at their own index, where that slot holds a key and so an item. Each shown
+        /// item is then moved to the x and y of its "bg" + k anchor, keeping its own z.
         /// </summary>
         private void TeamSetEffectInfo()
         {
@@ -256,10 +259,8 @@ namespace MELNERIO
             {
                 for (int i = 0; i < tmpSetEffectKeyList.Count; i++)
                 {
-                    if (tmpSetEffectKeyList[i] == indexData.Key)
+                    if (tmpSetEffectKeyList[i] == indexData.Key && i < TeamEffectKey.Count && TeamEffectKey[i] != -1)
                     {
-                        // Written at index i of the available list, so TeamEffectKey must be at
-                        // least as long as that list.
                         TeamEffectKey[i] = indexData.Key;
                     }
                 }
