@@ -50,13 +50,12 @@ namespace MELNERIO
 						// Replaces the decoded value with the raw "ExpireTime" string, parsed and
 						// converted to UTC.
 						specialGiftDic[gsn].ExpireTime = System.DateTime.Parse(resArray[i].DecodeStr("ExpireTime")).ToUniversalTime();
-						// Each gift overwrites the flag, so after the loop it reflects the last
-						// gift of this kind in resArray.
-						HasSpecialGiftNew = !specialIdList.Contains(gsn.ToString());
+						// A gift not seen before raises the flag; a seen one leaves it as it is.
+						HasSpecialGiftNew |= !specialIdList.Contains(gsn.ToString());
 					} else {
 						giftDic[gsn] = gift;
 						giftDic[gsn].ExpireTime = System.DateTime.Parse(resArray[i].DecodeStr("ExpireTime")).ToUniversalTime();
-						HasGiftNew = !idList.Contains(gsn.ToString());
+						HasGiftNew |= !idList.Contains(gsn.ToString());
 					}
 					break;
 				case ShopData.ITEM_ID.HNP:
@@ -70,12 +69,12 @@ namespace MELNERIO
 				case ShopData.ITEM_ID.DAILY_DUNGEON_TICKET:
 					giftDic[gsn] = gift;
 					giftDic[gsn].ExpireTime = System.DateTime.Parse(resArray[i].DecodeStr("ExpireTime")).ToUniversalTime();	
-					HasGiftNew = !idList.Contains(gsn.ToString());
+					HasGiftNew |= !idList.Contains(gsn.ToString());
 					break;
 				default:
 					specialGiftDic[gsn] = gift;
 					specialGiftDic[gsn].ExpireTime = System.DateTime.Parse(resArray[i].DecodeStr("ExpireTime")).ToUniversalTime();
-					HasSpecialGiftNew = !specialIdList.Contains(gsn.ToString());
+					HasSpecialGiftNew |= !specialIdList.Contains(gsn.ToString());
 					break;
 				}
 			}
@@ -109,8 +108,7 @@ namespace MELNERIO
 		}
 		
 		/// <summary>
-		/// Routing is the same as OnResponse, except that a diamond always goes to the normal list
-		/// whatever IsPeriod is.
+		/// Routing is the same as OnResponse.
 		/// </summary>
 		public void AddGift(ulong gsn, Gift gift)
 		{
@@ -119,6 +117,11 @@ namespace MELNERIO
 			switch (itemID) 
 			{
 			case ShopData.ITEM_ID.DIAMOND:
+				if (Singleton<ShopData>.Instance.GetShopItem(gift.ShopID).IsPeriod)
+					specialGiftDic[gsn] = gift;
+				else
+					giftDic[gsn] = gift;
+				break;
 			case ShopData.ITEM_ID.HNP:
 			case ShopData.ITEM_ID.GOLD:
 			case ShopData.ITEM_ID.AP:

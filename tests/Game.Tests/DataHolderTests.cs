@@ -99,6 +99,12 @@ namespace Game.Tests
 			GiftList again = new GiftList();
 			again.OnResponse(res, "Gifts");
 			Assert.False(again.HasGiftNew || again.HasSpecialGiftNew);
+
+			// A new gift is new even when a seen one of its kind follows it.
+			GiftList later = new GiftList();
+			later.OnResponse(Json("{'Gifts': [{'GSN': 3, 'ShopID': 1201, 'ExpireTime': '2030-01-01T00:00:00Z'},"
+				+ "{'GSN': 1, 'ShopID': 1201, 'ExpireTime': '2030-01-01T00:00:00Z'}]}"), "Gifts");
+			Assert.True(later.HasGiftNew);
 		}
 
 		[Fact]
