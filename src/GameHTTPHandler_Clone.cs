@@ -162,6 +162,8 @@ namespace MELNERIO
 				{
 					Debug.Log("<color=#9999FF>[WWW OK]</color> " + rawJson);
 
+					// A run of not-ready replies ends here, so its timer stops and starts over.
+					ResetResendTimer();
 					// Both branches do the same work. The only difference is that a Set-Cookie
 					// reply replaces sessionID first.
 					if(! www.responseHeaders.ContainsKey("SET-COOKIE"))

@@ -62,6 +62,14 @@ namespace Game.Tests
 			var sent = TestServer.Server.State.Requests.Where(r => r.Type == "sceneswitch").ToList();
 			Assert.Equal(3, sent.Count);
 			Assert.Single(sent.Select(r => (ulong)r.Params["SeqNum"]).Distinct());
+
+			// The run's timer ends with its answer: a not-ready reply long after is sent again too.
+			EngineHost.Run(21f);
+			TestServer.Server.FailNext("sceneswitch", (int)MELNERIOError.CODE.RESULT_NOT_READY_YET);
+			List<HTTPResponse> later = Send("sceneswitch");
+			EngineHost.Run(0.5f);
+			Assert.Single(later);
+			Assert.DoesNotContain("ReConnectPopup", Commands.Run("tree"));
 		}
 
 		[Fact]
