@@ -377,7 +377,9 @@ public class UnityTrigger : MonoBehaviour {
 		
 		// Each clip gets its own coroutine and all of them start in the same frame. Delays are
 		// measured from the trigger, not chained, so delays of 1 and 2 run at 1s and 2s, not at 1s
-		// and 3s.
+		// and 3s. An inactive object (the disable event) cannot run coroutines, so they run on the
+		// CoroutineHelper.
+		MonoBehaviour runner = gameObject.activeInHierarchy ? (MonoBehaviour)this : MonoSingleton<CoroutineHelper>.Instance;
 		foreach( DHActionClip temp in arrayOfObject)
 		{
 			switch(temp.callType)
@@ -388,7 +390,7 @@ public class UnityTrigger : MonoBehaviour {
 				}
 				else
 				{
-					StartCoroutine(CallCustomCoroutine(temp));
+					runner.StartCoroutine(CallCustomCoroutine(temp));
 				}
 				break;
 			case CallType.UNITY_BUILT_IN:
@@ -397,7 +399,7 @@ public class UnityTrigger : MonoBehaviour {
 				}
 				else
 				{
-					StartCoroutine(CallBuiltInCoroutine(temp));
+					runner.StartCoroutine(CallBuiltInCoroutine(temp));
 				}
 				break;
 			}
@@ -408,7 +410,8 @@ public class UnityTrigger : MonoBehaviour {
 	{
 		// The wait uses scaled time, so a timeScale of 0 holds the action back. Even a zero delay
 		// defers the action past this frame. If this object is deactivated or destroyed while
-		// waiting, Unity stops the coroutine and the action never runs.
+		// waiting, Unity stops the coroutine and the action never runs (unless it runs on the
+		// CoroutineHelper).
 		yield return new WaitForSeconds(ClipObject.delay);
 		
 		
