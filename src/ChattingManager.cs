@@ -174,8 +174,8 @@ namespace MELNERIO
 			isAutoConn = true;
 
             // Resumes at the last server tried, which CloseChatSocket leaves untouched, or at
-            // server 0 when none has been tried yet.
-            ConnectToServer(tryServerIdx != -1 ? tryServerIdx : 0);
+            // server 0 when none has been tried yet or every server was full.
+            ConnectToServer(tryServerIdx != -1 && tryServerIdx < ServerCnt ? tryServerIdx : 0);
 		}
 		
 		public void ConnectManually(int serverIdx)
