@@ -130,7 +130,7 @@ namespace MELNERIO
             // one rewarded.
             if (affectData.Victim.Side == MELNERIOTeam.ENEMY_SIDE && affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead && !affectData.Victim.IsResurrectionCharacter) {
                 deadCharacter = affectData.Victim;
-                isShooter = true;
+                isShooter = false;
             }
 
             if (deadCharacter != null) {

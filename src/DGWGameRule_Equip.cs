@@ -118,7 +118,7 @@ namespace MELNERIO
                 if (affectData.Victim.IsResurrectionCharacter == false)
                 {
                     deathPlayersChar = affectData.Victim;
-                    isShooter = true;
+                    isShooter = false;
                 }
             }
 

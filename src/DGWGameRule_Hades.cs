@@ -90,7 +90,7 @@ namespace MELNERIO
 			if(affectData.Victim.Side == MELNERIOTeamBase.ENEMY_SIDE && affectData.VictimDeath != DGWAffectData.DeathMethod.NotDead && affectData.Victim.IsResurrectionCharacter == false)
 			{
 				deathUnit = affectData.Victim;
-				isShooter = true;
+				isShooter = false;
 			}
 			
 			if(deathUnit != null)

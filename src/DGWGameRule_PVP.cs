@@ -110,7 +110,7 @@ namespace MELNERIO
 			{
 
 				deathUnit = affectData.Victim;
-				isShooter = true;
+				isShooter = false;
 			}
 			
 			if(deathUnit != null)
