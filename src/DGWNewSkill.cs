@@ -632,9 +632,9 @@ namespace MELNERIO
                         DGWAffectData reflectedDa = DGWEvent.NormalAttack(ownerCharacter, this.Owner, GetSkillEtcInfo(ownerCharacter, this.Owner), skillBonusValue, false, false);
                         skillAffectData.AddAffect(reflectedDa);
 
-                        // An unresisted reflect returns from the whole action, not just this
-                        // target: the targets after this one get nothing from this row.
-                        return;
+                        // An unresisted reflect takes this target's hit; the loop then moves on
+                        // to the next target.
+                        continue;
                     }
                 }
 
