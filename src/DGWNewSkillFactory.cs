@@ -28,9 +28,9 @@ namespace MELNERIO
         public static bool IsActiveSkill(int skillID)
         {
             BaseData.skill_table skillData = Singleton<BaseData>.Instance.GetSkill_table(skillID);
-            // A missing ActionType counts as active. Only the exact string "Passive" makes a skill
-            // passive.
-            if(!string.IsNullOrEmpty(skillData.ActionType) && skillData.ActionType == "Passive")
+            // A missing row or ActionType counts as active. Only the exact string "Passive" makes a
+            // skill passive.
+            if(skillData != null && !string.IsNullOrEmpty(skillData.ActionType) && skillData.ActionType == "Passive")
             {
                 return false;
             }
